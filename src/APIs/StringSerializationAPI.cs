@@ -1,0 +1,28 @@
+using System;
+using FullSerializer;
+
+namespace APIs
+{
+    public static class StringSerializationAPI
+    {
+        private static readonly fsSerializer Serializer = new fsSerializer();
+
+        public static string Serialize(Type type, object value)
+        {
+            // serialize the data
+            Serializer.TrySerialize(type, value, out fsData data).AssertSuccessWithoutWarnings();
+            return fsJsonPrinter.CompressedJson(data);
+        }
+
+        public static object Deserialize(Type type, string serializedState)
+        {
+            // step 1: parse the JSON data
+            fsData data = fsJsonParser.Parse(serializedState);
+
+            // step 3: deserialize the data
+            object deserialized = null;
+            Serializer.TryDeserialize(data, type, ref deserialized).AssertSuccessWithoutWarnings();
+            return deserialized;
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class ExpandedMapHelper : MonoBehaviour
+{
+    public static ExpandedMapHelper instance;
+
+    private void Awake()
+    {
+        instance = this;
+    }
+}

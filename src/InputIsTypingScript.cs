@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class InputIsTypingScript : MonoBehaviour
+{
+    public void OnIFSelected() {
+        AppManager.isTyping = true;
+    }
+
+    public void OnIFDeselected() {
+        AppManager.isTyping = false;
+    }
+}
