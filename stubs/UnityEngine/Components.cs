@@ -1,0 +1,220 @@
+// Stand-in for the Unity engine's built-in components and assets: they keep the state the code sets
+// and reads, and draw, animate and play nothing.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public class Collider : Component
+    {
+        public bool enabled = true;
+        public bool isTrigger;
+    }
+
+    public class BoxCollider : Collider
+    {
+        public Vector3 center, size = Vector3.one;
+    }
+
+    public class CharacterController : Collider
+    {
+        public Vector3 velocity;
+    }
+
+    public class Material : Object
+    {
+        public Color color = Color.white;
+        public Texture mainTexture;
+        public Material(Material source) { color = source.color; mainTexture = source.mainTexture; }
+        public Material() { }
+    }
+
+    public class Renderer : Component
+    {
+        public bool enabled = true;
+        public Material material = new Material();
+        public Material sharedMaterial;
+        public Material[] materials = new Material[0];
+        public bool isVisible => enabled && gameObject.activeInHierarchy;
+        public Bounds bounds => new Bounds(transform.position, transform.lossyScale);
+    }
+
+    public class MeshRenderer : Renderer { }
+
+    public class SpriteRenderer : Renderer
+    {
+        public Sprite sprite;
+        public Color color = Color.white;
+        public Vector2 size = Vector2.one;
+    }
+
+    public class Texture : Object
+    {
+        public virtual int width { get; protected set; }
+        public virtual int height { get; protected set; }
+    }
+
+    /// <summary>Keeps its size and pixels; decodes nothing but the size of a PNG or JPEG it is given.</summary>
+    public class Texture2D : Texture
+    {
+        Color[] pixels;
+        public Texture2D(int width, int height) { this.width = width; this.height = height; pixels = new Color[width * height]; }
+        public void SetPixels(Color[] colors) => pixels = (Color[])colors.Clone();
+        public Color[] GetPixels() => (Color[])pixels.Clone();
+        public void Apply() { }
+        public bool LoadImage(byte[] data)
+        {
+            var size = ImageSize(data);
+            if (size == null) return false;
+            width = size.Value.w; height = size.Value.h;
+            return true;
+        }
+
+        internal static (int w, int h)? ImageSize(byte[] d)
+        {
+            if (d == null || d.Length < 24) return null;
+            if (d[0] == 0x89 && d[1] == 'P' && d[2] == 'N' && d[3] == 'G')
+                return (d[16] << 24 | d[17] << 16 | d[18] << 8 | d[19], d[20] << 24 | d[21] << 16 | d[22] << 8 | d[23]);
+            if (d[0] == 0xFF && d[1] == 0xD8)
+            {
+                for (int i = 2; i + 8 < d.Length;)
+                {
+                    if (d[i] != 0xFF) return null;
+                    int marker = d[i + 1], len = d[i + 2] << 8 | d[i + 3];
+                    if (marker >= 0xC0 && marker <= 0xC3) return (d[i + 7] << 8 | d[i + 8], d[i + 5] << 8 | d[i + 6]);
+                    i += 2 + len;
+                }
+            }
+            return null;
+        }
+    }
+
+    public class RenderTexture : Texture
+    {
+        public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; }
+    }
+
+    public class Sprite : Object
+    {
+        public Texture2D texture { get; private set; }
+        public Rect rect { get; private set; }
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { texture = texture, rect = rect };
+    }
+
+    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
+
+    public class Camera : Behaviour
+    {
+        public float fieldOfView = 60, nearClipPlane = 0.3f, farClipPlane = 1000, orthographicSize = 5, depth;
+        public bool orthographic;
+        public int cullingMask = -1;
+        public float[] layerCullDistances = new float[32];
+        public bool layerCullSpherical;
+        public RenderTexture targetTexture;
+        public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
+        public Color backgroundColor;
+        public static Camera main => Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.CompareTag("MainCamera"));
+        public Ray ScreenPointToRay(Vector3 p) =>
+            new Ray(transform.position, transform.rotation * new Vector3(p.x / Screen.width - 0.5f, p.y / Screen.height - 0.5f, 1));
+    }
+
+    public class Light : Behaviour
+    {
+        public Color color = Color.white;
+        public float intensity = 1;
+    }
+
+    public class Projector : Behaviour { }
+
+    public class AudioListener : Behaviour
+    {
+        public static float volume = 1;
+    }
+
+    public class LOD
+    {
+        public float screenRelativeTransitionHeight;
+        public Renderer[] renderers;
+        public LOD(float height, Renderer[] renderers) { screenRelativeTransitionHeight = height; this.renderers = renderers; }
+    }
+
+    public class LODGroup : Component
+    {
+        LOD[] lods = new LOD[0];
+        public bool enabled = true;
+        public LOD[] GetLODs() => lods;
+        public void SetLODs(LOD[] value) => lods = value;
+        public int lodCount => lods.Length;
+    }
+
+    public enum AnimatorCullingMode { AlwaysAnimate, CullUpdateTransforms, CullCompletely }
+
+    public struct AnimatorClipInfo
+    {
+        public AnimationClip clip;
+        public float weight;
+    }
+
+    public class AnimationClip : Object
+    {
+        public float length;
+    }
+
+    /// <summary>Keeps the parameters that the code sets; plays no animation.</summary>
+    public class Animator : Behaviour
+    {
+        readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
+        public float speed = 1;
+        public bool applyRootMotion;
+        public AnimatorCullingMode cullingMode;
+        public void SetInteger(string name, int value) => parameters[name] = value;
+        public int GetInteger(string name) => parameters.TryGetValue(name, out var v) && v is int i ? i : 0;
+        public void SetFloat(string name, float value) => parameters[name] = value;
+        public float GetFloat(string name) => parameters.TryGetValue(name, out var v) && v is float f ? f : 0;
+        public void SetBool(string name, bool value) => parameters[name] = value;
+        public bool GetBool(string name) => parameters.TryGetValue(name, out var v) && v is bool b && b;
+        public void SetTrigger(string name) => parameters[name] = true;
+        public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layer) => new AnimatorClipInfo[0];
+    }
+
+    public class AudioClip : Object
+    {
+        public float length;
+    }
+
+    public class AudioSource : Behaviour
+    {
+        public AudioClip clip;
+        public float volume = 1, pitch = 1, time, spatialBlend;
+        public bool loop, mute, playOnAwake = true;
+        public bool isPlaying { get; private set; }
+        public void Play() { isPlaying = true; time = 0; }
+        public void PlayDelayed(float delay) => Play();
+        public void Stop() => isPlaying = false;
+        public void Pause() => isPlaying = false;
+        public void UnPause() => isPlaying = true;
+        public void PlayOneShot(AudioClip c, float volumeScale = 1) { }
+    }
+
+    public static class Microphone
+    {
+        public static string[] devices => new string[0];
+    }
+
+    public class GUIStyle { }
+
+    public static class GUI
+    {
+        public static void Box(Rect position, string text) { }
+    }
+
+    public static class RectTransformUtility
+    {
+        public static bool ScreenPointToLocalPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector2 localPoint)
+        {
+            localPoint = screenPoint - (Vector2)rect.position;
+            return true;
+        }
+    }
+}
