@@ -5,6 +5,7 @@ using ExitGames.Client.Photon;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using Managers;
 using Serializables;
 using Unity.RemoteConfig;
 using Hashtable = ExitGames.Client.Photon.Hashtable;

@@ -11,10 +11,14 @@ public class BostonSkylineHelper : MonoBehaviour
 
 		public void ShowNightSkyline()
 		{
+				isNight = true;
+				StartCoroutine(SetNightSkyline());
 		}
 
 		public void ShowNormalSkyline()
 		{
+				isNight = false;
+				StartCoroutine(SetDefaultSkyline());
 		}
 
 		IEnumerator SetNightSkyline()

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Collections;
 using System.Collections.Generic;
 using Crosstales.BWF;
-using Crosstales.BWF.Data;
 using Crosstales.BWF.Model.Enum;
 using ExitGames.Client.Photon;
 using TMPro;

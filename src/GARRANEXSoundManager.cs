@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.Audio;
 using CodeStage.AntiCheat.Storage;
 using UnityEngine.UI;
 using Photon.Pun;

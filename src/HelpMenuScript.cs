@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
-using DG.Tweening;
 using Photon.Pun;
 
 public class HelpMenuScript : MonoBehaviour

@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using Photon;
 using UnityEngine;
 using Photon.Pun;
 using ExitGames.Client.Photon;

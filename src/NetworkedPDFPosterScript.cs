@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Firebase.Database;
 using UnityEngine;
 using UnityEngine.Networking;
 using Managers;
@@ -9,7 +8,7 @@ using CodeStage.AntiCheat.Storage;
 using UnityEngine.UI;
 using TMPro;
 using Serializables;
-using Paroxe.PDFRenderer;
+using Paroxe.PdfRenderer;
 
 public class NetworkedPDFPosterScript : MonoBehaviour
 {

@@ -1,4 +1,3 @@
-using GARRANEXUnityClient;
 using Paroxe.PdfRenderer;
 using UnityEngine;
 using TMPro;

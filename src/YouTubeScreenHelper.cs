@@ -8,7 +8,6 @@ using Photon.Realtime;
 using ExitGames.Client.Photon;
 using UnityEngine.Events;
 using System;
-using Paroxe.PdfRenderer.Internal.Threading;
 
 public class YouTubeScreenHelper : MonoBehaviourPunCallbacks
 {

@@ -7,7 +7,6 @@ using APIs;
 using Serializables;
 using CodeStage.AntiCheat.Storage;
 using UnityEngine.SceneManagement;
-using MEC;
 using TMPro;
 
 

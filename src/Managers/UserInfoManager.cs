@@ -2,7 +2,6 @@ using Serializables;
 using System;
 using UnityEngine;
 using CodeStage.AntiCheat.Storage;
-using Ilumisoft.ColorControl;
 
 namespace Managers {
     public class UserInfoManager : MonoBehaviour

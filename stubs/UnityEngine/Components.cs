@@ -93,6 +93,7 @@ namespace UnityEngine
     public class RenderTexture : Texture
     {
         public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; }
+        public void Release() { }
     }
 
     public class Sprite : Object
@@ -216,5 +217,13 @@ namespace UnityEngine
             localPoint = screenPoint - (Vector2)rect.position;
             return true;
         }
+    }
+}
+
+namespace UnityEngine
+{
+    public static class RenderSettings
+    {
+        public static Material skybox;
     }
 }

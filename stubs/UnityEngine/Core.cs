@@ -146,6 +146,7 @@ namespace UnityEngine
             Engine.errors.Add(message?.ToString());
             Engine.Print("Error: " + message);
         }
+        public static void LogError(object message, Object context) => LogError(message);
         public static void LogErrorFormat(string format, params object[] args) => LogError(string.Format(format, args));
         public static void LogException(Exception e) => LogError(e.ToString());
     }
@@ -256,6 +257,7 @@ namespace UnityEngine
     {
         public static Object Load(string path) => Engine.FindResource(path) ?? LoadFile(path);
         public static T Load<T>(string path) where T : Object => Load(path) as T;
+        public static Object Load(string path, Type type) { var o = Load(path); return type.IsInstanceOfType(o) ? o : null; }
         public static AsyncOperation UnloadUnusedAssets()
         {
             var op = new AsyncOperation();

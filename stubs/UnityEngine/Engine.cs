@@ -593,6 +593,12 @@ namespace UnityEngine
                     var nl = (IList)Activator.CreateInstance(value.GetType());
                     foreach (var x in l) nl.Add(Remap(x, map));
                     return nl;
+                case object o when !(o is string) && !o.GetType().IsValueType && o.GetType().IsDefined(typeof(SerializableAttribute), false):
+                    // a serializable class is copied by its serialized fields; runtime listeners are not among them
+                    var copy = Activator.CreateInstance(o.GetType(), true);
+                    foreach (var f in o.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+                        if (Serialized(f)) f.SetValue(copy, Remap(f.GetValue(o), map));
+                    return copy;
                 default: return value;
             }
         }
