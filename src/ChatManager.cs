@@ -13,7 +13,6 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Photon.Chat;
 using Photon.Pun;
-using Photon.Pun.UtilityScripts;
 using Photon.Realtime;
 using UnityEngine.SceneManagement;
 using Hashtable = ExitGames.Client.Photon.Hashtable;

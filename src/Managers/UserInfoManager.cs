@@ -134,7 +134,7 @@ namespace Managers {
         {
             FirebaseManager.Instance.tokenManager.GetIdToken((string idToken) =>
             {
-                APIs.DatabaseAPI.PutObject($"users/" + FirebaseManager.Instance.tokenManager.userId + "/privateInfo/changeableInfo/blockedIds/" + blockedID, idToken, true, () =>
+                APIs.DatabaseAPI.PutObject($"users/" + FirebaseManager.Instance.tokenManager.userId + "/privateInfo/changeableInfo/blockedUserIds/" + blockedID, idToken, true, () =>
                 {
                     currentUserInfo.privateInfo.changeableInfo.blockedUserIds.Add(blockedID, true);
                     callback();
@@ -146,7 +146,7 @@ namespace Managers {
         {
             FirebaseManager.Instance.tokenManager.GetIdToken((string idToken) =>
             {
-                APIs.DatabaseAPI.PutJSON($"users/" + FirebaseManager.Instance.tokenManager.userId + "/privateInfo/changeableInfo/blockedIds/" + blockedID, idToken, "null", () =>
+                APIs.DatabaseAPI.PutJSON($"users/" + FirebaseManager.Instance.tokenManager.userId + "/privateInfo/changeableInfo/blockedUserIds/" + blockedID, idToken, "null", () =>
                 {
                     currentUserInfo.privateInfo.changeableInfo.blockedUserIds.Remove(blockedID);
                     callback();
@@ -158,7 +158,7 @@ namespace Managers {
         {
             FirebaseManager.Instance.tokenManager.GetIdToken((string idToken) =>
             {
-                APIs.DatabaseAPI.PutJSON($"users/" + FirebaseManager.Instance.tokenManager.userId + "/privateInfo/changeableInfo/blockedIds", idToken, "null", () =>
+                APIs.DatabaseAPI.PutJSON($"users/" + FirebaseManager.Instance.tokenManager.userId + "/privateInfo/changeableInfo/blockedUserIds", idToken, "null", () =>
                 {
                     currentUserInfo.privateInfo.changeableInfo.blockedUserIds.Clear();
                     callback();
@@ -171,7 +171,7 @@ namespace Managers {
         {
             FirebaseManager.Instance.tokenManager.GetIdToken((string idToken) =>
             {
-                APIs.DatabaseAPI.PutObject($"users/" + FirebaseManager.Instance.tokenManager.userId + "/privateInfo/changeableInfo/mutedIds/" + mutedID, idToken, true, () =>
+                APIs.DatabaseAPI.PutObject($"users/" + FirebaseManager.Instance.tokenManager.userId + "/privateInfo/changeableInfo/mutedUserIds/" + mutedID, idToken, true, () =>
                 {
                     currentUserInfo.privateInfo.changeableInfo.mutedUserIds.Add(mutedID, true);
                     callback();
@@ -183,7 +183,7 @@ namespace Managers {
         {
             FirebaseManager.Instance.tokenManager.GetIdToken((string idToken) =>
             {
-                APIs.DatabaseAPI.PutJSON($"users/" + FirebaseManager.Instance.tokenManager.userId + "/privateInfo/changeableInfo/mutedIds/" + mutedID, idToken, "null", () =>
+                APIs.DatabaseAPI.PutJSON($"users/" + FirebaseManager.Instance.tokenManager.userId + "/privateInfo/changeableInfo/mutedUserIds/" + mutedID, idToken, "null", () =>
                 {
                     currentUserInfo.privateInfo.changeableInfo.mutedUserIds.Remove(mutedID);
                     callback();
@@ -195,7 +195,7 @@ namespace Managers {
         {
             FirebaseManager.Instance.tokenManager.GetIdToken((string idToken) =>
             {
-                APIs.DatabaseAPI.PutJSON($"users/" + FirebaseManager.Instance.tokenManager.userId + "/privateInfo/changeableInfo/mutedIds", idToken, "null", () =>
+                APIs.DatabaseAPI.PutJSON($"users/" + FirebaseManager.Instance.tokenManager.userId + "/privateInfo/changeableInfo/mutedUserIds", idToken, "null", () =>
                 {
                     currentUserInfo.privateInfo.changeableInfo.mutedUserIds.Clear();
                     callback();

@@ -36,7 +36,7 @@ namespace Photon.Realtime
 
     public class AppSettings
     {
-        public string AppIdRealtime = "", AppIdChat = "", FixedRegion;
+        public string AppIdChat = "", FixedRegion;
         public ExitGames.Client.Photon.DebugLevel NetworkLogging = ExitGames.Client.Photon.DebugLevel.ERROR;
     }
 
@@ -48,7 +48,6 @@ namespace Photon.Realtime
     public class ErrorInfo
     {
         public readonly string Info;
-        public ErrorInfo(string info) { Info = info; }
     }
 
     public class RoomOptions
@@ -79,7 +78,6 @@ namespace Photon.Realtime
         public bool IsOpen => isOpen;
         public bool IsVisible => isVisible;
         public virtual int PlayerCount => playerCount;
-        public override string ToString() => $"Room: '{name}' {(isVisible ? "visible" : "hidden")},{(isOpen ? "open" : "closed")} {PlayerCount} players.";
     }
 
     /// <summary>A room on the in-process server; the local client's CurrentRoom is the server's room itself.</summary>
@@ -117,11 +115,9 @@ namespace Photon.Realtime
         public int ActorNumber { get; internal set; } = -1;
         public string NickName { get; set; } = "";
         public string UserId { get; internal set; }
-        public bool IsLocal { get; internal set; }
         public Hashtable CustomProperties { get; } = new Hashtable();
         internal Room room;
-
-        public bool IsMasterClient => room != null && room.masterActor == ActorNumber;
+        internal bool isLocal;
 
         /// <summary>Outside a room the values are kept at once; in a room they go through the server and everyone
         /// in it gets OnPlayerPropertiesUpdate next frame.</summary>
@@ -142,8 +138,6 @@ namespace Photon.Realtime
             });
             return true;
         }
-
-        public override string ToString() => $"#{ActorNumber:00} '{NickName}'";
     }
 
     public static class Extensions

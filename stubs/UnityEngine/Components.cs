@@ -19,7 +19,8 @@ namespace UnityEngine
 
     public class CharacterController : Collider
     {
-        public Vector3 velocity;
+        public float height = 2, radius = 0.5f, slopeLimit = 45, stepOffset = 0.3f;
+        public Vector3 center;
     }
 
     public class Material : Object
@@ -126,7 +127,10 @@ namespace UnityEngine
         public float intensity = 1;
     }
 
-    public class Projector : Behaviour { }
+    public class Projector : Behaviour
+    {
+        public float orthographicSize = 10;
+    }
 
     public class AudioListener : Behaviour
     {
@@ -172,6 +176,8 @@ namespace UnityEngine
         public void SetInteger(string name, int value) => parameters[name] = value;
         public int GetInteger(string name) => parameters.TryGetValue(name, out var v) && v is int i ? i : 0;
         public void SetFloat(string name, float value) => parameters[name] = value;
+        public void SetFloat(string name, float value, float dampTime, float deltaTime) =>
+            SetFloat(name, dampTime <= 0 ? value : GetFloat(name) + (value - GetFloat(name)) * Mathf.Clamp01(deltaTime / dampTime));
         public float GetFloat(string name) => parameters.TryGetValue(name, out var v) && v is float f ? f : 0;
         public void SetBool(string name, bool value) => parameters[name] = value;
         public bool GetBool(string name) => parameters.TryGetValue(name, out var v) && v is bool b && b;
@@ -203,11 +209,24 @@ namespace UnityEngine
         public static string[] devices => new string[0];
     }
 
-    public class GUIStyle { }
+    public enum TextAnchor { MiddleCenter = 4 }
+
+    public class GUIStyleState
+    {
+        public Color textColor;
+        public Texture2D background;
+    }
+
+    public class GUIStyle
+    {
+        public TextAnchor alignment;
+        public int fontSize;
+        public GUIStyleState normal = new GUIStyleState();
+    }
 
     public static class GUI
     {
-        public static void Box(Rect position, string text) { }
+        public static void Box(Rect position, string text, GUIStyle style) { }
     }
 
     public static class RectTransformUtility
