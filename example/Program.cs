@@ -36,9 +36,22 @@ static class Program
             commands.CompleteAdding();
         }) { IsBackground = true }.Start();
 
-        while (!Engine.quitRequested && !commands.IsCompleted)
+        string command = null;
+        float tryUntil = 0;
+        while (!Engine.quitRequested && !(commands.IsCompleted && command == null))
         {
-            if (commands.TryTake(out string command) && !Run(command.Trim())) break;
+            if (command == null && commands.TryTake(out command)) tryUntil = Time.time + 10;
+            if (command != null)
+            {
+                // a command whose button or field is not on screen yet waits for it, as a visitor would
+                bool? done = Run(command.Trim());
+                if (done == false) break;
+                if (done == true || Time.time > tryUntil)
+                {
+                    if (done == null) Console.WriteLine("? " + command);
+                    command = null;
+                }
+            }
             Frame();
             Thread.Sleep(TimeSpan.FromSeconds(Engine.frameTime));
         }
@@ -57,7 +70,8 @@ static class Program
         shownToast = text;
     }
 
-    static bool Run(string command)
+    /// <summary>True when done, false to quit, null when it can't be done (yet).</summary>
+    static bool? Run(string command)
     {
         string[] parts = command.Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
         if (parts.Length == 0) return true;
@@ -69,7 +83,8 @@ static class Program
                 field.text = parts.Length > 2 ? parts[2] : "";
                 EventSystem.current?.SetSelectedGameObject(null);
                 break;
-            case "click" when target != null && target.GetComponent<IPointerClickHandler>() is IPointerClickHandler clickable:
+            case "click" when target != null && target.GetComponent<IPointerClickHandler>() is IPointerClickHandler clickable
+                && target.GetComponent<Selectable>()?.interactable != false:
                 clickable.OnPointerClick(new PointerEventData());
                 break;
             case "key" when parts.Length > 1 && Enum.TryParse(parts[1], true, out KeyCode key):
@@ -85,8 +100,7 @@ static class Program
             case "quit":
                 return false;
             default:
-                Console.WriteLine("? " + command);
-                break;
+                return null;
         }
         return true;
     }

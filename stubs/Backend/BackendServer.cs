@@ -24,7 +24,7 @@ namespace StandIn.Backend
         private static readonly object sync = new object();
         private static HttpListener listener;
         private static JsonObject data;
-        private static string remoteConfig;
+        private static JsonObject remoteConfig;
         private static string baseDir;
 
         public static string BaseUrl { get; private set; }
@@ -33,14 +33,15 @@ namespace StandIn.Backend
         {
             lock (sync)
             {
+                // (re)loads the seed data; a running server keeps its address
+                baseDir = Path.GetDirectoryName(typeof(BackendServer).Assembly.Location);
+                var seed = JsonNode.Parse(File.ReadAllText(Path.Combine(baseDir, "seed.json")));
+                data = seed["database"].DeepClone() as JsonObject;
+                remoteConfig = seed["remoteConfig"].DeepClone() as JsonObject;
                 if (listener != null)
                 {
                     return BaseUrl;
                 }
-                baseDir = Path.GetDirectoryName(typeof(BackendServer).Assembly.Location);
-                var seed = JsonNode.Parse(File.ReadAllText(Path.Combine(baseDir, "seed.json")));
-                data = seed["database"].DeepClone() as JsonObject;
-                remoteConfig = seed["remoteConfig"].ToJsonString();
 
                 var probe = new TcpListener(IPAddress.Loopback, 0);
                 probe.Start();
@@ -58,6 +59,15 @@ namespace StandIn.Backend
                 Environment.SetEnvironmentVariable(UrlVariable, BaseUrl);
             }
             return BaseUrl;
+        }
+
+        /// <summary>Changes a remote-config value that the next fetch answers.</summary>
+        public static void SetRemoteConfig(string key, JsonNode value)
+        {
+            lock (sync)
+            {
+                remoteConfig[key] = value;
+            }
         }
 
         public static void Stop()
@@ -131,7 +141,7 @@ namespace StandIn.Backend
                         Reply(ctx, 200, "text/plain", ctx.Request.RemoteEndPoint.Address.ToString());
                         break;
                     case "remote-config.example":
-                        Reply(ctx, 200, "application/json", remoteConfig);
+                        Reply(ctx, 200, "application/json", remoteConfig.ToJsonString());
                         break;
                     default:
                         ServeFile(ctx, segments);
