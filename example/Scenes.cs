@@ -49,10 +49,20 @@ public static partial class Scenes
         });
         Engine.RegisterScene("StagingScene", BuildStaging);
         Engine.RegisterScene(Venue, BuildVenue);
-        RegisterMore();
+        RegisterRooms();
     }
 
-    static partial void RegisterMore();
+    // Each area of the venue adds its objects in a file of its own (Scenes.<Area>.cs).
+    static partial void RegisterRooms();
+    static partial void BuildManagersRooms(Transform managers);
+    static partial void BuildManagersTalk(Transform managers);
+    static partial void BuildManagersAround(Transform managers);
+    static partial void BuildStagingRooms(Transform screen);
+    static partial void BuildVenueRooms(Transform env);
+    static partial void BuildVenueTalk(Transform env);
+    static partial void BuildVenueVoice(Transform env);
+    static partial void BuildVenueContent(Transform env);
+    static partial void BuildVenueAround(Transform env);
 
     // ---- building blocks ----
 
@@ -147,14 +157,14 @@ public static partial class Scenes
         update.exitButton = Button("ExitButton", update.updateContent.transform, Application.Quit).gameObject;
         Button("DownloadButton", update.updateContent.transform, update.DownloadButtonClicked);
 
-        BuildMoreManagers(managers);
+        BuildManagersRooms(managers);
+        BuildManagersTalk(managers);
+        BuildManagersAround(managers);
 
         var launch = Root("LaunchCanvas").AddComponent<LaunchSceneHelper>();
         Set(launch, "progressFillImage", Child<Image>("ProgressFill", launch.transform));
         launch.progressText = Label("ProgressText", launch.transform);
     }
-
-    static partial void BuildMoreManagers(Transform managers);
 
     // ---- signing in ----
 
@@ -218,7 +228,7 @@ public static partial class Scenes
         screen.AddComponent<MicCheckHelper>();
         screen.AddComponent<GreetingScript>().greetingText = Label("Greeting", screen.transform);
         BuildProfileOverlay(screen.transform);
-        BuildMoreStaging(screen.transform);
+        BuildStagingRooms(screen.transform);
     }
 
     static void BuildProfileOverlay(Transform parent)
@@ -240,8 +250,6 @@ public static partial class Scenes
         Button("ConfirmDeleteButton", profile.deleteConfirmationGroup.transform, profile.ConfirmDeleteClicked);
         Button("ProfileButton", parent, () => overlay.SetActive(!overlay.activeSelf));
     }
-
-    static partial void BuildMoreStaging(Transform screen);
 
     // ---- the venue ----
 
@@ -288,8 +296,10 @@ public static partial class Scenes
         Button("BackButton", env.transform, ui.BackClicked);
         env.AddComponent<EnvPhotonHelper>();
 
-        BuildMoreVenue(env.transform);
+        BuildVenueRooms(env.transform);
+        BuildVenueTalk(env.transform);
+        BuildVenueVoice(env.transform);
+        BuildVenueContent(env.transform);
+        BuildVenueAround(env.transform);
     }
-
-    static partial void BuildMoreVenue(Transform env);
 }
