@@ -333,7 +333,7 @@ public class NetworkedPDFPosterScript : MonoBehaviour
             else  {
                 posterImageGO.SetActive(true);
             }
-            ShowDefaultMenu();
+            StartCoroutine(ShowDefaultMenu());
 
         }
         else {
