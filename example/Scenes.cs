@@ -37,7 +37,10 @@ public static partial class Scenes
         Engine.RegisterScene("RecommendedSpecs", () =>
         {
             var reco = Root("RecoSpecs").AddComponent<RecoSpecsHelper>();
-            Button("ContinueButton", reco.transform, reco.CheckRefreshToken);
+            // the password build's screen leads on to the password gate
+            var toPassword = reco.gameObject.AddComponent<GoToSceneHelper>();
+            toPassword.targetScene = "PasswordScene";
+            Button("ContinueButton", reco.transform, AppManager.instance.passwordAuth ? toPassword.GoToTargetScene : reco.CheckRefreshToken);
         });
         Engine.RegisterScene("SignInScene", BuildSignIn);
         Engine.RegisterScene("UserDetailsScene", BuildUserDetails);
@@ -46,6 +49,7 @@ public static partial class Scenes
             var handler = Root("PasswordScreen").AddComponent<PasswordSceneHandler>();
             handler.passwordIF = Input("PasswordInput", handler.transform);
             Button("EnterButton", handler.transform, handler.CheckPassword);
+            Button("ContactUsButton", handler.transform, handler.gameObject.AddComponent<ContactUsScript>().PromptContactUsEmail);
         });
         Engine.RegisterScene("StagingScene", BuildStaging);
         Engine.RegisterScene(Venue, BuildVenue);
