@@ -638,7 +638,7 @@ public class ChatManager : MonoBehaviour, IChatClientListener
         // Above 100 children the oldest is removed, so the 101st message removes the first.
         if (messageContainer.childCount > 100)
         {
-            Destroy(messageContainer.GetChild(0).gameObject);
+            DestroyImmediate(messageContainer.GetChild(0).gameObject);
         }
     }
 

@@ -210,9 +210,22 @@ namespace TMPro
         internal override void OnSelect() { isFocused = true; onSelect.Invoke(current); }
         internal override void OnDeselect()
         {
+            if (isFocused) EndEdit();
+            onDeselect.Invoke(current);
+        }
+        // Return in a focused field ends the edit (the field stays selected), as a single-line field does.
+        void Update()
+        {
+            if (isFocused && (Input.GetKeyDown(KeyCode.Return) || Input.GetKeyDown(KeyCode.KeypadEnter)))
+            {
+                onSubmit.Invoke(current);
+                EndEdit();
+            }
+        }
+        void EndEdit()
+        {
             isFocused = false;
             onEndEdit.Invoke(current);
-            onDeselect.Invoke(current);
         }
     }
 
