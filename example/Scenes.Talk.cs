@@ -41,27 +41,7 @@ public static partial class Scenes
         confetti.confetti1 = Obj("Confetti1", confettiObj.transform);
         confetti.confetti2 = Obj("Confetti2", confettiObj.transform);
         confetti.confettiAudioSource = confettiObj.AddComponent<AudioSource>();
-        Button("ConfettiButton", env, confetti.DropConfetti);
-        BuildScreenControls(env);
-    }
-
-    /// <summary>The presentation screen's controls, whose admin-only preference the confetti follows.</summary>
-    static void BuildScreenControls(Transform env)
-    {
-        var controls = Child<ScreenControlsHelper>("ScreenControls", env);
-        controls.controlsContainer = Obj("ScreenControlsContainer", controls.transform);
-        var c = controls.controlsContainer.transform;
-        controls.panelTitle = Label("ScreenPanelTitle", c).gameObject;
-        controls.presenterNameText = Label("PresenterName", c);
-        controls.isPresentingGO = Obj("IsPresenting", c);
-        controls.closeControlsButton = Obj("CloseControlsButton", c);
-        controls.nextSlideButton = Obj("NextSlideButton", c);
-        controls.prevSlideButton = Obj("PrevSlideButton", c);
-        controls.editContentButton = Obj("EditContentButton", c);
-        controls.playVideoButton = Obj("PlayVideoButton", c);
-        controls.pauseVideoButton = Obj("PauseVideoButton", c);
-        controls.videoSliderObj = Obj("VideoSlider", c);
-        controls.presenterControlsButton = Obj("PresenterControlsButton", c);
+        Button("ConfettiButton", bar.transform, confetti.DropConfetti);
     }
 
     /// <summary>The chat's canvas: a root object, since ChatManager keeps it across scene loads.</summary>
