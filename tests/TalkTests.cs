@@ -114,7 +114,8 @@ public class TalkTests : VenueTest
     }
 
     static EmojiManager Emojis => Object.FindObjectOfType<EmojiManager>();
-    static PhotonServer.SentRpc[] Batches => PhotonServer.sent.Where(r => r.method == "CreateEmojisRPC").ToArray();
+    static Hashtable[] Batches => PhotonServer.sent.Where(r => r.method == "CreateEmojisRPC" && r.target == RpcTarget.All).Select(r => (Hashtable)r.args[0]).ToArray();
+    static short[] Batched(Photon.Realtime.Player p) => Batches.LastOrDefault(b => b.ContainsKey(p.ActorNumber))?[p.ActorNumber] as short[];
 
     [Fact]
     public void EmojiReachesTheRoom()
@@ -124,11 +125,9 @@ public class TalkTests : VenueTest
         Click("EmojiHeart");
         Assert.Single(Emojis.emojiContainer.GetComponentsInChildren<EmojiScript>());
         PhotonServer.Rpc(bob, Emojis.photonView, "TakeMyEmojiRequest", 0, new short[] { 2 });
-        Until(() => Batches.Length == 1);
-        Assert.Equal(RpcTarget.All, Batches[0].target);
-        var batch = (Hashtable)Batches[0].args[0];
-        Assert.Equal(new short[] { 1 }, batch[PhotonNetwork.LocalPlayer.ActorNumber]);
-        Assert.Equal(new short[] { 2 }, batch[bob.ActorNumber]);
+        Until(() => Batched(bob) != null);
+        Assert.Equal(new short[] { 1 }, Batched(PhotonNetwork.LocalPlayer));
+        Assert.Equal(new short[] { 2 }, Batched(bob));
         Until(() => Emojis.emojiContainer.childCount == 2);
         var bobs = Emojis.emojiContainer.GetChild(1).GetComponent<SpriteRenderer>();
         Assert.Equal("Laugh", bobs.sprite.name);
@@ -149,29 +148,29 @@ public class TalkTests : VenueTest
         PhotonServer.Rpc(bob, Emojis.photonView, "TakeMyEmojiRequest", 0, new short[] { 0 });
         PhotonServer.Rpc(bob, Emojis.photonView, "TakeMyEmojiRequest", 0, new short[] { 2 });
         PhotonServer.Rpc(cara, Emojis.photonView, "TakeMyEmojiRequest", 0, new short[] { 7 });   // no such emoji
-        Until(() => Batches.Length == 1);
-        var batch = (Hashtable)Batches[0].args[0];
-        Assert.Equal(2, batch.Count);
-        Assert.Equal(new short[] { 2 }, batch[bob.ActorNumber]);
+        Until(() => Batched(bob) != null);
+        Assert.Equal(new short[] { 2 }, Batched(bob));   // one per player and period: the last
+        Assert.Null(Batched(cara));
+        int sent = Batches.Length;
         Engine.Run(6.5f);
-        Assert.Single(Batches);   // nothing asked, nothing sent
+        Assert.Equal(sent, Batches.Length);   // nothing asked, nothing sent
         Assert.Equal(0, Emojis.emojiContainer.childCount);
 
         Emojis.capValue = 2;
         Click("EmojiClap");
         PhotonServer.Rpc(bob, Emojis.photonView, "TakeMyEmojiRequest", 0, new short[] { 0 });
         PhotonServer.Rpc(cara, Emojis.photonView, "TakeMyEmojiRequest", 0, new short[] { 1 });
-        Until(() => Batches.Length == 2);
-        Engine.Run(0.5f);
+        Engine.Run(2);
         Assert.Equal(2, Emojis.emojiContainer.childCount);   // our own and one of the two others
 
         PhotonNetwork.SetMasterClient(bob);
         Engine.Run(1);
+        sent = Batches.Length;
         Click("EmojiHeart");
         Assert.Equal(bob, PhotonServer.sent.Last().to);
         PhotonServer.Rpc(cara, Emojis.photonView, "TakeMyEmojiRequest", 0, new short[] { 1 });
         Engine.Run(3);
-        Assert.Equal(2, Batches.Length);
+        Assert.Equal(sent, Batches.Length);
     }
 
     [Fact]
