@@ -33,9 +33,9 @@ public class NavigationHandler : MonoBehaviour
         }
     }
 
-    void SelectTabbable(bool next)
+    void SelectTabbable(bool next, GameObject from = null)
     {
-        int nextOne = tabbables.IndexOf(eventSystem.currentSelectedGameObject) + (next?1:-1);
+        int nextOne = tabbables.IndexOf(from ?? eventSystem.currentSelectedGameObject) + (next?1:-1);
         if (nextOne >= tabbables.Count)
         {
             nextOne = 0;
@@ -50,7 +50,7 @@ public class NavigationHandler : MonoBehaviour
         }
         else
         {
-            SelectTabbable(next);
+            SelectTabbable(next, tabbables[nextOne]);
         }
     }
 

@@ -135,6 +135,13 @@ namespace UnityEngine
             RunTimers();
             RunCoroutines(false);
             foreach (var mb in Live()) if (mb.started && mb.isActiveAndEnabled) Message(mb, "LateUpdate");
+            foreach (var cam in LiveObjects<Camera>(false).ToList())
+            {
+                // each camera renders: its scripts get OnPreRender before and OnPostRender after (nothing is drawn)
+                var mbs = cam.go.components.OfType<MonoBehaviour>().Where(m => m.started && m.isActiveAndEnabled).ToList();
+                foreach (var mb in mbs) Message(mb, "OnPreRender");
+                foreach (var mb in mbs) Message(mb, "OnPostRender");
+            }
             RunCoroutines(true);
             foreach (var p in destroyQueue.Where(p => p.at <= Time.time).ToList())
             {
