@@ -87,6 +87,11 @@ static class Program
                 && target.GetComponent<Selectable>()?.interactable != false:
                 clickable.OnPointerClick(new PointerEventData());
                 break;
+            case "click" when target != null && target.GetComponent<IPointerUpHandler>() is IPointerUpHandler released:
+                // a switch that acts on the release of the press (the HD and names switches)
+                target.GetComponent<IPointerDownHandler>()?.OnPointerDown(new PointerEventData());
+                released.OnPointerUp(new PointerEventData());
+                break;
             case "key" when parts.Length > 1 && Enum.TryParse(parts[1], true, out KeyCode key):
                 UnityEngine.Input.Tap(key);
                 break;

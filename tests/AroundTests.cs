@@ -22,9 +22,9 @@ public class AroundTests : VenueTest
         Assert.True(Vector3.Distance(expected, actual) < within, $"{actual} is not within {within} of {expected}");
 
     /// <summary>Into the venue, and on until the scene's objects and the avatar have started.</summary>
-    static void Arrive(string key = "MEMBER-KEY-1")
+    static void Arrive()
     {
-        EnterVenue(key);
+        EnterVenue();
         Engine.Steps(2);
     }
 
@@ -446,6 +446,12 @@ public class AroundTests : VenueTest
         Engine.Step();
         Near(Camera.main.transform.rotation * Vector3.forward, Find("WelcomeSign").transform.forward);
         Assert.False(Showing("OfflineBanner"));
+
+        var frame = Scenes.Child<Image>("Frame", null).GetComponent<RectTransform>();
+        frame.sizeDelta = new Vector2(400, 300);
+        var picture = Scenes.Child<RawImage>("Picture", frame);
+        picture.texture = new Texture2D(200, 100);
+        Assert.Equal(new Vector2(400, 200), picture.SizeToParent());
     }
 
     [Fact]
