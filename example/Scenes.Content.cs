@@ -18,13 +18,6 @@ public static partial class Scenes
 
     static partial void BuildVenueContent(Transform env)
     {
-        // The tooltip that posters and the screen hide when they take over (E8's ToolTipHelper).
-        var tip = Child<ToolTipHelper>("ToolTip", env);
-        tip.tooltipCanvas = tip.gameObject.AddComponent<Canvas>();
-        tip.canvasRectTransform = tip.GetComponent<RectTransform>();
-        tip.textObj = Label("ToolTipText", tip.transform);
-        tip.toolTipTransform = tip.textObj.GetComponent<RectTransform>();
-
         BuildPosters(env);
 
         var full = Child<FullscreenPDFHelperScript>("FullscreenPDF", env);
