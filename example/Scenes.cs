@@ -50,10 +50,12 @@ public static partial class Scenes
         Engine.RegisterScene("StagingScene", BuildStaging);
         Engine.RegisterScene(Venue, BuildVenue);
         RegisterRooms();
+        RegisterVoice();
     }
 
     // Each area of the venue adds its objects in a file of its own (Scenes.<Area>.cs).
     static partial void RegisterRooms();
+    static partial void RegisterVoice();
     static partial void BuildManagersRooms(Transform managers);
     static partial void BuildManagersTalk(Transform managers);
     static partial void BuildManagersAround(Transform managers);

@@ -3,7 +3,8 @@ using agora_gaming_rtc;
 
 /// <summary>
 /// Tells whether the local visitor is speaking, from the microphone level that the voice engine
-/// reports for the local user (uid 0).
+/// reports for the local user (uid 0). The engine stops reporting the local user while the microphone
+/// is muted, so no report for two intervals means not speaking.
 /// </summary>
 public class SpeechDetector : MonoBehaviour
 {
@@ -14,6 +15,7 @@ public class SpeechDetector : MonoBehaviour
     public int indicationInterval = 200;
 
     IRtcEngine listenedEngine;
+    float lastLocalReport;
 
     void Awake()
     {
@@ -30,6 +32,10 @@ public class SpeechDetector : MonoBehaviour
 
     void Update()
     {
+        if (isSpeaking && Time.time - lastLocalReport > indicationInterval * 2 / 1000f)
+        {
+            isSpeaking = false;
+        }
         IRtcEngine engine = IRtcEngine.QueryEngine();
         if (engine == listenedEngine)
         {
@@ -51,6 +57,7 @@ public class SpeechDetector : MonoBehaviour
             if (speaker.uid == 0)
             {
                 isSpeaking = speaker.volume >= speakingVolume;
+                lastLocalReport = Time.time;
             }
         }
     }
