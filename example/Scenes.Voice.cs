@@ -73,24 +73,7 @@ public static partial class Scenes
         var env = GameObject.Find("Environment").transform;
         // the visitor starts seated (LargeAudiHelper's proxy); the avatar is spawned on going to the stage
         Object.DestroyImmediate(env.Find("PlayerSpawn").gameObject);
-        var cam = Camera.main.gameObject;
-        foreach (var type in new[] { typeof(FreeForm), typeof(Follow), typeof(DisableFollow) })
-            if (cam.GetComponent(type) == null) cam.AddComponent(type);
-        if (env.GetComponentInChildren<ToolTipHelper>(true) == null)
-        {
-            var tipCanvas = Child<Canvas>("TooltipCanvas", env);
-            var tips = tipCanvas.gameObject.AddComponent<ToolTipHelper>();
-            tips.tooltipCanvas = tipCanvas;
-            tips.canvasRectTransform = (RectTransform)tipCanvas.transform;
-            tips.toolTipTransform = (RectTransform)Child<Image>("Tooltip", tipCanvas.transform).transform;
-            tips.textObj = Label("TooltipText", tips.toolTipTransform);
-        }
         var emoji = env.GetComponentInChildren<EmojiManager>(true);
-        if (emoji == null)
-        {
-            emoji = Obj("EmojiManager", env).AddComponent<EmojiManager>();
-            emoji.gameObject.AddComponent<Photon.Pun.PhotonView>();
-        }
 
         var stage = emoji.gameObject.AddComponent<LargeAudiHelper>();
         stage.exactSpawnPosition = Obj("Seat", env).transform;
