@@ -158,7 +158,8 @@ public class AvatarRenderer : MonoBehaviour
 
     public void SuggestAnAvatar()
     {
-        ShowThisAvatar(Random.Range(0, avatarNamesRef.Count - 1), false);
+        count = Random.Range(0, avatarNamesRef.Count - 1);
+        ShowThisAvatar(count, false);
     }
     void ShowThisAvatar(int index, bool unloadUnused = true)
     {

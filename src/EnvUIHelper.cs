@@ -105,7 +105,8 @@ public class EnvUIHelper : MonoBehaviourPunCallbacks
         }
 
         StartCoroutine("KickMeOutMaybe");
-        StartCoroutine("LeaveIfNullRoom");
+        if (!(ConfigManager.appConfig.GetBool("forceSinglePlayer", false) || AppManager.instance.singlePlayerMode))
+            StartCoroutine("LeaveIfNullRoom");
 
     }
 

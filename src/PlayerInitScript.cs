@@ -68,7 +68,8 @@ public class PlayerInitScript : MonoBehaviourPunCallbacks
 		if (AppManager.instance.singlePlayerMode == false)
         {
 			thisGARRANEXSyncer = gameObject.AddComponent<GARRANEXPlayerSyncScript>();
-			thisGARRANEXSyncer.ChangeMyInterestGroup(GARRANEXPlayerSyncScript.defaultInterestGroup, true);
+			if (thisPV.IsMine)
+				thisGARRANEXSyncer.ChangeMyInterestGroup(GARRANEXPlayerSyncScript.defaultInterestGroup, true);
 
 			thisPV.ObservedComponents.Clear();
 			thisPV.observableSearch = PhotonView.ObservableSearch.Manual;

@@ -1,0 +1,139 @@
+// The rooms area of the scene set-up: staging's single-player button; in every venue scene the room
+// switcher, its private-room panel, the call-to-action panel, interest-group zones, the participant list,
+// camera modes and leaving; the portals of the main court; and the hall and private-room scenes.
+using ThirdPersonCamera;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
+
+public static partial class Scenes
+{
+    public const string Hall = "HallScene", PrivateRoom = "PrivateRoomScene";
+
+    /// <summary>The extra venue scene being built (null: the main court).</summary>
+    static string buildingVenue;
+
+    static partial void RegisterRooms()
+    {
+        Engine.RegisterScene(Hall, () => BuildOtherVenue(Hall, env =>
+        {
+            Portal("CourtPortal", env, "MainCourtDemo", Venue, "Back to the main court?");
+            var master = Child<GARRANEXMasterEnforcer>("MasterEnforcer", env);
+            master.isMasterIndicator = Obj("IsMasterIndicator", master.transform);
+            master.notMasterIndicator = Obj("NotMasterIndicator", master.transform);
+            master.dormantIndicator = Obj("DormantIndicator", master.transform, false);
+            master.becomeMasterButton = Button("BecomeMasterButton", master.transform, master.BecomeMaster).gameObject;
+        }));
+        Engine.RegisterScene(PrivateRoom, () => BuildOtherVenue(PrivateRoom, env =>
+        {
+            Child<PrivateRoomSceneHelper>("PrivateRoomInfo", env).roomIDInputField = Input("RoomIdInput", env);
+            Portal("CourtPortal", env, "MainCourtDemo", Venue, "Back to the main court?");
+        }));
+    }
+
+    static void BuildOtherVenue(string scene, System.Action<Transform> extras)
+    {
+        buildingVenue = scene;
+        try { BuildVenue(); }
+        finally { buildingVenue = null; }
+        extras(GameObject.Find("Environment").transform);
+    }
+
+    static partial void BuildStagingRooms(Transform screen)
+    {
+        Button("SinglePlayerButton", screen, screen.GetComponent<PhotonStagingHelper>().LaunchSinglePlayer);
+    }
+
+    static partial void BuildVenueRooms(Transform env)
+    {
+        var cam = Camera.main.gameObject;
+        cam.AddComponent<FreeForm>();
+        cam.AddComponent<Follow>();
+        cam.AddComponent<DisableFollow>();
+        Child<Camera>("FlyCamera", env).gameObject.AddComponent<FlyCamera>();
+        Child<AutoModeHelper>("AutoMode", env);
+        Button("QuitButton", env, env.gameObject.AddComponent<ExitScript>().ExitClicked);
+        Child<ImposterThresholdHelper>("ImposterThreshold", env);
+
+        // switching rooms and the private-room panel
+        var switcher = Child<RoomSwitcher>("RoomSwitcher", env);
+        switcher.JoinStartPanel = Obj("JoinStartPanel", switcher.transform);
+        switcher.JoinOnlyPanel = Obj("JoinOnlyPanel", switcher.transform);
+        switcher.actionText1 = Label("ActionText1", switcher.JoinStartPanel.transform);
+        switcher.actionText2 = Label("ActionText2", switcher.JoinStartPanel.transform);
+        switcher.keyInputField = Input("RoomKeyInput", switcher.JoinStartPanel.transform);
+        Button("StartPrivateRoomButton", switcher.JoinStartPanel.transform, switcher.OnStartPrivateRoomClicked);
+        Button("JoinPrivateRoomButton", switcher.JoinStartPanel.transform, switcher.OnJoinPrivateRoomClicked);
+        Button("CloseJoinPanelButton", switcher.JoinStartPanel.transform, switcher.HideJoinCreateUI);
+
+        var cta = Child<CTAHelper>("CallToAction", env);
+        cta.CTAContent = Obj("CTAContent", cta.transform);
+        cta.actionTextObject = Label("CTAActionText", cta.CTAContent.transform);
+        var ctaButton = Button("CTAButton", cta.CTAContent.transform, cta.OnButtonClicked);
+        cta.ButtonObject = ctaButton.gameObject;
+        cta.buttonTextObject = Label("CTAButtonText", ctaButton.transform);
+        cta.CTAContent_Vendor = Obj("CTAVendorContent", cta.transform);
+
+        // the zone around the stage talks in an interest group of its own
+        var stage = Child<BoxCollider>("StageZone", env);
+        stage.isTrigger = true;
+        stage.gameObject.AddComponent<EntryIGTrigger>().targetInterestGroup = 5;
+        stage.gameObject.AddComponent<ExitIGTrigger>();
+
+        // scene objects synced by their own views, taken over by whoever moves them
+        var props = Obj("NetworkedProps", env).AddComponent<AdjustPhotonViewEditor>();
+        for (int i = 0; i < 2; i++)
+        {
+            var prop = Obj("Prop" + i, props.transform);
+            prop.AddComponent<Photon.Pun.PhotonView>();
+            prop.AddComponent<Photon.Pun.PhotonTransformView>().m_SynchronizeRotation = false;
+        }
+
+        var people = Obj("ParticipantList", env, false);
+        var list = people.AddComponent<ParticipantListHelper>();
+        list.itemContainer = Obj("ParticipantItems", people.transform).transform;
+        list.justYouText = Obj("JustYouText", people.transform);
+        list.itemPrefab = Engine.Prefab("ParticipantItem", item =>
+            item.AddComponent<ParticipantItemScript>().playerNameText = Label("ParticipantName", item.transform));
+        Button("ParticipantsButton", env, () => people.SetActive(!people.activeSelf));
+
+        if (buildingVenue != null) return;
+        // the main court: portals to the hall and the private rooms; back from them where you left
+        env.GetComponent<EnvSceneReferences>().restartWhereYouLeft = true;
+        var hallPortal = Portal("HallPortal", env, "Hall", Hall, "Go to the hall?");
+        var sign = Child<WorldButtonScript>("HallSign", env);
+        sign.myEvent = new UnityEvent();
+        sign.myEvent.AddListener(hallPortal.SwitchRoomToTarget);
+        sign.onEnterEvent = new UnityEvent();
+        sign.onExitEvent = new UnityEvent();
+
+        var lounge = Child<BoxCollider>("HallSideDoor", env);
+        lounge.isTrigger = true;
+        var goTo = lounge.gameObject.AddComponent<GoToSceneHelper>();
+        goTo.targetScene = Hall;
+        var door = lounge.gameObject.AddComponent<TriggerHelper>();
+        door.onEnterCallback = new UnityEvent();
+        door.onEnterCallback.AddListener(goTo.GoToTargetScene);
+
+        var pvt = Child<BoxCollider>("PrivateRoomsDoor", env);
+        pvt.isTrigger = true;
+        var pvtTrigger = pvt.gameObject.AddComponent<PrivateRoomSwitchTrigger>();
+        pvtTrigger.roomPrefix = "Pvt";
+        pvtTrigger.targetSceneName = PrivateRoom;
+        pvtTrigger.actionText1 = "A room of your own?";
+    }
+
+    /// <summary>A walk-in portal: its call to action switches to the room and scene.</summary>
+    static RoomSwitchButton Portal(string name, Transform env, string room, string scene, string message)
+    {
+        var collider = Child<BoxCollider>(name, env);
+        collider.isTrigger = true;
+        var portal = collider.gameObject.AddComponent<RoomSwitchButton>();
+        portal.targetRoomName = room;
+        portal.targetSceneName = scene;
+        portal.messageText = message;
+        portal.buttonText = "Go";
+        portal.myEvent = new UnityEvent();
+        return portal;
+    }
+}
