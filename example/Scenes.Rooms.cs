@@ -18,7 +18,7 @@ public static partial class Scenes
         Engine.RegisterScene(Hall, () => BuildOtherVenue(Hall, env =>
         {
             Portal("CourtPortal", env, "MainCourtDemo", Venue, "Back to the main court?");
-            var master = Child<GARRANEXMasterEnforcer>("MasterEnforcer", env);
+            var master = Child<GARRANEXMasterEnforcer>("MasterEnforcer", null);
             master.isMasterIndicator = Obj("IsMasterIndicator", master.transform);
             master.notMasterIndicator = Obj("NotMasterIndicator", master.transform);
             master.dormantIndicator = Obj("DormantIndicator", master.transform, false);

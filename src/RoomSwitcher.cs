@@ -337,7 +337,7 @@ public class RoomSwitcher : MonoBehaviourPunCallbacks
 		if (PhotonNetwork.CountOfRooms == 0)
 		{
 			if (creatingUserRoom)
-				JoinCreateThisRoom(pvtRoomTarget);
+				StartCoroutine(JoinUniquePvtRoom());
 			else
 				TrySwitchingRoom();
 			return;

@@ -25,8 +25,11 @@ public class RoomTests : VenueTest, System.IDisposable
 
     static GameObject Me => PlayerAnimationManager.instance.gameObject;
 
-    static void Enter(string zone, string message = "OnTriggerEnter") =>
+    static void Enter(string zone, string message = "OnTriggerEnter")
+    {
+        Until(() => Me.GetComponent<CharacterController>() != null);
         Engine.Trigger(message, Find(zone).GetComponent<Collider>(), Me.GetComponent<CharacterController>());
+    }
 
     static string Room => PhotonNetwork.CurrentRoom?.Name;
 
@@ -176,5 +179,267 @@ public class RoomTests : VenueTest, System.IDisposable
             Assert.Equal(OwnershipOption.Takeover, prop.GetComponent<PhotonView>().OwnershipTransfer);
             Assert.True(prop.GetComponent<PhotonTransformView>().m_SynchronizeRotation);
         }
+    }
+
+    static void Arrive(string scene) => Until(() => ActiveScene == scene && PlayerAnimationManager.instance != null && PhotonNetwork.CurrentRoom != null);
+
+    [Fact]
+    public void PortalsAndButtonsSwitchSpaceAndBringYouBackWhereYouLeft()
+    {
+        EnterVenue();
+        var left = new Vector3(7, 0, -3);
+        Me.transform.position = left;
+        Enter("HallPortal");
+        Assert.Equal("Go to the hall?", Find("CTAActionText").GetComponent<TMPro.TextMeshProUGUI>().text);
+        Click("CTAButton");
+        Arrive(Scenes.Hall);
+        Assert.Equal("Hall 1", Room);
+
+        Enter("CourtPortal");
+        Click("CTAButton");
+        Arrive(Scenes.Venue);
+        Assert.Equal("MainCourtDemo 1", Room);
+        Assert.True(Vector3.Distance(left + Vector3.up * 0.1f, Me.transform.position) < 0.01f);
+        Assert.Equal(180f, Me.transform.eulerAngles.y, 1);
+
+        Find("HallSign").SendMessage("OnMouseUp");
+        Arrive(Scenes.Hall);
+        Assert.Equal("Hall 1", Room);
+    }
+
+    [Fact]
+    public void SideDoorGoesToTheHallSceneInTheSameRoom()
+    {
+        EnterVenue();
+        Enter("HallSideDoor");
+        Arrive(Scenes.Hall);
+        Assert.Equal("MainCourtDemo 1", Room);
+    }
+
+    [Fact]
+    public void AFullOrClosedSpaceKeepsYouInTheLastOne()
+    {
+        BackendServer.SetRemoteConfig("useDimensions", false);
+        BackendServer.SetRemoteConfig("playersPerDimension", 2);
+        PhotonServer.AddRoom("Hall", 2, scene: Scenes.Hall);
+        EnterVenue();
+        Enter("HallPortal");
+        Click("CTAButton");
+        Until(() => Toast.StartsWith("Too many"));
+        Assert.Equal("Too many concurrent users. Try later. 2:2", Toast);
+        Engine.Run(15);
+        Assert.Equal(Scenes.Venue, ActiveScene);
+        log.WriteLine("room " + Room);
+    }
+
+    [Fact]
+    public void AFailedJoinReturnsToTheLastSpace()
+    {
+        PhotonServer.AddRoom("Hall 1", 1, isOpen: false, scene: Scenes.Hall);
+        EnterVenue();
+        Enter("HallPortal");
+        Click("CTAButton");
+        Until(() => Toast == "Oops. You can't join that space.");
+        Arrive(Scenes.Venue);
+        Assert.Equal("MainCourtDemo 1", Room);
+    }
+
+    [Fact]
+    public void StartAPrivateRoomWithANewKey()
+    {
+        EnterVenue();
+        Enter("PrivateRoomsDoor");
+        Assert.Equal("A room of your own?", Find("ActionText1").GetComponent<TMPro.TextMeshProUGUI>().text);
+        Click("StartPrivateRoomButton");
+        Arrive(Scenes.PrivateRoom);
+        string key = Find("RoomIdInput").GetComponent<TMP_InputField>().text;
+        Assert.Equal("Pvt " + key, Room);
+        Assert.Equal(5, key.Length);
+    }
+
+    [Fact]
+    public void JoinAPrivateRoomByKey()
+    {
+        PhotonServer.AddRoom("Pvt AB12C", 1, scene: Scenes.PrivateRoom);
+        EnterVenue();
+        Enter("PrivateRoomsDoor");
+        Type("RoomKeyInput", " AB12C ");
+        Click("JoinPrivateRoomButton");
+        Arrive(Scenes.PrivateRoom);
+        Assert.Equal("AB12C", Find("RoomIdInput").GetComponent<TMP_InputField>().text);
+        Assert.Equal(2, PhotonNetwork.CurrentRoom.PlayerCount);
+    }
+
+    [Fact]
+    public void AWrongKeyReturnsToTheLastSpace()
+    {
+        EnterVenue();
+        Enter("PrivateRoomsDoor");
+        Click("JoinPrivateRoomButton");
+        Assert.Equal("Invalid input", Toast);
+        Type("RoomKeyInput", "NOPE1");
+        Click("JoinPrivateRoomButton");
+        Until(() => Toast == "Oops. You can't join that space.");
+        Arrive(Scenes.Venue);
+        Assert.Equal("MainCourtDemo 1", Room);
+    }
+
+    [Fact]
+    public void KeysWalkRunGestureDanceAndSwitchTheCamera()
+    {
+        EnterVenue();
+        var animator = Me.GetComponent<Animator>();
+        Input.SetAxis("Vertical", 1);
+        Engine.Run(2);
+        Assert.Equal(1f, animator.GetFloat("Speed"), 1);
+        Input.Press(KeyCode.LeftShift);
+        Engine.Run(2);
+        Assert.Equal(2f, animator.GetFloat("Speed"), 1);
+        Input.Release(KeyCode.LeftShift);
+        Input.SetAxis("Vertical", 0);
+        Engine.Run(3);
+
+        Input.Tap(KeyCode.Alpha1);
+        Engine.Step();
+        Assert.Equal(1, animator.GetInteger("State"));
+        Engine.Run(1.5f);
+        Assert.Equal(0, animator.GetInteger("State"));
+        Input.Tap(KeyCode.Alpha3);
+        Engine.Run(1.5f);
+        Assert.Equal(3, animator.GetInteger("State"));
+        Input.Tap(KeyCode.Alpha0);
+        Engine.Step();
+        Assert.Equal(0, animator.GetInteger("State"));
+
+        var camera = ThirdPersonCamera.CameraController.instance;
+        Input.Tap(KeyCode.C);
+        Engine.Step();
+        Assert.Equal(-0.2f, camera.desiredDistance);
+        Input.Tap(KeyCode.C);
+        Engine.Step();
+        Assert.Equal(3f, camera.desiredDistance);
+
+        PlayerAnimationManager.instance.TeleportTo(new Vector3(20, 0, 5));
+        Engine.Steps(3);
+        Assert.Equal(new Vector3(20, 0, 5), Me.transform.position);
+
+        var fly = Find("FlyCamera").transform;
+        float z = fly.position.z;
+        Input.Press(KeyCode.LeftShift);
+        Input.SetAxis("Vertical", 1);
+        Engine.Steps(10);
+        Assert.Equal(z + 10, fly.position.z, 3);
+    }
+
+    [Fact]
+    public void AutoTestModePicksGoesAndWalksByItself()
+    {
+        SignIn("MEMBER-KEY-1");
+        AppManager.instance.autoTest = true;
+        Until(() => ActiveScene == Scenes.Venue && PlayerAnimationManager.instance != null);
+        Assert.False(PlayerAnimationManager.instance.processInputs);
+        Engine.Run(8);
+        Assert.NotEqual(0f, Me.GetComponent<Animator>().GetFloat("Speed"));
+        Input.Tap(KeyCode.M);
+        Engine.Step();
+        Assert.True(PlayerAnimationManager.instance.processInputs);
+    }
+
+    [Fact]
+    public void BackLeavesTheRoomForStaging()
+    {
+        EnterVenue();
+        Click("BackButton");
+        Until(() => ActiveScene == "StagingScene");
+        Assert.Null(PhotonNetwork.CurrentRoom);
+        Assert.True(PhotonNetwork.IsConnected);
+        Go();
+        Arrive(Scenes.Venue);
+    }
+
+    [Theory]
+    [InlineData(30, 30)]
+    [InlineData(3, 20)]
+    public void IdleVisitorsAreSentBackAfterTheKickoutTime(int configured, int minutes)
+    {
+        BackendServer.SetRemoteConfig("KickoutTimeMinutes", configured);
+        EnterVenue();
+        Fast(minutes * 60 - 60);
+        Input.Tap(KeyCode.W);
+        Engine.Step();
+        Fast(minutes * 60 - 30);
+        Engine.Run(28);
+        Assert.Equal(Scenes.Venue, ActiveScene);
+        Engine.Run(3);
+        Assert.Equal("You seem to be asleep. Leaving the environment.", Toast);
+        Until(() => ActiveScene == "StagingScene", 5);
+    }
+
+    /// <summary>Runs the seconds of game time in long frames.</summary>
+    static void Fast(float seconds)
+    {
+        Engine.frameTime = 2;
+        try { Engine.Run(seconds); }
+        finally { Engine.frameTime = 0.02f; }
+    }
+
+    [Fact]
+    public void ALostRoomSendsTheVisitorBackToBase()
+    {
+        EnterVenue();
+        PhotonServer.Drop();
+        Until(() => Toast == "Something went wrong. Heading back to base.", 11);
+        Until(() => ActiveScene == "StagingScene", 5);
+    }
+
+    [Fact]
+    public void ExitSaysByeAndQuits()
+    {
+        EnterVenue();
+        Click("QuitButton");
+        Assert.Equal("Bye bye!", Toast);
+        Assert.True(Engine.quitRequested);
+    }
+
+    [Fact]
+    public void MasterClientWidgetShowsAndTakesTheMasterRole()
+    {
+        PhotonServer.AddRoom("MainCourtDemo 1", 1, scene: Scenes.Venue);
+        EnterVenue();
+        Find("HallSign").SendMessage("OnMouseUp");
+        Arrive(Scenes.Hall);
+        Enter("CourtPortal");
+        Click("CTAButton");
+        Arrive(Scenes.Venue);
+        Engine.Step();
+        Assert.True(Find("NotMasterIndicator").activeSelf);
+        Click("BecomeMasterButton");
+        Engine.Steps(2);
+        Assert.True(PhotonNetwork.IsMasterClient);
+        Assert.True(Find("IsMasterIndicator").activeSelf);
+        Assert.False(Find("MasterEnforcer").transform.Find("NotMasterIndicator").gameObject.activeSelf);
+        Click("BecomeMasterButton");
+        Assert.Equal("You're already the master!", Toast);
+    }
+
+    [Fact]
+    public void PlayerCounterCrowdListAndToastsFollowWhoIsHere()
+    {
+        EnterVenue();
+        Engine.Step();
+        Assert.Equal(1, NetworkedPlayerCounter.instance.count);
+        Assert.Equal(1, StaticCrowdManager.instance.activeCount);
+        var bea = RemoteAvatar("Bea Lim", Vector3.zero);
+        Engine.Step();
+        Assert.Equal("Bea Lim just entered.", Toast);
+        Assert.Equal(2, NetworkedPlayerCounter.instance.count);
+        Assert.Equal(2, Find("Environment").transform.Cast<Transform>().Count(t => t.name.StartsWith("Crowd") && t.gameObject.activeSelf));
+        Click("ParticipantsButton");
+        Engine.Step();
+        Assert.Equal(new[] { "Alex Tan", "Bea Lim" }, Find("ParticipantItems").GetComponentsInChildren<ParticipantItemScript>().Select(i => i.playerNameText.text));
+        PhotonServer.RemovePlayer(bea.GetComponent<PhotonView>().Owner);
+        Engine.Steps(3);
+        Assert.Equal(1, NetworkedPlayerCounter.instance.count);
+        Assert.Equal(new[] { "Alex Tan" }, Find("ParticipantItems").GetComponentsInChildren<ParticipantItemScript>().Select(i => i.playerNameText.text));
     }
 }
