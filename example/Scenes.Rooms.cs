@@ -4,18 +4,20 @@
 using ThirdPersonCamera;
 using UnityEngine;
 using UnityEngine.Events;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
 public static partial class Scenes
 {
     public const string Hall = "HallScene", PrivateRoom = "PrivateRoomScene";
 
-    /// <summary>The extra venue scene being built (null: the main court).</summary>
-    static string buildingVenue;
-
     static partial void RegisterRooms()
     {
-        Engine.RegisterScene(Hall, () => BuildOtherVenue(Hall, env =>
+        // the avatars' levels of detail, an imposter last
+        foreach (string avatar in AvatarNames)
+            ((GameObject)Resources.Load("GARRANEXAvatars/" + avatar)).AddComponent<LODGroup>()
+                .SetLODs(new[] { new LOD(0.5f, null), new LOD(0.2f, null), new LOD(0.06f, null) });
+        Engine.RegisterScene(Hall, () => BuildOtherVenue(env =>
         {
             Portal("CourtPortal", env, "MainCourtDemo", Venue, "Back to the main court?");
             var master = Child<GARRANEXMasterEnforcer>("MasterEnforcer", null);
@@ -24,18 +26,17 @@ public static partial class Scenes
             master.dormantIndicator = Obj("DormantIndicator", master.transform, false);
             master.becomeMasterButton = Button("BecomeMasterButton", master.transform, master.BecomeMaster).gameObject;
         }));
-        Engine.RegisterScene(PrivateRoom, () => BuildOtherVenue(PrivateRoom, env =>
+        Engine.RegisterScene(PrivateRoom, () => BuildOtherVenue(env =>
         {
             Child<PrivateRoomSceneHelper>("PrivateRoomInfo", env).roomIDInputField = Input("RoomIdInput", env);
             Portal("CourtPortal", env, "MainCourtDemo", Venue, "Back to the main court?");
         }));
     }
 
-    static void BuildOtherVenue(string scene, System.Action<Transform> extras)
+    /// <summary>Another venue scene: the venue's objects and its own.</summary>
+    static void BuildOtherVenue(System.Action<Transform> extras)
     {
-        buildingVenue = scene;
-        try { BuildVenue(); }
-        finally { buildingVenue = null; }
+        BuildVenue();
         extras(GameObject.Find("Environment").transform);
     }
 
@@ -47,9 +48,8 @@ public static partial class Scenes
     static partial void BuildVenueRooms(Transform env)
     {
         var cam = Camera.main.gameObject;
-        cam.AddComponent<FreeForm>();
-        cam.AddComponent<Follow>();
-        cam.AddComponent<DisableFollow>();
+        foreach (var type in new[] { typeof(FreeForm), typeof(Follow), typeof(DisableFollow) })
+            if (cam.GetComponent(type) == null) cam.AddComponent(type);
         Child<Camera>("FlyCamera", env).gameObject.AddComponent<FlyCamera>();
         Child<AutoModeHelper>("AutoMode", env);
         Button("QuitButton", env, env.gameObject.AddComponent<ExitScript>().ExitClicked);
@@ -66,13 +66,13 @@ public static partial class Scenes
         Button("JoinPrivateRoomButton", switcher.JoinStartPanel.transform, switcher.OnJoinPrivateRoomClicked);
         Button("CloseJoinPanelButton", switcher.JoinStartPanel.transform, switcher.HideJoinCreateUI);
 
-        var cta = Child<CTAHelper>("CallToAction", env);
+        var cta = Child<CTAHelper>("CTAHelper", env);
         cta.CTAContent = Obj("CTAContent", cta.transform);
-        cta.actionTextObject = Label("CTAActionText", cta.CTAContent.transform);
+        cta.actionTextObject = Label("CTAText", cta.CTAContent.transform);
         var ctaButton = Button("CTAButton", cta.CTAContent.transform, cta.OnButtonClicked);
         cta.ButtonObject = ctaButton.gameObject;
         cta.buttonTextObject = Label("CTAButtonText", ctaButton.transform);
-        cta.CTAContent_Vendor = Obj("CTAVendorContent", cta.transform);
+        cta.CTAContent_Vendor = Obj("VendorCTAContent", cta.transform, false);
 
         // the zone around the stage talks in an interest group of its own
         var stage = Child<BoxCollider>("StageZone", env);
@@ -97,7 +97,7 @@ public static partial class Scenes
             item.AddComponent<ParticipantItemScript>().playerNameText = Label("ParticipantName", item.transform));
         Button("ParticipantsButton", env, () => people.SetActive(!people.activeSelf));
 
-        if (buildingVenue != null) return;
+        if (SceneManager.GetActiveScene().name != Venue) return;
         // the main court: portals to the hall and the private rooms; back from them where you left
         env.GetComponent<EnvSceneReferences>().restartWhereYouLeft = true;
         var hallPortal = Portal("HallPortal", env, "Hall", Hall, "Go to the hall?");

@@ -31,6 +31,8 @@ public class RoomTests : VenueTest, System.IDisposable
         Engine.Trigger(message, Find(zone).GetComponent<Collider>(), Me.GetComponent<CharacterController>());
     }
 
+    static void ClickCallToAction() => CTAHelper.instance.ButtonObject.GetComponent<UnityEngine.UI.Button>().OnPointerClick(null);
+
     static string Room => PhotonNetwork.CurrentRoom?.Name;
 
     /// <summary>A remote player in the local player's room, with their avatar standing at the position.</summary>
@@ -92,6 +94,35 @@ public class RoomTests : VenueTest, System.IDisposable
         EnterVenue();
         Assert.Equal("MainCourtDemo 2", Room);
         Assert.Equal(3, PhotonNetwork.CurrentRoom.PlayerCount);
+    }
+
+    [Fact]
+    public void GoIsRefusedWithoutAMicrophoneOrWhenTheRoomIsFull()
+    {
+        BackendServer.SetRemoteConfig("useDimensions", false);
+        BackendServer.SetRemoteConfig("playersPerDimension", 2);
+        PhotonServer.AddRoom("MainCourtDemo", 2, scene: Scenes.Venue);
+        SignIn("MEMBER-KEY-1");
+        AgoraHost.recordingDevices = 0;
+        Go();
+        Assert.Equal("Please connect a microphone and try again", Toast);
+        AgoraHost.recordingDevices = 1;
+        Go();
+        Assert.Equal("Too many concurrent users. Try later. 2:2", Toast);
+        Engine.Run(3);
+        Assert.Equal("StagingScene", ActiveScene);
+        Assert.True(Find("GoButton").GetComponent<UnityEngine.UI.Button>().interactable);
+    }
+
+    [Fact]
+    public void StagingDisconnectsWhenTheVenueIsAtCapacity()
+    {
+        BackendServer.SetRemoteConfig("globalUserCap", 100);
+        PhotonServer.AddRoom("Elsewhere", 100);
+        SignIn("MEMBER-KEY-1");
+        Until(() => Toast == "Disconnected. DisconnectByClientLogic");
+        Assert.False(PhotonNetwork.IsConnected);
+        Assert.False(Find("GoButton").GetComponent<UnityEngine.UI.Button>().interactable);
     }
 
     [Fact]
@@ -190,13 +221,13 @@ public class RoomTests : VenueTest, System.IDisposable
         var left = new Vector3(7, 0, -3);
         Me.transform.position = left;
         Enter("HallPortal");
-        Assert.Equal("Go to the hall?", Find("CTAActionText").GetComponent<TMPro.TextMeshProUGUI>().text);
-        Click("CTAButton");
+        Assert.Equal("Go to the hall?", CTAHelper.instance.actionTextObject.text);
+        ClickCallToAction();
         Arrive(Scenes.Hall);
         Assert.Equal("Hall 1", Room);
 
         Enter("CourtPortal");
-        Click("CTAButton");
+        ClickCallToAction();
         Arrive(Scenes.Venue);
         Assert.Equal("MainCourtDemo 1", Room);
         Assert.True(Vector3.Distance(left + Vector3.up * 0.1f, Me.transform.position) < 0.01f);
@@ -224,7 +255,7 @@ public class RoomTests : VenueTest, System.IDisposable
         PhotonServer.AddRoom("Hall", 2, scene: Scenes.Hall);
         EnterVenue();
         Enter("HallPortal");
-        Click("CTAButton");
+        ClickCallToAction();
         Until(() => Toast.StartsWith("Too many"));
         Assert.Equal("Too many concurrent users. Try later. 2:2", Toast);
         Engine.Run(15);
@@ -238,7 +269,7 @@ public class RoomTests : VenueTest, System.IDisposable
         PhotonServer.AddRoom("Hall 1", 1, isOpen: false, scene: Scenes.Hall);
         EnterVenue();
         Enter("HallPortal");
-        Click("CTAButton");
+        ClickCallToAction();
         Until(() => Toast == "Oops. You can't join that space.");
         Arrive(Scenes.Venue);
         Assert.Equal("MainCourtDemo 1", Room);
@@ -409,7 +440,7 @@ public class RoomTests : VenueTest, System.IDisposable
         Find("HallSign").SendMessage("OnMouseUp");
         Arrive(Scenes.Hall);
         Enter("CourtPortal");
-        Click("CTAButton");
+        ClickCallToAction();
         Arrive(Scenes.Venue);
         Engine.Step();
         Assert.True(Find("NotMasterIndicator").activeSelf);
@@ -437,9 +468,27 @@ public class RoomTests : VenueTest, System.IDisposable
         Click("ParticipantsButton");
         Engine.Step();
         Assert.Equal(new[] { "Alex Tan", "Bea Lim" }, Find("ParticipantItems").GetComponentsInChildren<ParticipantItemScript>().Select(i => i.playerNameText.text));
+        PhotonServer.SendErrorInfo("Too many requests");
+        Engine.Step();
+        Assert.Equal("Multiplayer error: Too many requests", Toast);
         PhotonServer.RemovePlayer(bea.GetComponent<PhotonView>().Owner);
         Engine.Steps(3);
         Assert.Equal(1, NetworkedPlayerCounter.instance.count);
         Assert.Equal(new[] { "Alex Tan" }, Find("ParticipantItems").GetComponentsInChildren<ParticipantItemScript>().Select(i => i.playerNameText.text));
+    }
+
+    [Fact]
+    public void ACrowdOfOthersCapsTheStandingCrowdAndBringsImpostersCloser()
+    {
+        EnterVenue();
+        for (int i = 0; i < 111; i++)
+            PhotonServer.Instantiate(PhotonServer.AddRemotePlayer(null, "Guest " + i), "GARRANEXAvatars/" + Scenes.AvatarNames[1], new Vector3(i % 10, 0, i / 10), Quaternion.identity);
+        Engine.Steps(2);
+        Assert.Equal(112, NetworkedPlayerCounter.instance.count);
+        Assert.Equal(10, StaticCrowdManager.instance.activeCount);
+        var lods = Find("OtherPlayers").transform.GetChild(0).GetComponent<LODGroup>();
+        Assert.Equal(0.06f, lods.GetLODs()[2].screenRelativeTransitionHeight);
+        Engine.Run(10);
+        Assert.Equal(0.10f, lods.GetLODs()[2].screenRelativeTransitionHeight);
     }
 }

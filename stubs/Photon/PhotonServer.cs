@@ -142,6 +142,9 @@ namespace Photon.Pun
             });
         }
 
+        /// <summary>The server reports an error to the client (ErrorInfo event); it arrives next frame.</summary>
+        public static void SendErrorInfo(string info) => Post(() => Callbacks(t => t.OnErrorInfo(new ErrorInfo(info))));
+
         // ---- server side ----
 
         static void Enter(Room r, Player p)

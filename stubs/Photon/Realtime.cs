@@ -48,6 +48,7 @@ namespace Photon.Realtime
     public class ErrorInfo
     {
         public readonly string Info;
+        internal ErrorInfo(string info) { Info = info; }
     }
 
     public class RoomOptions

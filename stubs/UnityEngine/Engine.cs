@@ -123,7 +123,7 @@ namespace UnityEngine
             context.Drain();
             foreach (var mb in Live())
             {
-                if (mb.awoken && !mb.started && mb.isActiveAndEnabled)
+                if (mb.awoken && !mb.started && mb.isActiveAndEnabled && !Doomed(mb))
                 {
                     mb.started = true;
                     var r = Message(mb, "Start");
@@ -294,6 +294,10 @@ namespace UnityEngine
         }
 
         internal static void ScheduleDestroy(Object obj, float t) => destroyQueue.Add(new Pending { obj = obj, at = Time.time + t });
+
+        /// <summary>Destroy was called on the script or its object, due by now: Unity starts no such script.</summary>
+        static bool Doomed(MonoBehaviour mb) => destroyQueue.Any(p => p.at <= Time.time
+            && (ReferenceEquals(p.obj, mb) || p.obj is GameObject g && mb.transform.IsChildOf(g.transform)));
 
         internal static void DestroyNow(Object obj)
         {
