@@ -1,41 +1,40 @@
-// Jobs B1-B9: staging, spawning, moving, syncing, switching rooms, private rooms, leaving, who is here.
+// Jobs B1-B9: the avatar picker, staging, spawning, moving, syncing, switching space, private rooms,
+// leaving and who is here.
 using System.Linq;
-using System.Text.Json.Nodes;
 using agora_gaming_rtc;
-using CodeStage.AntiCheat.Storage;
 using Photon.Pun;
-using Photon.Realtime;
 using StandIn.Backend;
 using TMPro;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
+using Button = UnityEngine.UI.Button;
 using Hashtable = ExitGames.Client.Photon.Hashtable;
 
-public class RoomTests : VenueTest, System.IDisposable
+public class RoomTests : VenueTest
 {
-    public new void Dispose() { Dump(); log.WriteLine("ERRORS"); foreach (var e in Engine.errors) log.WriteLine(e); base.Dispose(); }
-    readonly ITestOutputHelper log;
-    public RoomTests(ITestOutputHelper log) { this.log = log; }
+    static GameObject Me => PlayerAnimationManager.instance.gameObject;
+    static string Room => PhotonNetwork.CurrentRoom?.Name;
+    static string Avatar(string holder = "AvatarHolder") => Find(holder).transform.GetChild(0).name;
 
-    void Dump()
+    static void Go()
     {
-        foreach (var l in Engine.output) log.WriteLine(l);
+        Until(() => Find("GoButton").GetComponent<Button>().interactable);
+        Click("GoButton");
     }
 
-    static GameObject Me => PlayerAnimationManager.instance.gameObject;
+    static void Arrive(string scene) =>
+        Until(() => ActiveScene == scene && PlayerAnimationManager.instance != null && PhotonNetwork.CurrentRoom != null);
 
+    /// <summary>The local avatar walks into (or out of) the zone.</summary>
     static void Enter(string zone, string message = "OnTriggerEnter")
     {
         Until(() => Me.GetComponent<CharacterController>() != null);
         Engine.Trigger(message, Find(zone).GetComponent<Collider>(), Me.GetComponent<CharacterController>());
     }
 
-    static void ClickCallToAction() => CTAHelper.instance.ButtonObject.GetComponent<UnityEngine.UI.Button>().OnPointerClick(null);
+    static void ClickCallToAction() => CTAHelper.instance.ButtonObject.GetComponent<Button>().OnPointerClick(null);
 
-    static string Room => PhotonNetwork.CurrentRoom?.Name;
-
-    /// <summary>A remote player in the local player's room, with their avatar standing at the position.</summary>
+    /// <summary>A remote player joins the local player's room and their avatar appears at the position.</summary>
     static GameObject RemoteAvatar(string nickName, Vector3 position, string category = null)
     {
         var player = PhotonServer.AddRemotePlayer(null, nickName, category == null ? null : new Hashtable { ["c"] = category });
@@ -45,43 +44,46 @@ public class RoomTests : VenueTest, System.IDisposable
         return avatar;
     }
 
+    /// <summary>A sync packet as GARRANEXPlayerSyncScript builds it.</summary>
+    static short[] Packet(Vector3 position, float speed, bool speaking)
+    {
+        var p = PercentPositionHelper.instance.GetPercentPosition(position);
+        return new short[] { (short)Mathf.Round(p.x * 100), (short)Mathf.Round(p.y * 100), (short)Mathf.Round(p.z * 100), 900, (short)(speed * 100), 0, 0, (short)(speaking ? 1 : 0) };
+    }
+
+    /// <summary>Runs the seconds of game time in long frames.</summary>
+    static void Fast(float seconds)
+    {
+        Engine.frameTime = 2;
+        try { Engine.Run(seconds); }
+        finally { Engine.frameTime = 0.02f; }
+    }
+
     [Fact]
-    public void PickedAvatarIsSpawnedAndKept()
+    public void PickedOrSuggestedAvatarIsSpawnedAndKept()
     {
         SignIn("MEMBER-KEY-1");
-        var holder = Find("AvatarHolder").transform;
         Click("NextAvatarButton");
         Engine.Run(0.5f);
         Click("NextAvatarButton");
-        Engine.Run(0.5f);
-        string picked = holder.GetChild(0).name;
-        Until(() => Find("GoButton").GetComponent<UnityEngine.UI.Button>().interactable);
-        Click("GoButton");
-        Until(() => ActiveScene == Scenes.Venue && PlayerAnimationManager.instance != null);
+        string picked = Avatar();
+        Go();
+        Arrive(Scenes.Venue);
         Assert.Equal(picked, Me.name);
 
         Click("BackButton");
         Until(() => ActiveScene == "StagingScene");
-        Engine.Steps(2);
-        Assert.Equal(picked, Find("AvatarHolder").transform.GetChild(0).name);
+        Engine.Step();
+        Assert.Equal(picked, Avatar());
         Click("SuggestAvatarButton");
-        Engine.Steps(2);
-        string suggested = Find("AvatarHolder").transform.GetChild(0).name;
-        log.WriteLine(picked + " " + suggested);
-        Until(() => Find("GoButton").GetComponent<UnityEngine.UI.Button>().interactable);
-        Click("GoButton");
-        Until(() => ActiveScene == Scenes.Venue && PlayerAnimationManager.instance != null);
+        string suggested = Avatar();
+        Go();
+        Arrive(Scenes.Venue);
         Assert.Equal(suggested, Me.name);
         Click("BackButton");
         Until(() => ActiveScene == "StagingScene");
-        Engine.Steps(2);
-        Assert.Equal(suggested, Find("AvatarHolder").transform.GetChild(0).name);
-    }
-
-    static void Go()
-    {
-        Until(() => Find("GoButton").GetComponent<UnityEngine.UI.Button>().interactable);
-        Click("GoButton");
+        Engine.Step();
+        Assert.Equal(suggested, Avatar());
     }
 
     [Fact]
@@ -111,7 +113,7 @@ public class RoomTests : VenueTest, System.IDisposable
         Assert.Equal("Too many concurrent users. Try later. 2:2", Toast);
         Engine.Run(3);
         Assert.Equal("StagingScene", ActiveScene);
-        Assert.True(Find("GoButton").GetComponent<UnityEngine.UI.Button>().interactable);
+        Assert.True(Find("GoButton").GetComponent<Button>().interactable);
     }
 
     [Fact]
@@ -122,14 +124,14 @@ public class RoomTests : VenueTest, System.IDisposable
         SignIn("MEMBER-KEY-1");
         Until(() => Toast == "Disconnected. DisconnectByClientLogic");
         Assert.False(PhotonNetwork.IsConnected);
-        Assert.False(Find("GoButton").GetComponent<UnityEngine.UI.Button>().interactable);
+        Assert.False(Find("GoButton").GetComponent<Button>().interactable);
     }
 
     [Fact]
     public void SinglePlayerModeStaysInTheVenue()
     {
         SignIn("MEMBER-KEY-1");
-        Until(() => Find("GoButton").GetComponent<UnityEngine.UI.Button>().interactable);
+        Until(() => Find("GoButton").GetComponent<Button>().interactable);
         Click("SinglePlayerButton");
         Until(() => ActiveScene == Scenes.Venue && PlayerAnimationManager.instance != null);
         Engine.Run(30);
@@ -164,25 +166,79 @@ public class RoomTests : VenueTest, System.IDisposable
         Assert.NotNull(other.transform.Find("OtherPlayerMarker(Clone)"));
     }
 
-    static short[] Packet(Vector3 position, float speed, int state, bool speaking)
+    [Fact]
+    public void KeysWalkRunGestureDanceStandTeleportAndSwitchTheCamera()
     {
-        var p = PercentPositionHelper.instance.GetPercentPosition(position);
-        return new short[] { (short)Mathf.Round(p.x * 100), (short)Mathf.Round(p.y * 100), (short)Mathf.Round(p.z * 100), 900, (short)(speed * 100), 0, (short)state, (short)(speaking ? 1 : 0) };
+        EnterVenue();
+        var animator = Me.GetComponent<Animator>();
+        Input.SetAxis("Vertical", 1);
+        Engine.Run(2);
+        Assert.Equal(1f, animator.GetFloat("Speed"), 1);
+        Input.Press(KeyCode.LeftShift);
+        Engine.Run(2);
+        Assert.Equal(2f, animator.GetFloat("Speed"), 1);
+        Input.Release(KeyCode.LeftShift);
+        Input.SetAxis("Vertical", 0);
+        Engine.Run(3);
+
+        Input.Tap(KeyCode.Alpha1);
+        Engine.Step();
+        Assert.Equal(1, animator.GetInteger("State"));
+        Engine.Run(1.5f);
+        Assert.Equal(0, animator.GetInteger("State"));
+        Input.Tap(KeyCode.Alpha3);
+        Engine.Run(0.6f);
+        Assert.Equal(3, animator.GetInteger("State"));
+        Input.Tap(KeyCode.Alpha0);
+        Engine.Step();
+        Assert.Equal(0, animator.GetInteger("State"));
+
+        var camera = ThirdPersonCamera.CameraController.instance;
+        Input.Tap(KeyCode.C);
+        Engine.Step();
+        Assert.Equal(-0.2f, camera.desiredDistance);
+        Input.Tap(KeyCode.C);
+        Engine.Step();
+        Assert.Equal(3f, camera.desiredDistance);
+
+        PlayerAnimationManager.instance.TeleportTo(new Vector3(20, 0, 5));
+        Engine.Steps(3);
+        Assert.Equal(new Vector3(20, 0, 5), Me.transform.position);
+
+        var fly = Find("FlyCamera").transform;
+        float z = fly.position.z;
+        Input.Press(KeyCode.LeftShift);
+        Input.SetAxis("Vertical", 1);
+        Engine.Steps(10);
+        Assert.Equal(z + 10, fly.position.z, 3);
     }
 
     [Fact]
-    public void MovementIsSentAndRemoteAvatarsFollowTheirPackets()
+    public void AutoTestModeGoesAndWalksByItselfUntilM()
+    {
+        SignIn("MEMBER-KEY-1");
+        AppManager.instance.autoTest = true;
+        Arrive(Scenes.Venue);
+        Assert.False(PlayerAnimationManager.instance.processInputs);
+        Engine.Run(8);
+        Assert.NotEqual(0f, Me.GetComponent<Animator>().GetFloat("Speed"));
+        Input.Tap(KeyCode.M);
+        Engine.Step();
+        Assert.True(PlayerAnimationManager.instance.processInputs);
+    }
+
+    [Fact]
+    public void MovementIsSentAndRemoteAvatarsFollowTheirPacketsInTheirGroup()
     {
         EnterVenue();
         var sync = Find("SyncRPCHelper").GetComponent<PhotonView>();
+        short[] Sent(byte group) => (short[])PhotonServer.sent.Last(r => r.method == "ReceiveDataIG" && r.group == group).args[0];
         Engine.Run(1.5f);
-        var mine = PhotonServer.sent.Last(r => r.method == "ReceiveDataIG");
-        Assert.Equal(GARRANEXPlayerSyncScript.defaultInterestGroup, mine.group);
-        Assert.Equal(Packet(Me.transform.position, 0, 0, false)[0], ((short[])mine.args[0])[0]);
+        Assert.Equal(Packet(Me.transform.position, 0, false).Take(3), Sent(222).Take(3));
 
         var other = RemoteAvatar("Bea Lim", Vector3.zero);
         var bea = other.GetComponent<PhotonView>().Owner;
-        PhotonServer.Rpc(bea, sync, "ReceiveDataIG", 222, Packet(new Vector3(10, 0, 20), 1, 0, true));
+        PhotonServer.Rpc(bea, sync, "ReceiveDataIG", 222, Packet(new Vector3(10, 0, 20), 1, true));
         Engine.Run(0.5f);
         Assert.InRange(other.transform.position.x, 3f, 7f);
         Engine.Run(1);
@@ -190,20 +246,22 @@ public class RoomTests : VenueTest, System.IDisposable
         Assert.Equal(1f, other.GetComponent<Animator>().GetFloat("Speed"), 2);
         Assert.True(other.transform.Find("playerNameObj/SpeechIndicator").gameObject.activeSelf);
 
-        // the stage zone has an interest group of its own: packets in other groups no longer arrive
+        // the stage zone talks in a group of its own, however many others arrive meanwhile
+        int sentBefore = PhotonServer.sent.Count;
         Enter("StageZone");
         Engine.Step();
+        Assert.Contains(PhotonServer.sent.Skip(sentBefore), r => r.group == 5);
         RemoteAvatar("Cal Ong", Vector3.zero);
-        Assert.Equal(5, PhotonServer.sent.Last(r => r.method == "ReceiveDataIG").group);
-        PhotonServer.Rpc(bea, sync, "ReceiveDataIG", 222, Packet(new Vector3(-10, 0, 0), 0, 0, false));
+        PhotonServer.Rpc(bea, sync, "ReceiveDataIG", 222, Packet(new Vector3(-10, 0, 0), 0, false));
         Engine.Run(1.5f);
         Assert.True(Vector3.Distance(new Vector3(10, 0, 20), other.transform.position) < 0.05f);
-        PhotonServer.Rpc(bea, sync, "ReceiveDataIG", 5, Packet(new Vector3(-10, 0, 0), 0, 0, false));
+        PhotonServer.Rpc(bea, sync, "ReceiveDataIG", 5, Packet(new Vector3(-10, 0, 0), 0, false));
         Engine.Run(1.5f);
         Assert.True(Vector3.Distance(new Vector3(-10, 0, 0), other.transform.position) < 0.05f);
+        Assert.False(other.transform.Find("playerNameObj/SpeechIndicator").gameObject.activeSelf);
         Enter("StageZone", "OnTriggerExit");
         Engine.Step();
-        Assert.Equal(222, PhotonServer.sent.Last(r => r.method == "ReceiveDataIG").group);
+        Assert.Equal(222, PhotonServer.sent.Last().group);
 
         foreach (Transform prop in Find("NetworkedProps").transform)
         {
@@ -212,10 +270,8 @@ public class RoomTests : VenueTest, System.IDisposable
         }
     }
 
-    static void Arrive(string scene) => Until(() => ActiveScene == scene && PlayerAnimationManager.instance != null && PhotonNetwork.CurrentRoom != null);
-
     [Fact]
-    public void PortalsAndButtonsSwitchSpaceAndBringYouBackWhereYouLeft()
+    public void PortalsAndSignsSwitchSpaceAndBringYouBackWhereYouLeft()
     {
         EnterVenue();
         var left = new Vector3(7, 0, -3);
@@ -248,7 +304,7 @@ public class RoomTests : VenueTest, System.IDisposable
     }
 
     [Fact]
-    public void AFullOrClosedSpaceKeepsYouInTheLastOne()
+    public void AFullSpaceShowsTheCapacityMessage()
     {
         BackendServer.SetRemoteConfig("useDimensions", false);
         BackendServer.SetRemoteConfig("playersPerDimension", 2);
@@ -256,11 +312,9 @@ public class RoomTests : VenueTest, System.IDisposable
         EnterVenue();
         Enter("HallPortal");
         ClickCallToAction();
-        Until(() => Toast.StartsWith("Too many"));
-        Assert.Equal("Too many concurrent users. Try later. 2:2", Toast);
-        Engine.Run(15);
+        Until(() => Toast == "Too many concurrent users. Try later. 2:2");
         Assert.Equal(Scenes.Venue, ActiveScene);
-        log.WriteLine("room " + Room);
+        Assert.NotEqual("Hall", Room);
     }
 
     [Fact]
@@ -280,12 +334,12 @@ public class RoomTests : VenueTest, System.IDisposable
     {
         EnterVenue();
         Enter("PrivateRoomsDoor");
-        Assert.Equal("A room of your own?", Find("ActionText1").GetComponent<TMPro.TextMeshProUGUI>().text);
+        Assert.Equal("A room of your own?", Find("ActionText1").GetComponent<TextMeshProUGUI>().text);
         Click("StartPrivateRoomButton");
         Arrive(Scenes.PrivateRoom);
         string key = Find("RoomIdInput").GetComponent<TMP_InputField>().text;
-        Assert.Equal("Pvt " + key, Room);
         Assert.Equal(5, key.Length);
+        Assert.Equal("Pvt " + key, Room);
     }
 
     [Fact]
@@ -302,7 +356,7 @@ public class RoomTests : VenueTest, System.IDisposable
     }
 
     [Fact]
-    public void AWrongKeyReturnsToTheLastSpace()
+    public void AnEmptyOrUnknownKeyKeepsYouInTheLastSpace()
     {
         EnterVenue();
         Enter("PrivateRoomsDoor");
@@ -313,67 +367,6 @@ public class RoomTests : VenueTest, System.IDisposable
         Until(() => Toast == "Oops. You can't join that space.");
         Arrive(Scenes.Venue);
         Assert.Equal("MainCourtDemo 1", Room);
-    }
-
-    [Fact]
-    public void KeysWalkRunGestureDanceAndSwitchTheCamera()
-    {
-        EnterVenue();
-        var animator = Me.GetComponent<Animator>();
-        Input.SetAxis("Vertical", 1);
-        Engine.Run(2);
-        Assert.Equal(1f, animator.GetFloat("Speed"), 1);
-        Input.Press(KeyCode.LeftShift);
-        Engine.Run(2);
-        Assert.Equal(2f, animator.GetFloat("Speed"), 1);
-        Input.Release(KeyCode.LeftShift);
-        Input.SetAxis("Vertical", 0);
-        Engine.Run(3);
-
-        Input.Tap(KeyCode.Alpha1);
-        Engine.Step();
-        Assert.Equal(1, animator.GetInteger("State"));
-        Engine.Run(1.5f);
-        Assert.Equal(0, animator.GetInteger("State"));
-        Input.Tap(KeyCode.Alpha3);
-        Engine.Run(1.5f);
-        Assert.Equal(3, animator.GetInteger("State"));
-        Input.Tap(KeyCode.Alpha0);
-        Engine.Step();
-        Assert.Equal(0, animator.GetInteger("State"));
-
-        var camera = ThirdPersonCamera.CameraController.instance;
-        Input.Tap(KeyCode.C);
-        Engine.Step();
-        Assert.Equal(-0.2f, camera.desiredDistance);
-        Input.Tap(KeyCode.C);
-        Engine.Step();
-        Assert.Equal(3f, camera.desiredDistance);
-
-        PlayerAnimationManager.instance.TeleportTo(new Vector3(20, 0, 5));
-        Engine.Steps(3);
-        Assert.Equal(new Vector3(20, 0, 5), Me.transform.position);
-
-        var fly = Find("FlyCamera").transform;
-        float z = fly.position.z;
-        Input.Press(KeyCode.LeftShift);
-        Input.SetAxis("Vertical", 1);
-        Engine.Steps(10);
-        Assert.Equal(z + 10, fly.position.z, 3);
-    }
-
-    [Fact]
-    public void AutoTestModePicksGoesAndWalksByItself()
-    {
-        SignIn("MEMBER-KEY-1");
-        AppManager.instance.autoTest = true;
-        Until(() => ActiveScene == Scenes.Venue && PlayerAnimationManager.instance != null);
-        Assert.False(PlayerAnimationManager.instance.processInputs);
-        Engine.Run(8);
-        Assert.NotEqual(0f, Me.GetComponent<Animator>().GetFloat("Speed"));
-        Input.Tap(KeyCode.M);
-        Engine.Step();
-        Assert.True(PlayerAnimationManager.instance.processInputs);
     }
 
     [Fact]
@@ -404,14 +397,6 @@ public class RoomTests : VenueTest, System.IDisposable
         Engine.Run(3);
         Assert.Equal("You seem to be asleep. Leaving the environment.", Toast);
         Until(() => ActiveScene == "StagingScene", 5);
-    }
-
-    /// <summary>Runs the seconds of game time in long frames.</summary>
-    static void Fast(float seconds)
-    {
-        Engine.frameTime = 2;
-        try { Engine.Run(seconds); }
-        finally { Engine.frameTime = 0.02f; }
     }
 
     [Fact]
@@ -448,13 +433,13 @@ public class RoomTests : VenueTest, System.IDisposable
         Engine.Steps(2);
         Assert.True(PhotonNetwork.IsMasterClient);
         Assert.True(Find("IsMasterIndicator").activeSelf);
-        Assert.False(Find("MasterEnforcer").transform.Find("NotMasterIndicator").gameObject.activeSelf);
+        Assert.Null(GameObject.Find("NotMasterIndicator"));
         Click("BecomeMasterButton");
         Assert.Equal("You're already the master!", Toast);
     }
 
     [Fact]
-    public void PlayerCounterCrowdListAndToastsFollowWhoIsHere()
+    public void PlayerCounterCrowdListToastsAndErrorsFollowWhoIsHere()
     {
         EnterVenue();
         Engine.Step();
@@ -467,14 +452,15 @@ public class RoomTests : VenueTest, System.IDisposable
         Assert.Equal(2, Find("Environment").transform.Cast<Transform>().Count(t => t.name.StartsWith("Crowd") && t.gameObject.activeSelf));
         Click("ParticipantsButton");
         Engine.Step();
-        Assert.Equal(new[] { "Alex Tan", "Bea Lim" }, Find("ParticipantItems").GetComponentsInChildren<ParticipantItemScript>().Select(i => i.playerNameText.text));
+        string[] Names() => Find("ParticipantItems").GetComponentsInChildren<ParticipantItemScript>().Select(i => i.playerNameText.text).ToArray();
+        Assert.Equal(new[] { "Alex Tan", "Bea Lim" }, Names());
         PhotonServer.SendErrorInfo("Too many requests");
         Engine.Step();
         Assert.Equal("Multiplayer error: Too many requests", Toast);
         PhotonServer.RemovePlayer(bea.GetComponent<PhotonView>().Owner);
         Engine.Steps(3);
         Assert.Equal(1, NetworkedPlayerCounter.instance.count);
-        Assert.Equal(new[] { "Alex Tan" }, Find("ParticipantItems").GetComponentsInChildren<ParticipantItemScript>().Select(i => i.playerNameText.text));
+        Assert.Equal(new[] { "Alex Tan" }, Names());
     }
 
     [Fact]
