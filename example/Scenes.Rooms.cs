@@ -5,7 +5,6 @@ using ThirdPersonCamera;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.SceneManagement;
-using UnityEngine.UI;
 
 public static partial class Scenes
 {
