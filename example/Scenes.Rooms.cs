@@ -1,7 +1,7 @@
 // The rooms area of the scene set-up: staging's single-player button; in every venue scene the room
-// switcher, its private-room panel, the call-to-action panel, interest-group zones, the participant list,
-// camera modes and leaving; the portals of the main court; and the hall and private-room scenes.
-using ThirdPersonCamera;
+// switcher and its private-room panel, an interest-group zone, the participant list, the fly camera, auto
+// mode and exit; the main court's portals (through the around area's call to action); and the hall and
+// private-room scenes.
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.SceneManagement;
@@ -46,9 +46,6 @@ public static partial class Scenes
 
     static partial void BuildVenueRooms(Transform env)
     {
-        var cam = Camera.main.gameObject;
-        foreach (var type in new[] { typeof(FreeForm), typeof(Follow), typeof(DisableFollow) })
-            if (cam.GetComponent(type) == null) cam.AddComponent(type);
         Child<Camera>("FlyCamera", env).gameObject.AddComponent<FlyCamera>();
         Child<AutoModeHelper>("AutoMode", env);
         Button("QuitButton", env, env.gameObject.AddComponent<ExitScript>().ExitClicked);
@@ -64,14 +61,6 @@ public static partial class Scenes
         Button("StartPrivateRoomButton", switcher.JoinStartPanel.transform, switcher.OnStartPrivateRoomClicked);
         Button("JoinPrivateRoomButton", switcher.JoinStartPanel.transform, switcher.OnJoinPrivateRoomClicked);
         Button("CloseJoinPanelButton", switcher.JoinStartPanel.transform, switcher.HideJoinCreateUI);
-
-        var cta = Child<CTAHelper>("CTAHelper", env);
-        cta.CTAContent = Obj("CTAContent", cta.transform);
-        cta.actionTextObject = Label("CTAText", cta.CTAContent.transform);
-        var ctaButton = Button("CTAButton", cta.CTAContent.transform, cta.OnButtonClicked);
-        cta.ButtonObject = ctaButton.gameObject;
-        cta.buttonTextObject = Label("CTAButtonText", ctaButton.transform);
-        cta.CTAContent_Vendor = Obj("VendorCTAContent", cta.transform, false);
 
         // the zone around the stage talks in an interest group of its own
         var stage = Child<BoxCollider>("StageZone", env);
