@@ -158,13 +158,9 @@ namespace UnityEngine
     public struct AnimatorClipInfo
     {
         public AnimationClip clip;
-        public float weight;
     }
 
-    public class AnimationClip : Object
-    {
-        public float length;
-    }
+    public class AnimationClip : Object { }
 
     /// <summary>Keeps the parameters that the code sets; plays no animation.</summary>
     public class Animator : Behaviour
@@ -182,7 +178,8 @@ namespace UnityEngine
         public void SetBool(string name, bool value) => parameters[name] = value;
         public bool GetBool(string name) => parameters.TryGetValue(name, out var v) && v is bool b && b;
         public void SetTrigger(string name) => parameters[name] = true;
-        public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layer) => new AnimatorClipInfo[0];
+        // the animation clips are art that is not here: the state plays a blank placeholder clip
+        public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layer) => new[] { new AnimatorClipInfo { clip = new AnimationClip() } };
     }
 
     public class AudioClip : Object
