@@ -121,7 +121,6 @@ public static partial class Scenes
         Button("MapLibraryPin", map.transform, pin.TeleportToLocation);
 
         var minimapCam = Child<Camera>("MinimapCam", env);
-        minimapCam.orthographic = true;
         minimapCam.orthographicSize = 30;
         minimapCam.transform.position = new Vector3(0, 100, 0);
         minimapCam.gameObject.AddComponent<NoShadowsCam>();

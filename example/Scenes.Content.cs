@@ -110,7 +110,6 @@ public static partial class Scenes
         var cam = pdf.mainScreen.gameObject.AddComponent<ScreenCamHelper>();
         cam.screenCamObj = Obj("ScreenCam", screen.transform, false);
         cam.screenCamera = cam.screenCamObj.AddComponent<Camera>();
-        cam.screenCamera.orthographic = true;
         cam.screenCamCanvasObj = Obj("ScreenCamCanvas", screen.transform, false);
         cam.helpText = Label("ScreenCamHelp", cam.screenCamCanvasObj.transform);
         cam.generalText = "Scroll to zoom. Esc to go back.";

@@ -55,11 +55,6 @@ namespace agora_gaming_rtc
             AgoraHost.Post(engine, () =>
             {
                 if (released || session != joinId) return;
-                if (AgoraHost.failJoins)
-                {
-                    entered = false;
-                    return;
-                }
                 joined = true;
                 joinedAt = Time.time;
                 ChannelOnJoinChannelSuccess?.Invoke(channelId, this.uid, (int)((Time.realtimeSinceStartup - calledAt) * 1000));

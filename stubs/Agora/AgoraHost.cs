@@ -28,8 +28,6 @@ namespace agora_gaming_rtc
         public static IRtcEngine engine { get; internal set; }
         /// <summary>Microphones the recording device manager counts.</summary>
         public static int recordingDevices = 1;
-        /// <summary>Joins fail (state FAILED, reason JOIN_FAILED) instead of succeeding.</summary>
-        public static bool failJoins;
 
         static AgoraHost()
         {
@@ -43,7 +41,6 @@ namespace agora_gaming_rtc
             engine = null;
             queue.Clear(); users.Clear(); volumes.Clear();
             recordingDevices = 1;
-            failJoins = false;
             nextUid = 1000000;
             pump = null;
         }
@@ -59,29 +56,8 @@ namespace agora_gaming_rtc
                 Post(e, () => { if (e.joined && e.channel == channel) e.OnUserJoined?.Invoke(uid, e.Elapsed()); });
         }
 
-        public static void RemoveRemoteUser(string channel, uint uid, USER_OFFLINE_REASON reason = USER_OFFLINE_REASON.USER_OFFLINE_QUIT)
-        {
-            if (!users.TryGetValue(channel, out var list) || !list.Remove(uid)) return;
-            var e = engine;
-            if (e != null && e.joined && e.channel == channel)
-                Post(e, () => { if (e.joined && e.channel == channel) e.OnUserOffline?.Invoke(uid, reason); });
-        }
-
         /// <summary>How loud a user speaks (0-255); uid 0 is the local user's microphone.</summary>
         public static void SetVolume(uint uid, int volume) => volumes[uid] = volume;
-
-        /// <summary>The network drops: the engine reports it is reconnecting, and after 10 s that the connection is lost.</summary>
-        public static void DropConnection()
-        {
-            var e = engine;
-            if (e == null || !e.joined) return;
-            Post(e, () =>
-            {
-                e.OnConnectionInterrupted?.Invoke();
-                e.OnConnectionStateChanged?.Invoke(CONNECTION_STATE_TYPE.CONNECTION_STATE_RECONNECTING, CONNECTION_CHANGED_REASON_TYPE.CONNECTION_CHANGED_INTERRUPTED);
-            });
-            Post(e, () => e.OnConnectionLost?.Invoke(), 10);
-        }
 
         internal static IEnumerable<uint> Users(string channel) =>
             channel != null && users.TryGetValue(channel, out var list) ? list : Enumerable.Empty<uint>();

@@ -111,12 +111,6 @@ namespace agora_gaming_rtc
             AgoraHost.Post(this, () =>
             {
                 if (session != joinId) return;
-                if (AgoraHost.failJoins)
-                {
-                    channel = null;
-                    OnConnectionStateChanged?.Invoke(State.CONNECTION_STATE_FAILED, Reason.CONNECTION_CHANGED_JOIN_FAILED);
-                    return;
-                }
                 joined = true;
                 joinedAt = Time.time;
                 nextStats = Time.time + 2;

@@ -35,8 +35,6 @@ namespace UnityEngine
     {
         public bool enabled = true;
         public Material material = new Material();
-        public Material sharedMaterial;
-        public Material[] materials = new Material[0];
         public bool isVisible => enabled && gameObject.activeInHierarchy;
         public Bounds bounds => new Bounds(transform.position, transform.lossyScale);
     }
@@ -62,7 +60,6 @@ namespace UnityEngine
         Color[] pixels;
         public Texture2D(int width, int height) { this.width = width; this.height = height; pixels = new Color[width * height]; }
         public void SetPixels(Color[] colors) => pixels = (Color[])colors.Clone();
-        public Color[] GetPixels() => (Color[])pixels.Clone();
         public void Apply() { }
         public bool LoadImage(byte[] data)
         {
@@ -104,18 +101,10 @@ namespace UnityEngine
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { texture = texture, rect = rect };
     }
 
-    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
-
     public class Camera : Behaviour
     {
-        public float fieldOfView = 60, nearClipPlane = 0.3f, farClipPlane = 1000, orthographicSize = 5, depth;
-        public bool orthographic;
-        public int cullingMask = -1;
+        public float orthographicSize = 5;
         public float[] layerCullDistances = new float[32];
-        public bool layerCullSpherical;
-        public RenderTexture targetTexture;
-        public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
-        public Color backgroundColor;
         public static Camera main => Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.CompareTag("MainCamera"));
         public Ray ScreenPointToRay(Vector3 p) =>
             new Ray(transform.position, transform.rotation * new Vector3(p.x / Screen.width - 0.5f, p.y / Screen.height - 0.5f, 1));
@@ -124,7 +113,6 @@ namespace UnityEngine
     public class Light : Behaviour
     {
         public Color color = Color.white;
-        public float intensity = 1;
     }
 
     public class Projector : Behaviour
@@ -150,7 +138,6 @@ namespace UnityEngine
         public bool enabled = true;
         public LOD[] GetLODs() => lods;
         public void SetLODs(LOD[] value) => lods = value;
-        public int lodCount => lods.Length;
     }
 
     public enum AnimatorCullingMode { AlwaysAnimate, CullUpdateTransforms, CullCompletely }
@@ -177,7 +164,6 @@ namespace UnityEngine
         public float GetFloat(string name) => parameters.TryGetValue(name, out var v) && v is float f ? f : 0;
         public void SetBool(string name, bool value) => parameters[name] = value;
         public bool GetBool(string name) => parameters.TryGetValue(name, out var v) && v is bool b && b;
-        public void SetTrigger(string name) => parameters[name] = true;
         // the animation clips are art that is not here: the state plays a blank placeholder clip
         public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layer) => new[] { new AnimatorClipInfo { clip = new AnimationClip() } };
     }
@@ -190,15 +176,12 @@ namespace UnityEngine
     public class AudioSource : Behaviour
     {
         public AudioClip clip;
-        public float volume = 1, pitch = 1, time, spatialBlend;
-        public bool loop, mute, playOnAwake = true;
+        public float volume = 1;
         public bool isPlaying { get; private set; }
-        public void Play() { isPlaying = true; time = 0; }
+        public void Play() => isPlaying = true;
         public void PlayDelayed(float delay) => Play();
         public void Stop() => isPlaying = false;
         public void Pause() => isPlaying = false;
-        public void UnPause() => isPlaying = true;
-        public void PlayOneShot(AudioClip c, float volumeScale = 1) { }
     }
 
     public static class Microphone

@@ -33,10 +33,10 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None, Tab, Return, Escape, Space, KeypadEnter, LeftArrow, RightArrow, UpArrow, DownArrow, LeftShift, RightShift, LeftAlt,
+        None, Tab, Return, Escape, Space, KeypadEnter, LeftArrow, RightArrow, LeftShift, RightShift, LeftAlt,
         Alpha0, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
         Keypad0, Keypad1, Keypad2, Keypad3, Keypad4, Keypad5, Keypad6, Keypad7, Keypad8, Keypad9,
-        A, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
+        B, C, F, H, I, K, M, O, P, R, U, V, W,
         Mouse0, Mouse1, Mouse2
     }
 
@@ -286,7 +286,6 @@ namespace UnityEngine
             if (i < 0) { layers.Add(name); i = layers.Count - 1; }
             return i;
         }
-        public static int GetMask(params string[] names) => names.Aggregate(0, (m, n) => m | 1 << NameToLayer(n));
     }
 
     [AttributeUsage(AttributeTargets.Field)] public class SerializeField : Attribute { }
@@ -311,9 +310,7 @@ namespace UnityEngine.SceneManagement
         internal Scene(int handle) { this.handle = handle; }
         public string name => Engine.SceneName(handle);
         public int buildIndex => Engine.SceneIndex(handle);
-        public bool isLoaded => Engine.SceneLoaded(handle);
         public bool IsValid() => handle != 0;
-        public GameObject[] GetRootGameObjects() { int h = handle; return Engine.RootObjects().Where(g => g.sceneHandle == h).ToArray(); }
         public static bool operator ==(Scene a, Scene b) => a.handle == b.handle;
         public static bool operator !=(Scene a, Scene b) => a.handle != b.handle;
         public override bool Equals(object o) => o is Scene s && s.handle == handle;
@@ -324,7 +321,6 @@ namespace UnityEngine.SceneManagement
     {
         public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
         public static event UnityAction<Scene, Scene> activeSceneChanged;
-        public static int sceneCount => Engine.SceneCount;
         public static Scene GetActiveScene() => Engine.ActiveScene;
         public static void LoadScene(string name) => Engine.RequestLoad(name, LoadSceneMode.Single);
         public static void LoadScene(string name, LoadSceneMode mode) => Engine.RequestLoad(name, mode);

@@ -48,8 +48,6 @@ namespace UnityEngine
         internal static Scene ActiveScene => new Scene(activeScene);
         internal static string SceneName(int handle) => scenes.TryGetValue(handle, out var s) ? s.name : handle == Scene.DontDestroyHandle ? "DontDestroyOnLoad" : "";
         internal static int SceneIndex(int handle) => scenes.TryGetValue(handle, out var s) ? s.buildIndex : -1;
-        internal static bool SceneLoaded(int handle) => scenes.ContainsKey(handle) || handle == Scene.DontDestroyHandle;
-        internal static int SceneCount => scenes.Count;
 
         public static void Print(string line)
         {

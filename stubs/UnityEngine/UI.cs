@@ -12,7 +12,6 @@ namespace UnityEngine
     {
         internal override bool needsRectTransform => true;
         public float scaleFactor = 1;
-        public int sortingOrder;
     }
 }
 
@@ -23,19 +22,7 @@ namespace UnityEngine.EventSystems
         internal override bool needsRectTransform => true;
     }
 
-    public class BaseEventData
-    {
-        public GameObject selectedObject;
-    }
-
-    public class PointerEventData : BaseEventData
-    {
-        public enum InputButton { Left, Right, Middle }
-        public InputButton button;
-        public Vector2 position;
-        public int clickCount = 1;
-        public GameObject pointerEnter;
-    }
+    public class PointerEventData { }
 
     public interface IEventSystemHandler { }
     public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
@@ -71,7 +58,6 @@ namespace UnityEngine.UI
     {
         public Color color = Color.white;
         public Material material;
-        public bool raycastTarget = true;
     }
 
     public class MaskableGraphic : Graphic { }
@@ -80,13 +66,11 @@ namespace UnityEngine.UI
     {
         public Sprite sprite;
         public float fillAmount = 1;
-        public bool preserveAspect;
     }
 
     public class RawImage : MaskableGraphic
     {
         public Texture texture;
-        public Rect uvRect = new Rect(0, 0, 1, 1);
     }
 
     public class Text : MaskableGraphic
@@ -171,7 +155,6 @@ namespace TMPro
         // An estimate: half the font size for each character of the longest line.
         public float preferredWidth => m_text.Split('\n').Max(l => l.Length) * fontSize * 0.5f;
         public float preferredHeight => m_text.Split('\n').Length * fontSize * 1.2f;
-        public void SetText(string value) => text = value;
         public void ForceMeshUpdate() { }
     }
 
@@ -202,11 +185,6 @@ namespace TMPro
             set { value ??= ""; if (value != current) { current = value; onValueChanged.Invoke(value); } }
         }
         public void SetTextWithoutNotify(string value) => current = value ?? "";
-        public void ActivateInputField() => Select();
-        public void DeactivateInputField()
-        {
-            if (EventSystem.current?.currentSelectedGameObject == gameObject) EventSystem.current.SetSelectedGameObject(null);
-        }
         internal override void OnSelect() { isFocused = true; onSelect.Invoke(current); }
         internal override void OnDeselect()
         {
