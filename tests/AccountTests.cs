@@ -104,9 +104,7 @@ public class AccountTests : VenueTest
     [InlineData("   ", "SignInScene", "Enter a valid invitation key")]
     public void OtherKeysAreTurnedAwayOrSentToProfileSetup(string key, string scene, string toast)
     {
-        Launch("RecommendedSpecs");
-        Click("ContinueButton");
-        Until(() => ActiveScene == "SignInScene");
+        ToSignIn();
         Type("KeyInput", key);
         Click("SignInButton");
         Until(() => Toast == toast);
@@ -120,12 +118,7 @@ public class AccountTests : VenueTest
     [Fact]
     public void NewKeyCreatesTheAccountFromProfileSetup()
     {
-        Launch("RecommendedSpecs");
-        Click("ContinueButton");
-        Until(() => ActiveScene == "SignInScene");
-        Type("KeyInput", "NEW-KEY-1");
-        Click("SignInButton");
-        Until(() => ActiveScene == "UserDetailsScene");
+        SignIn("NEW-KEY-1", "UserDetailsScene");
 
         Click("CreateAccountButton");
         Assert.Equal("Enter a first and last name", Toast);
@@ -312,9 +305,7 @@ public class AccountTests : VenueTest
     [Fact]
     public void ContactTermsAndWebsiteLinks()
     {
-        Launch("RecommendedSpecs");
-        Click("ContinueButton");
-        Until(() => ActiveScene == "SignInScene");
+        ToSignIn();
         Click("ContactUsButton");
         Assert.Equal("info@contact.example", GUIUtility.systemCopyBuffer);
         Assert.Equal("Email address copied to clipboard", Toast);

@@ -506,12 +506,7 @@ public class AroundTests : VenueTest
     [Fact]
     public void TabMovesThroughTheFormAndShiftTabBack()
     {
-        Launch("RecommendedSpecs");
-        Click("ContinueButton");
-        Until(() => ActiveScene == "SignInScene");
-        Type("KeyInput", "NEW-KEY-1");
-        Click("SignInButton");
-        Until(() => ActiveScene == "UserDetailsScene");
+        SignIn("NEW-KEY-1", "UserDetailsScene");
         Engine.Step();
         var es = EventSystem.current;
         Assert.Equal("FirstNameInput", es.currentSelectedGameObject.name);

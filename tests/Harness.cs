@@ -47,15 +47,21 @@ public abstract class VenueTest : IDisposable
         Until(() => ActiveScene == untilScene);
     }
 
-    /// <summary>Signs in with the key from the sign-in scene and waits for the staging scene.</summary>
-    protected static void SignIn(string key)
+    /// <summary>A first start: through the recommended specs to the sign-in scene.</summary>
+    protected static void ToSignIn()
     {
         Launch("RecommendedSpecs");
         Click("ContinueButton");
         Until(() => ActiveScene == "SignInScene");
+    }
+
+    /// <summary>Signs in with the key from the sign-in scene and waits for the given scene.</summary>
+    protected static void SignIn(string key, string untilScene = "StagingScene")
+    {
+        ToSignIn();
         Type("KeyInput", key);
         Click("SignInButton");
-        Until(() => ActiveScene == "StagingScene");
+        Until(() => ActiveScene == untilScene);
     }
 
     /// <summary>Signs in and presses GO, then waits until the local avatar stands in the venue.</summary>
