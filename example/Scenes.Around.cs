@@ -21,10 +21,12 @@ public static partial class Scenes
         Child<ResolutionManager>("ResolutionManager", managers);
         Child<FPSManager>("FPSManager", managers);
         Child<GARRANEXResourceUnloader>("ResourceUnloader", managers);
-        Child<CustomCrashHelper>("CrashHelper", managers);
-        Child<LoggerBridge>("LoggerBridge", managers);
+        // these don't keep themselves across scenes: they live under the app manager, which does
+        var app = GameObject.Find("AppManager").transform;
+        Child<CustomCrashHelper>("CrashHelper", app);
+        Child<LoggerBridge>("LoggerBridge", app);
 
-        var online = Child<OnlineStatusIndicator>("OnlineStatus", managers);
+        var online = Child<OnlineStatusIndicator>("OnlineStatus", app);
         Set(online, "statusIndicatorCanvas", Obj("OfflineBanner", online.transform));
         OnlineCheck.Instance.OnOnlineCheckComplete += (isOnline, _) => { if (online) online.ShowStatusIndicator(isOnline); };
     }

@@ -123,7 +123,7 @@ public static partial class Scenes
 
     static void BuildLaunch()
     {
-        var managers = new GameObject("Managers").transform;
+        Transform managers = null; // root objects: only those can live across scenes
 
         var app = Child<AppManager>("AppManager", managers);
         app.playerNamePrefabRef = Engine.Prefab("PlayerName", tag =>
