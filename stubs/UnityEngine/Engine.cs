@@ -271,11 +271,7 @@ namespace UnityEngine
                 else if (!mb.go.activeInHierarchy)
                 {
                     foreach (var c in mb.coroutines.ToList()) c.Stop();
-                    if (mb.enabledCalled)
-                    {
-                        mb.enabledCalled = false;
-                        Message(mb, "OnDisable");
-                    }
+                    SendDisable(mb);
                 }
             }
         }
@@ -284,11 +280,14 @@ namespace UnityEngine
         {
             if (!(b is MonoBehaviour mb) || deferDepth > 0 || IsAsset(b.go)) return;
             if (value) Wake(mb);
-            else if (mb.enabledCalled)
-            {
-                mb.enabledCalled = false;
-                Message(mb, "OnDisable");
-            }
+            else SendDisable(mb);
+        }
+
+        static void SendDisable(MonoBehaviour mb)
+        {
+            if (!mb.enabledCalled) return;
+            mb.enabledCalled = false;
+            Message(mb, "OnDisable");
         }
 
         internal static void ScheduleDestroy(Object obj, float t) => destroyQueue.Add(new Pending { obj = obj, at = Time.time + t });
@@ -332,11 +331,7 @@ namespace UnityEngine
         {
             foreach (var c in mb.coroutines.ToList()) c.Stop();
             timers.RemoveAll(t => t.mb == mb);
-            if (mb.enabledCalled)
-            {
-                mb.enabledCalled = false;
-                Message(mb, "OnDisable");
-            }
+            SendDisable(mb);
         }
 
         /// <summary>Calls OnApplicationQuit on every live script, as the player does on exit.</summary>
