@@ -1,7 +1,6 @@
 // The voice area of the scene set-up: in every venue scene the push-to-talk and mute-all buttons; proximity
 // and multi-channel voice in the venue's rooms, with a door from the main court to the auditorium; the
 // auditorium, whose stage makes its speaker a broadcaster; and the voice test screen.
-using ThirdPersonCamera;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.SceneManagement;
@@ -13,7 +12,7 @@ public static partial class Scenes
 
     static partial void RegisterVoice()
     {
-        Engine.RegisterScene(Auditorium, BuildAuditorium);
+        Engine.RegisterScene(Auditorium, () => BuildOtherVenue(BuildAuditorium));
         Engine.RegisterScene(VoiceTest, () =>
         {
             var screen = Root("VoiceTestScreen");
@@ -67,10 +66,8 @@ public static partial class Scenes
     }
 
     /// <summary>The auditorium: a venue scene where the visitor sits in the audience until they go on stage.</summary>
-    static void BuildAuditorium()
+    static void BuildAuditorium(Transform env)
     {
-        BuildVenue();
-        var env = GameObject.Find("Environment").transform;
         // the visitor starts seated (LargeAudiHelper's proxy); the avatar is spawned on going to the stage
         Object.DestroyImmediate(env.Find("PlayerSpawn").gameObject);
         var emoji = env.GetComponentInChildren<EmojiManager>(true);

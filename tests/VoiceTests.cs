@@ -3,7 +3,6 @@
 using System.Linq;
 using agora_gaming_rtc;
 using Photon.Pun;
-using Photon.Realtime;
 using StandIn.Backend;
 using UnityEngine;
 using UnityEngine.EventSystems;

@@ -4,7 +4,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using Photon.Realtime;
 using UnityEngine;
 using UnityEngine.SceneManagement;

@@ -1,6 +1,5 @@
 // Stand-in for Photon Realtime (players, rooms, room options, settings) and ExitGames.Client.Photon
 // (Hashtable, DebugLevel): plain state kept by the in-process server of PhotonServer.
-using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine's built-in components and assets: they keep the state the code sets
 // and reads, and draw, animate and play nothing.
-using System;
 using System.Collections.Generic;
 using System.Linq;
 

@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine's math types (vectors, quaternions, colours, Mathf, Random, curves).
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
