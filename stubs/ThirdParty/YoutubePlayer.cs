@@ -10,7 +10,7 @@ public class YoutubePlayer : MonoBehaviour
 {
     /// <summary>Set by the host: how long each URL's video lasts, in seconds; any other lasts defaultDuration.</summary>
     public static readonly Dictionary<string, float> durations = new Dictionary<string, float>();
-    public static float defaultDuration = 300;
+    const float defaultDuration = 300;
 
     public string youtubeUrl;
     public VideoPlayer videoPlayer;
@@ -20,11 +20,7 @@ public class YoutubePlayer : MonoBehaviour
 
     static YoutubePlayer()
     {
-        Engine.resetting += () =>
-        {
-            durations.Clear();
-            defaultDuration = 300;
-        };
+        Engine.resetting += durations.Clear;
     }
 
     void Awake()

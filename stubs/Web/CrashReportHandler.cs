@@ -6,7 +6,7 @@ namespace UnityEngine.CrashReportHandler
     public static class CrashReportHandler
     {
         /// <summary>The metadata set so far (readable by tests).</summary>
-        public static readonly Dictionary<string, string> userMetadata = new Dictionary<string, string>();
+        static readonly Dictionary<string, string> userMetadata = new Dictionary<string, string>();
 
         static CrashReportHandler() => Engine.resetting += () => userMetadata.Clear();
 
