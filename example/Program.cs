@@ -1,8 +1,13 @@
 // Starts the program as the engine would: the backend stand-in, the scenes, then the frame loop.
 // What a visitor types or clicks comes from standard input, one command a line:
-//   type <input field> <text> | click <button> | key <KeyCode> | wait <seconds> | list | quit
+//   type <input field> <text> | click <name> | key <KeyCode>[+<KeyCode>...] [<seconds>] | enter <zone> | exit <zone>
+//   | slide <slider> <value> | wait <seconds> | list | quit
+// Flags: --password (password sign-in), --multichannel (multi-channel voice), --voice-test (the voice test
+// screen), --master (the master widget).
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using StandIn.Backend;
@@ -17,16 +22,15 @@ static class Program
 {
     static void Main(string[] args)
     {
-        BackendServer.Start();
+        BackendServer.Start(Path.Combine(Application.persistentDataPath, "backend.json"));
         BackendAddress.Install();
         Engine.echo = true;
         Scenes.Register();
-        SceneManager.LoadScene(Scenes.Launch);
-        if (args.Contains("--password"))
-        {
-            Engine.Step();
-            AppManager.instance.passwordAuth = true;
-        }
+        Scenes.masterWidget = args.Contains("--master");
+        SceneManager.LoadScene(args.Contains("--voice-test") ? Scenes.VoiceTest : Scenes.Launch);
+        Engine.Step();
+        if (args.Contains("--password")) AppManager.instance.passwordAuth = true;
+        if (args.Contains("--multichannel")) AppManager.instance.multiChannelVoice = true;
 
         var commands = new BlockingCollection<string>();
         new Thread(() =>
@@ -73,15 +77,22 @@ static class Program
     /// <summary>True when done, false to quit, null when it can't be done (yet).</summary>
     static bool? Run(string command)
     {
-        string[] parts = command.Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
+        string[] parts = command.Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
         if (parts.Length == 0) return true;
-        GameObject target = parts.Length > 1 ? GameObject.Find(parts[1]) : null;
-        switch (parts[0])
+        string verb = parts[0], rest = parts.Length > 1 ? parts[1] : "";
+        // type and slide name an object, then a value; the other commands name it with the rest of the line
+        int split = verb == "type" ? rest.IndexOf(' ') : verb == "slide" ? rest.LastIndexOf(' ') : -1;
+        string value = split < 0 ? "" : rest.Substring(split + 1);
+        GameObject target = rest == "" ? null : GameObject.Find(split < 0 ? rest : rest.Substring(0, split));
+        switch (verb)
         {
             case "type" when target != null && target.GetComponent<TMP_InputField>() is TMP_InputField field:
                 field.Select();
-                field.text = parts.Length > 2 ? parts[2] : "";
+                field.text = value;
                 EventSystem.current?.SetSelectedGameObject(null);
+                break;
+            case "type" when target != null && target.GetComponent<InputField>() is InputField legacyField:
+                legacyField.text = value;
                 break;
             case "click" when target != null && target.GetComponent<IPointerClickHandler>() is IPointerClickHandler clickable
                 && target.GetComponent<Selectable>()?.interactable != false:
@@ -92,11 +103,26 @@ static class Program
                 target.GetComponent<IPointerDownHandler>()?.OnPointerDown(new PointerEventData());
                 released.OnPointerUp(new PointerEventData());
                 break;
-            case "key" when parts.Length > 1 && Enum.TryParse(parts[1], true, out KeyCode key):
-                UnityEngine.Input.Tap(key);
+            case "click" when target != null && target.GetComponent<IPointerClickHandler>() == null:
+                // a 3D object under the pointer: the mouse messages the engine sends for a click on it
+                foreach (string message in new[] { "OnMouseEnter", "OnMouseDown", "OnMouseUp", "OnMouseUpAsButton" })
+                    target.SendMessage(message, SendMessageOptions.DontRequireReceiver);
                 break;
-            case "wait" when parts.Length > 1 && float.TryParse(parts[1], out float seconds):
-                for (float end = Time.time + seconds; Time.time < end;) Frame();
+            case "key":
+                return Press(rest) ? true : null;
+            case "enter" or "exit" when target != null && target.GetComponent<Collider>() is Collider zone
+                && PlayerAnimationManager.instance != null && PlayerAnimationManager.instance.GetComponent<CharacterController>() is CharacterController me:
+                // the visitor's avatar walks into or out of the zone
+                Engine.Trigger(verb == "enter" ? "OnTriggerEnter" : "OnTriggerExit", zone, me);
+                break;
+            case "slide" when target != null && target.GetComponent<Slider>() is Slider slider && float.TryParse(value, out float to):
+                // a drag of the handle to the value
+                target.GetComponent<IBeginDragHandler>()?.OnBeginDrag(new PointerEventData());
+                slider.value = to;
+                target.GetComponent<IEndDragHandler>()?.OnEndDrag(new PointerEventData());
+                break;
+            case "wait" when float.TryParse(rest, out float seconds):
+                Wait(seconds);
                 break;
             case "list":
                 foreach (var c in UnityEngine.Object.FindObjectsOfType<Selectable>())
@@ -107,6 +133,34 @@ static class Program
             default:
                 return null;
         }
+        return true;
+    }
+
+    static void Wait(float seconds)
+    {
+        for (float end = Time.time + seconds; Time.time < end;) Frame();
+    }
+
+    /// <summary>Presses keys held together (LeftShift+LeftAlt+B), for a time in seconds if one is given.</summary>
+    static bool Press(string keysAndTime)
+    {
+        string[] args = keysAndTime.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        var keys = new List<KeyCode>();
+        foreach (string name in args.Length > 0 ? args[0].Split('+') : new string[0])
+        {
+            if (!Enum.TryParse(name, true, out KeyCode key)) return false;
+            keys.Add(key);
+        }
+        float seconds = 0;
+        if (keys.Count == 0 || args.Length > 1 && !float.TryParse(args[1], out seconds)) return false;
+        if (seconds <= 0)
+        {
+            keys.ForEach(UnityEngine.Input.Tap);
+            return true;
+        }
+        keys.ForEach(UnityEngine.Input.Press);
+        Wait(seconds);
+        keys.ForEach(UnityEngine.Input.Release);
         return true;
     }
 }

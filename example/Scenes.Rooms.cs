@@ -1,7 +1,7 @@
 // The rooms area of the scene set-up: staging's single-player button; in every venue scene the room
 // switcher and its private-room panel, an interest-group zone, the participant list, the fly camera, auto
-// mode and exit; the main court's portals (through the around area's call to action); and the hall and
-// private-room scenes.
+// mode and exit; the main court's portals (through the around area's call to action); the hall and
+// private-room scenes; and the master widget of the --master build.
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.SceneManagement;
@@ -10,8 +10,12 @@ public static partial class Scenes
 {
     public const string Hall = "HallScene", PrivateRoom = "PrivateRoomScene";
 
+    /// <summary>The build with the master widget (the start's --master); each registration starts without it.</summary>
+    public static bool masterWidget;
+
     static partial void RegisterRooms()
     {
+        masterWidget = false;
         // the avatars' levels of detail, an imposter last
         foreach (string avatar in AvatarNames)
             ((GameObject)Resources.Load("GARRANEXAvatars/" + avatar)).AddComponent<LODGroup>()
@@ -19,17 +23,23 @@ public static partial class Scenes
         Engine.RegisterScene(Hall, () => BuildOtherVenue(env =>
         {
             Portal("CourtPortal", env, "MainCourtDemo", Venue, "Back to the main court?");
-            var master = Child<GARRANEXMasterEnforcer>("MasterEnforcer", null);
-            master.isMasterIndicator = Obj("IsMasterIndicator", master.transform);
-            master.notMasterIndicator = Obj("NotMasterIndicator", master.transform);
-            master.dormantIndicator = Obj("DormantIndicator", master.transform, false);
-            master.becomeMasterButton = Button("BecomeMasterButton", master.transform, master.BecomeMaster).gameObject;
         }));
         Engine.RegisterScene(PrivateRoom, () => BuildOtherVenue(env =>
         {
             Child<PrivateRoomSceneHelper>("PrivateRoomInfo", env).roomIDInputField = Input("RoomIdInput", env);
             Portal("CourtPortal", env, "MainCourtDemo", Venue, "Back to the main court?");
         }));
+    }
+
+    /// <summary>The master widget lives across scenes and shows itself when a room is joined.</summary>
+    static partial void BuildManagersRooms(Transform managers)
+    {
+        if (!masterWidget) return;
+        var master = Child<GARRANEXMasterEnforcer>("MasterEnforcer", managers);
+        master.isMasterIndicator = Obj("IsMasterIndicator", master.transform);
+        master.notMasterIndicator = Obj("NotMasterIndicator", master.transform);
+        master.dormantIndicator = Obj("DormantIndicator", master.transform, false);
+        master.becomeMasterButton = Button("BecomeMasterButton", master.transform, master.BecomeMaster).gameObject;
     }
 
     /// <summary>Another venue scene: the venue's objects and its own.</summary>
@@ -94,14 +104,6 @@ public static partial class Scenes
         sign.myEvent.AddListener(hallPortal.SwitchRoomToTarget);
         sign.onEnterEvent = new UnityEvent();
         sign.onExitEvent = new UnityEvent();
-
-        var lounge = Child<BoxCollider>("HallSideDoor", env);
-        lounge.isTrigger = true;
-        var goTo = lounge.gameObject.AddComponent<GoToSceneHelper>();
-        goTo.targetScene = Hall;
-        var door = lounge.gameObject.AddComponent<TriggerHelper>();
-        door.onEnterCallback = new UnityEvent();
-        door.onEnterCallback.AddListener(goTo.GoToTargetScene);
 
         var pvt = Child<BoxCollider>("PrivateRoomsDoor", env);
         pvt.isTrigger = true;

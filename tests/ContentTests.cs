@@ -138,7 +138,7 @@ public class ContentTests : VenueTest
         Click("SavePDFButton");
         Assert.Equal("Saved PDF!", Toast);
         Assert.Equal(File.ReadAllBytes(Path.Combine(System.AppContext.BaseDirectory, "files/files.example/docs/welcome.pdf")), File.ReadAllBytes(path));
-        FileBrowser.SavePath = null;
+        FileBrowser.SavePath = "";
         Click("SavePDFButton");
         Assert.Equal("Save cancelled", Toast);
 
@@ -253,6 +253,7 @@ public class ContentTests : VenueTest
         Assert.Equal(true, RoomProps["vState"]);
 
         Click("PauseVideoButton");
+        Assert.True(Find("PlayVideoButton").activeSelf);
         Assert.Equal("PlayPauseRPC", PhotonServer.sent.Last().method);
         Assert.False(ScreenPlayer.videoPlayer.isPlaying);
         YouTubeScreenHelper.instance.videoSlider.value = 0.5f;

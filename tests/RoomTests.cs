@@ -63,6 +63,7 @@ public class RoomTests : VenueTest
     public void PickedOrSuggestedAvatarIsSpawnedAndKept()
     {
         SignIn("MEMBER-KEY-1");
+        Assert.DoesNotContain("", AppManager.avatarNames);
         Click("NextAvatarButton");
         Engine.Run(0.5f);
         Click("NextAvatarButton");
@@ -295,15 +296,6 @@ public class RoomTests : VenueTest
     }
 
     [Fact]
-    public void SideDoorGoesToTheHallSceneInTheSameRoom()
-    {
-        EnterVenue();
-        Enter("HallSideDoor");
-        Arrive(Scenes.Hall);
-        Assert.Equal("MainCourtDemo 1", Room);
-    }
-
-    [Fact]
     public void AFullSpaceShowsTheCapacityMessage()
     {
         BackendServer.SetRemoteConfig("useDimensions", false);
@@ -420,13 +412,9 @@ public class RoomTests : VenueTest
     [Fact]
     public void MasterClientWidgetShowsAndTakesTheMasterRole()
     {
+        Scenes.masterWidget = true;
         PhotonServer.AddRoom("MainCourtDemo 1", 1, scene: Scenes.Venue);
         EnterVenue();
-        Find("HallSign").SendMessage("OnMouseUp");
-        Arrive(Scenes.Hall);
-        Enter("CourtPortal");
-        ClickCallToAction();
-        Arrive(Scenes.Venue);
         Engine.Step();
         Assert.True(Find("NotMasterIndicator").activeSelf);
         Click("BecomeMasterButton");

@@ -2,7 +2,8 @@
 // (sign in and out with a key, the voice token), the secure-token service, the IP lookup, the
 // remote-config settings and the file host. A small HTTP server on 127.0.0.1; the stand-ins where
 // requests leave the program rewrite https://HOST/PATH?QUERY to {BaseUrl}/HOST/PATH?QUERY, so the
-// first path segment names the service. Data is loaded from seed.json and kept in memory.
+// first path segment names the service. Data is loaded from seed.json and kept in memory, or kept in
+// the database file the host names.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -26,17 +27,21 @@ namespace StandIn.Backend
         private static JsonObject data;
         private static JsonObject remoteConfig;
         private static string baseDir;
+        private static string databaseFile;
 
         public static string BaseUrl { get; private set; }
 
-        public static string Start()
+        /// <summary>Starts with the seed data, or with the database the file holds from an earlier run and
+        /// then writes every change to it.</summary>
+        public static string Start(string databaseFile = null)
         {
             lock (sync)
             {
                 // (re)loads the seed data; a running server keeps its address
                 baseDir = Path.GetDirectoryName(typeof(BackendServer).Assembly.Location);
                 var seed = JsonNode.Parse(File.ReadAllText(Path.Combine(baseDir, "seed.json")));
-                data = seed["database"].DeepClone() as JsonObject;
+                BackendServer.databaseFile = databaseFile;
+                data = (databaseFile != null && File.Exists(databaseFile) ? JsonNode.Parse(File.ReadAllText(databaseFile)) : seed["database"].DeepClone()) as JsonObject;
                 remoteConfig = seed["remoteConfig"].DeepClone() as JsonObject;
                 if (listener != null)
                 {
@@ -189,6 +194,7 @@ namespace StandIn.Backend
                     case "PUT":
                         string written = value?.ToJsonString() ?? "null";
                         Set(path, value);
+                        Save();
                         Reply(ctx, 200, "application/json", written);
                         return;
                     case "PATCH":
@@ -199,6 +205,7 @@ namespace StandIn.Backend
                                 var childPath = path.Concat(pair.Key.Split('/', StringSplitOptions.RemoveEmptyEntries)).ToList();
                                 Set(childPath, pair.Value?.DeepClone());
                             }
+                            Save();
                             Reply(ctx, 200, "application/json", changes.ToJsonString());
                             return;
                         }
@@ -267,6 +274,7 @@ namespace StandIn.Backend
                 };
                 Set(new List<string> { "users", userId }, profile);
                 keyNode["userId"] = userId;
+                Save();
                 SignInReply(ctx, "", "Created normal user", "7");
             }
         }
@@ -328,6 +336,15 @@ namespace StandIn.Backend
                 node = (node as JsonObject)?[segment];
             }
             return node;
+        }
+
+        private static void Save()
+        {
+            if (databaseFile != null)
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(databaseFile));
+                File.WriteAllText(databaseFile, data.ToJsonString());
+            }
         }
 
         // Writes a node as the database does: nulls and empty objects are not stored, and writing

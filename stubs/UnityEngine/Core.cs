@@ -32,10 +32,10 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None, Tab, Return, Escape, Space, KeypadEnter, LeftArrow, RightArrow, LeftShift, RightShift, LeftAlt,
+        None, Tab, Return, Escape, Space, KeypadEnter, UpArrow, DownArrow, LeftArrow, RightArrow, LeftShift, RightShift, LeftAlt,
         Alpha0, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
         Keypad0, Keypad1, Keypad2, Keypad3, Keypad4, Keypad5, Keypad6, Keypad7, Keypad8, Keypad9,
-        B, C, F, H, I, K, M, O, P, R, U, V, W,
+        A, B, C, D, F, H, I, K, M, O, P, R, S, U, V, W,
         Mouse0, Mouse1, Mouse2
     }
 
@@ -52,7 +52,12 @@ namespace UnityEngine
         public static bool GetKeyUp(KeyCode k) => up.Contains(k);
         public static bool GetKeyDown(string name) => Enum.TryParse(name, true, out KeyCode k) && GetKeyDown(k);
         public static bool anyKeyDown => down.Count > 0;
-        public static float GetAxis(string name) => axes.TryGetValue(name, out var v) ? v : 0;
+        /// <summary>A value the host set; else the movement axes follow the held keys, as the default input axes do.</summary>
+        public static float GetAxis(string name) => axes.TryGetValue(name, out var v) ? v
+            : name == "Vertical" ? Axis(KeyCode.W, KeyCode.UpArrow, KeyCode.S, KeyCode.DownArrow)
+            : name == "Horizontal" ? Axis(KeyCode.D, KeyCode.RightArrow, KeyCode.A, KeyCode.LeftArrow) : 0;
+        static float Axis(KeyCode plus, KeyCode plusToo, KeyCode minus, KeyCode minusToo) =>
+            (GetKey(plus) || GetKey(plusToo) ? 1 : 0) - (GetKey(minus) || GetKey(minusToo) ? 1 : 0);
         public static bool GetMouseButtonDown(int b) => GetKeyDown(KeyCode.Mouse0 + b);
         public static bool GetMouseButtonUp(int b) => GetKeyUp(KeyCode.Mouse0 + b);
         public static bool GetMouseButton(int b) => GetKey(KeyCode.Mouse0 + b);
