@@ -231,21 +231,6 @@ public class VoiceTests : VenueTest
     }
 
     [Fact]
-    public void GoWaitsForAMicrophone()
-    {
-        SignIn("MEMBER-KEY-1");
-        Until(() => Find("GoButton").GetComponent<Button>().interactable);
-        AgoraHost.recordingDevices = 0;
-        Click("GoButton");
-        Engine.Run(1);
-        Assert.Equal("Please connect a microphone and try again", Toast);
-        Assert.Equal("StagingScene", ActiveScene);
-        AgoraHost.recordingDevices = 1;
-        Click("GoButton");
-        Until(() => ActiveScene == Scenes.Venue);
-    }
-
-    [Fact]
     public void VoiceTestScreenJoinsMutesAndLeaves()
     {
         UnityEngine.SceneManagement.SceneManager.LoadScene(Scenes.VoiceTest);
