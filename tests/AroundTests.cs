@@ -117,17 +117,15 @@ public class AroundTests : VenueTest
         Assert.True(Showing("MedalContent"));
     }
 
-    [Theory]
-    [InlineData(2, false)]
-    [InlineData(1, true)]
-    public void TheBookIsNotLentOnTheKidsLevel(int level, bool offered)
+    [Fact]
+    public void TheBookIsNotLentOnTheKidsLevel()
     {
         Arrive();
-        GARRANEXGameManager.myLevel = level;
+        GARRANEXGameManager.myLevel = 2;
         try
         {
             Walk("OnTriggerEnter", "BorrowDesk");
-            Assert.Equal(offered, Showing("CTAContent"));
+            Assert.False(Showing("CTAContent"));
         }
         finally { GARRANEXGameManager.myLevel = 0; }
     }

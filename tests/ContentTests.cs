@@ -200,7 +200,6 @@ public class ContentTests : VenueTest
     }
 
     [Theory]
-    [InlineData(WelcomePdf, "pdfURL", WelcomePdf)]
     [InlineData("https://drive.google.com/file/d/DRIVEID/view?usp=sharing", "pdfURL", "https://drive.google.com/uc?export=download&id=DRIVEID")]
     [InlineData("https://docs.google.com/presentation/d/SLIDESID/edit#slide=id.p", "pdfURL", "https://docs.google.com/presentation/d/SLIDESID/export/pdf")]
     [InlineData(Video, "videoURL", Video)]

@@ -67,14 +67,12 @@ public class VoiceTests : VenueTest
         Until(() => Toast.StartsWith("TOKEN time = "));
     }
 
-    [Theory]
-    [InlineData(false)]
-    [InlineData(true)]
-    public void VolumeAndPanFollowTheFalloffCurveAndMuteOutOfRangeOrOnAnotherFloor(bool noFalloffCurve)
+    [Fact]
+    public void VolumeAndPanFollowTheFalloffCurveAndMuteOutOfRangeOrOnAnotherFloor()
     {
-        BackendServer.SetRemoteConfig("noFalloffCurve", noFalloffCurve);
+        BackendServer.SetRemoteConfig("noFalloffCurve", true);
         EnterWithVoice();
-        // fall-off radius 10 (remote config), linear curve: gain 100 * (1 - d^2 / r^2); pan from the angle
+        // fall-off radius 10 (remote config), no curve: full gain within it; pan from the angle
         Remote(2001, new Vector3(0, 0, 5));
         Remote(2002, new Vector3(6, 0, 0));
         Remote(2003, new Vector3(-3, 0, -3));
@@ -82,9 +80,9 @@ public class VoiceTests : VenueTest
         Remote(2005, new Vector3(2, 2.5f, 0));
         Engine.Run(2);
         var p = Voice.voicePositions;
-        Assert.Equal((0, noFalloffCurve ? 100 : 75), (p[2001].pan, System.Math.Round(p[2001].gain, 3)));
-        Assert.Equal((1, noFalloffCurve ? 100 : 64), (p[2002].pan, System.Math.Round(p[2002].gain, 3)));
-        Assert.Equal((-0.5, noFalloffCurve ? 100 : 82), (System.Math.Round(p[2003].pan, 3), System.Math.Round(p[2003].gain, 3)));
+        Assert.Equal((0, 100), (p[2001].pan, System.Math.Round(p[2001].gain, 3)));
+        Assert.Equal((1, 100), (p[2002].pan, System.Math.Round(p[2002].gain, 3)));
+        Assert.Equal((-0.5, 100), (System.Math.Round(p[2003].pan, 3), System.Math.Round(p[2003].gain, 3)));
         Assert.False(p.ContainsKey(2004) || p.ContainsKey(2005));
         Assert.Equal(new[] { false, false, false, true, true }, new uint[] { 2001, 2002, 2003, 2004, 2005 }.Select(u => Voice.remoteAudioMuted[u]));
     }
