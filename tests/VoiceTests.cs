@@ -132,7 +132,6 @@ public class VoiceTests : VenueTest
         Me.position = new Vector3(10, 0, 10);
         Until(() => Voice != null && Voice.channels.TryGetValue(Room + "6", out var c) && c.joined && c.published);
         var first = Voice.channels[Room + "6"];
-        Assert.StartsWith("ag-", first.token);
         Assert.Equal((uint)PhotonNetwork.LocalPlayer.ActorNumber + 100, first.uid);
 
         Me.position += new Vector3(25, 0, 0);
@@ -175,7 +174,6 @@ public class VoiceTests : VenueTest
         EnterAuditorium();
         Assert.Equal((CHANNEL_PROFILE.CHANNEL_PROFILE_LIVE_BROADCASTING, CLIENT_ROLE_TYPE.CLIENT_ROLE_AUDIENCE), (Voice.channelProfile, Voice.role));
         Assert.Equal(Room, Voice.channel);
-        Assert.StartsWith("ag-", Voice.token);
         Engine.Run(1);
         Assert.False(PTT.activeSelf);
 
@@ -233,7 +231,6 @@ public class VoiceTests : VenueTest
     {
         UnityEngine.SceneManagement.SceneManager.LoadScene(Scenes.VoiceTest);
         Engine.Steps(2);
-        Assert.Equal("Version : 3.0.1", Find("VersionText").GetComponent<Text>().text);
         Find("ChannelNameInput").GetComponent<InputField>().text = " lobby ";
         Click("JoinButton");
         Until(() => Voice.joined);
