@@ -204,13 +204,8 @@ public class TalkTests : VenueTest
     {
         OpenChat();
         var chat = Chat;
-        PhotonNetwork.LeaveRoom(false);   // a switch of space, as RoomSwitcher makes it
-        Until(() => PhotonNetwork.CurrentRoom == null);
-        Engine.Run(1);
-        PhotonNetwork.JoinOrCreateRoom("MainCourtDemo 2", new Photon.Realtime.RoomOptions(), null);
-        Until(() => PhotonNetwork.CurrentRoom != null);
-        PhotonNetwork.LoadLevel(Scenes.Venue);
-        Until(() => Chat.chatStatusText.text == "MainCourtDemo 2" && Chat.chatButton.interactable);
+        Find("HallSign").SendMessage("OnMouseUp");   // a switch of space: the sign to the hall
+        Until(() => ActiveScene == Scenes.Hall && Chat.chatStatusText.text == "Hall 1" && Chat.chatButton.interactable);
         Assert.Same(chat, Chat);
         Assert.Single(Object.FindObjectsOfType<ChatManager>());
         Click("ChatButton");
