@@ -445,11 +445,11 @@ public class AroundTests : VenueTest
         Near(Camera.main.transform.rotation * Vector3.forward, Find("WelcomeSign").transform.forward);
         Assert.False(Showing("OfflineBanner"));
 
-        var frame = Scenes.Child<Image>("Frame", null).GetComponent<RectTransform>();
-        frame.sizeDelta = new Vector2(400, 300);
-        var picture = Scenes.Child<RawImage>("Picture", frame);
-        picture.texture = new Texture2D(200, 100);
-        Assert.Equal(new Vector2(400, 200), picture.SizeToParent());
+        // the content picker's canvas changes size: its 16:9 video image fits inside
+        var picker = WebPDFHelper.instance.WebPDFCanvas;
+        picker.GetComponent<RectTransform>().sizeDelta = new Vector2(400, 300);
+        picker.SendMessage("OnRectTransformDimensionsChange");
+        Assert.Equal(new Vector2(400, 225), WebPDFHelper.instance.videoPlayerRawImage.GetComponent<RectTransform>().sizeDelta);
     }
 
     [Fact]
