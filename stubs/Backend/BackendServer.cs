@@ -25,16 +25,18 @@ namespace StandIn.Backend
         private static HttpListener listener;
         private static JsonObject data;
         private static JsonObject remoteConfig;
-        private static string baseDir;
+        private static string baseDir, dataDir;
 
         public static string BaseUrl { get; private set; }
 
-        public static string Start()
+        /// <summary>Files under dataFolder/files are served too, before those shipped beside the server.</summary>
+        public static string Start(string dataFolder = null)
         {
             lock (sync)
             {
                 // (re)loads the seed data; a running server keeps its address
                 baseDir = Path.GetDirectoryName(typeof(BackendServer).Assembly.Location);
+                dataDir = dataFolder;
                 var seed = JsonNode.Parse(File.ReadAllText(Path.Combine(baseDir, "seed.json")));
                 data = seed["database"].DeepClone() as JsonObject;
                 remoteConfig = seed["remoteConfig"].DeepClone() as JsonObject;
@@ -302,8 +304,9 @@ namespace StandIn.Backend
 
         private static void ServeFile(HttpListenerContext ctx, string[] segments)
         {
-            string file = Path.Combine(new[] { baseDir, "files" }.Concat(segments).ToArray());
-            if (!File.Exists(file))
+            string file = new[] { dataDir, baseDir }.Where(dir => dir != null)
+                .Select(dir => Path.Combine(new[] { dir, "files" }.Concat(segments).ToArray())).FirstOrDefault(File.Exists);
+            if (file == null)
             {
                 Reply(ctx, 404, "text/plain", "Not found");
                 return;
