@@ -209,20 +209,19 @@ public class ContentTests : VenueTest
     [InlineData("https://venue.example/page", "toast", "Enter a valid URL.")]
     public void ContentPickerTellsUrlKindsApart(string typed, string outcome, string expected)
     {
-        // the backend serves what the Drive and Slides links turn into, and a real PDF over 7 MB: padding
-        // before the cross-reference table, whose offset moves with it
-        string files = Path.Combine(System.AppContext.BaseDirectory, "files");
-        string welcome = Path.Combine(files, "files.example/docs/welcome.pdf");
-        foreach (var served in new[] { "drive.google.com/uc", "docs.google.com/presentation/d/SLIDESID/export/pdf" })
-        {
-            Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(files, served)));
-            File.Copy(welcome, Path.Combine(files, served), true);
-        }
-        string pdf = File.ReadAllText(welcome, Encoding.Latin1), pad = "%" + new string('x', 7_400_000) + "\n";
-        int xref = pdf.IndexOf("xref");
+        // the link leads to a PDF that the backend serves from the test's data folder: the welcome PDF, or for
+        // big.pdf a real PDF over 7 MB (padding before the cross-reference table, whose offset moves with it)
+        var link = new System.Uri(outcome == "pdfURL" ? expected : typed);
+        string pdf = File.ReadAllText(Path.Combine(System.AppContext.BaseDirectory, "files/files.example/docs/welcome.pdf"), Encoding.Latin1);
         if (typed.EndsWith("big.pdf"))
-            File.WriteAllText(Path.Combine(files, "files.example/docs/big.pdf"),
-                pdf[..xref] + pad + pdf[xref..].Replace("startxref\n" + xref, "startxref\n" + (xref + pad.Length)), Encoding.Latin1);
+        {
+            string pad = "%" + new string('x', 7_400_000) + "\n";
+            int xref = pdf.IndexOf("xref");
+            pdf = pdf[..xref] + pad + pdf[xref..].Replace("startxref\n" + xref, "startxref\n" + (xref + pad.Length));
+        }
+        string served = Path.Combine(data, "files", link.Host + link.AbsolutePath);
+        Directory.CreateDirectory(Path.GetDirectoryName(served));
+        File.WriteAllText(served, pdf, Encoding.Latin1);
 
         PresentAndPick(typed);
         if (outcome == "toast")

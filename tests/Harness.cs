@@ -14,18 +14,22 @@ using Xunit;
 
 public abstract class VenueTest : IDisposable
 {
+    /// <summary>The test's own data folder: the program's persistent data, and files the backend serves from its files folder.</summary>
+    protected readonly string data = Directory.CreateTempSubdirectory("venue-test").FullName;
+
     protected VenueTest()
     {
-        BackendServer.Start();
+        BackendServer.Start(data);
         BackendAddress.Install();
         Engine.Reset();
-        Application.persistentDataPath = Directory.CreateTempSubdirectory("venue-test").FullName;
+        Application.persistentDataPath = data;
         Scenes.Register();
     }
 
     public void Dispose()
     {
         Engine.Reset();
+        Directory.Delete(data, true);
     }
 
     protected static string ActiveScene => SceneManager.GetActiveScene().name;
