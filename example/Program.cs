@@ -7,7 +7,6 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Threading;
 using StandIn.Backend;
@@ -22,7 +21,7 @@ static class Program
 {
     static void Main(string[] args)
     {
-        BackendServer.Start(Path.Combine(Application.persistentDataPath, "backend.json"));
+        BackendServer.Start(Application.persistentDataPath, keepDatabase: true);
         BackendAddress.Install();
         Engine.echo = true;
         Scenes.Register();

@@ -2,8 +2,8 @@
 // (sign in and out with a key, the voice token), the secure-token service, the IP lookup, the
 // remote-config settings and the file host. A small HTTP server on 127.0.0.1; the stand-ins where
 // requests leave the program rewrite https://HOST/PATH?QUERY to {BaseUrl}/HOST/PATH?QUERY, so the
-// first path segment names the service. Data is loaded from seed.json and kept in memory, or kept in
-// the database file the host names.
+// first path segment names the service. Data is loaded from seed.json and kept in memory, or in the
+// host's data folder.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -26,21 +26,21 @@ namespace StandIn.Backend
         private static HttpListener listener;
         private static JsonObject data;
         private static JsonObject remoteConfig;
-        private static string baseDir;
-        private static string databaseFile;
+        private static string baseDir, dataDir, databaseFile;
 
         public static string BaseUrl { get; private set; }
 
-        /// <summary>Starts with the seed data, or with the database the file holds from an earlier run and
-        /// then writes every change to it.</summary>
-        public static string Start(string databaseFile = null)
+        /// <summary>Files under dataFolder/files are served too, before those shipped beside the server. With
+        /// keepDatabase, the database is kept in dataFolder/backend.json: a later start goes on from it.</summary>
+        public static string Start(string dataFolder = null, bool keepDatabase = false)
         {
             lock (sync)
             {
                 // (re)loads the seed data; a running server keeps its address
                 baseDir = Path.GetDirectoryName(typeof(BackendServer).Assembly.Location);
+                dataDir = dataFolder;
                 var seed = JsonNode.Parse(File.ReadAllText(Path.Combine(baseDir, "seed.json")));
-                BackendServer.databaseFile = databaseFile;
+                databaseFile = keepDatabase ? Path.Combine(dataFolder, "backend.json") : null;
                 data = (databaseFile != null && File.Exists(databaseFile) ? JsonNode.Parse(File.ReadAllText(databaseFile)) : seed["database"].DeepClone()) as JsonObject;
                 remoteConfig = seed["remoteConfig"].DeepClone() as JsonObject;
                 if (listener != null)
@@ -310,8 +310,9 @@ namespace StandIn.Backend
 
         private static void ServeFile(HttpListenerContext ctx, string[] segments)
         {
-            string file = Path.Combine(new[] { baseDir, "files" }.Concat(segments).ToArray());
-            if (!File.Exists(file))
+            string file = new[] { dataDir, baseDir }.Where(dir => dir != null)
+                .Select(dir => Path.Combine(new[] { dir, "files" }.Concat(segments).ToArray())).FirstOrDefault(File.Exists);
+            if (file == null)
             {
                 Reply(ctx, 404, "text/plain", "Not found");
                 return;
@@ -342,7 +343,7 @@ namespace StandIn.Backend
         {
             if (databaseFile != null)
             {
-                Directory.CreateDirectory(Path.GetDirectoryName(databaseFile));
+                Directory.CreateDirectory(dataDir);
                 File.WriteAllText(databaseFile, data.ToJsonString());
             }
         }
