@@ -28,7 +28,7 @@ namespace UnityEngine
             old.destroyed = true;
         }
 
-        public Transform parent { get => parent_; set => SetParent(value, true); }
+        public Transform parent => parent_;
         public Transform root => parent_ == null ? this : parent_.root;
         public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
@@ -104,9 +104,8 @@ namespace UnityEngine
         }
         public Vector3 lossyScale => parent_ == null ? localScale : Vector3.Scale(parent_.lossyScale, localScale);
         public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
-        public Vector3 forward { get => rotation * Vector3.forward; set => rotation = Quaternion.LookRotation(value); }
+        public Vector3 forward => rotation * Vector3.forward;
         public Vector3 right => rotation * Vector3.right;
-        public Vector3 up => rotation * Vector3.up;
 
         public void Translate(Vector3 d, Space relativeTo = Space.Self) => position += relativeTo == Space.Self ? TransformDirection(d) : d;
         public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z));
