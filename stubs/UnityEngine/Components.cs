@@ -13,7 +13,7 @@ namespace UnityEngine
 
     public class BoxCollider : Collider
     {
-        public Vector3 center, size = Vector3.one;
+        public Vector3 size = Vector3.one;
     }
 
     public class CharacterController : Collider
@@ -96,8 +96,7 @@ namespace UnityEngine
     public class Sprite : Object
     {
         public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { texture = texture, rect = rect };
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { texture = texture };
     }
 
     public class Camera : Behaviour
@@ -161,31 +160,18 @@ namespace UnityEngine
         public void SetFloat(string name, float value, float dampTime, float deltaTime) =>
             SetFloat(name, dampTime <= 0 ? value : GetFloat(name) + (value - GetFloat(name)) * Mathf.Clamp01(deltaTime / dampTime));
         public float GetFloat(string name) => parameters.TryGetValue(name, out var v) && v is float f ? f : 0;
-        public void SetBool(string name, bool value) => parameters[name] = value;
-        public bool GetBool(string name) => parameters.TryGetValue(name, out var v) && v is bool b && b;
         // the animation clips are art that is not here: the state plays a blank placeholder clip
         public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layer) => new[] { new AnimatorClipInfo { clip = new AnimationClip() } };
     }
 
-    public class AudioClip : Object
-    {
-        public float length;
-    }
+    public class AudioClip : Object { }
 
     public class AudioSource : Behaviour
     {
         public AudioClip clip;
         public float volume = 1;
-        public bool isPlaying { get; private set; }
-        public void Play() => isPlaying = true;
+        public void Play() { }
         public void PlayDelayed(float delay) => Play();
-        public void Stop() => isPlaying = false;
-        public void Pause() => isPlaying = false;
-    }
-
-    public static class Microphone
-    {
-        public static string[] devices => new string[0];
     }
 
     public enum TextAnchor { MiddleCenter = 4 }

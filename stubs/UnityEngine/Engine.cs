@@ -14,7 +14,7 @@ namespace UnityEngine
     /// <summary>The host side of the engine stand-in: what the start program and the tests drive.</summary>
     public static class Engine
     {
-        class SceneInfo { public string name; public int buildIndex; }
+        class SceneInfo { public string name; }
         class Timer { public MonoBehaviour mb; public string method; public float at, repeat; }
         class Pending { public Object obj; public float at; }
 
@@ -36,8 +36,6 @@ namespace UnityEngine
         public static float frameTime = 0.02f;
         /// <summary>Every line logged, printed or opened, in order.</summary>
         public static readonly List<string> output = new List<string>();
-        /// <summary>Errors and exceptions logged.</summary>
-        public static readonly List<string> errors = new List<string>();
         /// <summary>Whether log lines are also written to the console.</summary>
         public static bool echo;
         public static bool quitRequested;
@@ -47,7 +45,6 @@ namespace UnityEngine
         internal static int NewObjectScene => buildingAsset ? Scene.AssetHandle : activeScene;
         internal static Scene ActiveScene => new Scene(activeScene);
         internal static string SceneName(int handle) => scenes.TryGetValue(handle, out var s) ? s.name : handle == Scene.DontDestroyHandle ? "DontDestroyOnLoad" : "";
-        internal static int SceneIndex(int handle) => scenes.TryGetValue(handle, out var s) ? s.buildIndex : -1;
 
         public static void Print(string line)
         {
@@ -93,7 +90,6 @@ namespace UnityEngine
             objects.Clear(); behaviours.Clear(); coroutines.Clear(); timers.Clear(); destroyQueue.Clear();
             sceneBuilders.Clear(); scenes.Clear(); resources.Clear();
             lock (output) output.Clear();
-            errors.Clear();
             pendingLoad = null; deferDepth = 0; activeScene = 0; quitRequested = false;
             while (context.queue.TryDequeue(out _)) { }
             Time.Reset();
@@ -498,7 +494,7 @@ namespace UnityEngine
                 scenes.Clear();
             }
             int handle = nextSceneHandle++;
-            scenes[handle] = new SceneInfo { name = sceneBuilders[index].name, buildIndex = index };
+            scenes[handle] = new SceneInfo { name = sceneBuilders[index].name };
             if (mode == LoadSceneMode.Single || activeScene == 0) activeScene = handle;
             Print($"[scene] {sceneBuilders[index].name}");
             int keep = activeScene;

@@ -57,7 +57,6 @@ namespace UnityEngine.UI
     public class Graphic : UIBehaviour
     {
         public Color color = Color.white;
-        public Material material;
     }
 
     public class MaskableGraphic : Graphic { }
@@ -144,14 +143,11 @@ namespace TMPro
     using UnityEngine;
     using UnityEngine.UI;
 
-    public enum TextAlignmentOptions { TopLeft = 257, Top = 258, Left = 513, Center = 514, Right = 516, BottomLeft = 1025 }
-
     public class TMP_Text : MaskableGraphic
     {
         protected string m_text = "";
         public virtual string text { get => m_text; set => m_text = value ?? ""; }
         public float fontSize = 36;
-        public TextAlignmentOptions alignment = TextAlignmentOptions.TopLeft;
         // An estimate: half the font size for each character of the longest line.
         public float preferredWidth => m_text.Split('\n').Max(l => l.Length) * fontSize * 0.5f;
         public float preferredHeight => m_text.Split('\n').Length * fontSize * 1.2f;
@@ -223,6 +219,5 @@ namespace TMPro
             get => current;
             set { if (value != current) { current = value; onValueChanged.Invoke(value); } }
         }
-        public void SetValueWithoutNotify(int v) => current = v;
     }
 }
