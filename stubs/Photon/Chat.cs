@@ -52,7 +52,6 @@ namespace Photon.Chat
         public int MessageLimit { get; set; }
         public bool UseBackgroundWorkerForSending { get; set; }
         public string ChatRegion { get; set; } = "EU";
-        public string AppId { get; private set; }
         public readonly Dictionary<string, ChatChannel> PublicChannels = new Dictionary<string, ChatChannel>();
 
         public ChatClient(IChatClientListener listener) { this.listener = listener; }
@@ -60,7 +59,6 @@ namespace Photon.Chat
         public bool Connect(string appId, string appVersion, AuthenticationValues authValues)
         {
             if (connected) return false;
-            AppId = appId;
             userId = authValues?.UserId ?? Guid.NewGuid().ToString();
             connected = true;
             ChatHost.clients.Add(this);

@@ -28,14 +28,7 @@ namespace Proyecto26
 
     public class RequestException : Exception
     {
-        public long StatusCode { get; }
-        public string ServerMessage { get; }
-
-        public RequestException(string message, long statusCode, string serverMessage) : base(message)
-        {
-            StatusCode = statusCode;
-            ServerMessage = serverMessage;
-        }
+        public RequestException(string message) : base(message) { }
     }
 
     public static class RestClient
@@ -56,7 +49,7 @@ namespace Proyecto26
             request.SendWebRequest().completed += _ =>
             {
                 string text = request.downloadHandler.text;
-                if (request.isNetworkError || request.isHttpError) promise.Reject(new RequestException(request.error, request.responseCode, text));
+                if (request.isNetworkError || request.isHttpError) promise.Reject(new RequestException(request.error));
                 else promise.Resolve(new ResponseHelper { Text = text });
                 request.Dispose();
             };
