@@ -381,7 +381,7 @@ namespace UnityEngine
             if (routine == null) return null;
             if (mb.destroyed || !mb.go.activeInHierarchy)
             {
-                Debug.LogError($"Coroutine couldn't be started because the the game object '{mb.name}' is inactive!");
+                Debug.LogError($"StartCoroutine on {mb.name}: the object is inactive");
                 return null;
             }
             var c = new Coroutine { owner = mb, routine = routine, methodName = name };
@@ -472,7 +472,7 @@ namespace UnityEngine
             int index = sceneBuilders.FindIndex(s => string.Equals(s.name, name, StringComparison.OrdinalIgnoreCase));
             if (index < 0)
             {
-                Debug.LogError($"Scene '{name}' couldn't be loaded because it has not been added to the build settings");
+                Debug.LogError($"LoadScene: no scene registered as '{name}'");
                 return;
             }
             pendingLoad = (index, mode);
@@ -480,7 +480,7 @@ namespace UnityEngine
 
         internal static void RequestLoad(int index, LoadSceneMode mode)
         {
-            if (index < 0 || index >= sceneBuilders.Count) Debug.LogError($"Scene with build index {index} couldn't be loaded");
+            if (index < 0 || index >= sceneBuilders.Count) Debug.LogError($"LoadScene: no scene registered at {index}");
             else pendingLoad = (index, mode);
         }
 
@@ -510,7 +510,7 @@ namespace UnityEngine
 
         internal static Object Clone(Object original, Transform parent, bool worldPositionStays, Vector3? position, Quaternion? rotation)
         {
-            if (original is null) throw new ArgumentException("The Object you want to instantiate is null.");
+            if (original is null) throw new ArgumentException("Instantiate: the original is null");
             GameObject srcRoot = original as GameObject ?? (original as Component)?.gameObject;
             if (srcRoot == null) return original;
             var map = new Dictionary<Object, Object>();

@@ -44,7 +44,7 @@ namespace UnityEngine
         {
             GameObject go = target as GameObject ?? (target as Component)?.gameObject;
             if (go == null) return;
-            if (go.transform.parent != null) Debug.LogWarning("DontDestroyOnLoad only works for root GameObjects or components on root GameObjects.");
+            if (go.transform.parent != null) Debug.LogWarning($"DontDestroyOnLoad: {go.name} is not a root object, not kept");
             else go.sceneHandle = Scene.DontDestroyHandle;
         }
 
@@ -131,7 +131,7 @@ namespace UnityEngine
             foreach (var mb in GetComponents<MonoBehaviour>())
                 received |= Engine.Call(mb, methodName, value);
             if (!received && options == SendMessageOptions.RequireReceiver)
-                Debug.LogError($"SendMessage {methodName} has no receiver!");
+                Debug.LogError($"SendMessage: nothing on {name} takes {methodName}");
         }
         public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
 
@@ -198,7 +198,7 @@ namespace UnityEngine
             var m = Engine.FindMethod(GetType(), methodName);
             if (m == null)
             {
-                Debug.LogError($"Coroutine '{methodName}' couldn't be started!");
+                Debug.LogError($"StartCoroutine: {GetType().Name} has no method {methodName}");
                 return null;
             }
             var routine = (IEnumerator)m.Invoke(this, m.GetParameters().Length == 0 ? null : new[] { value });
