@@ -174,7 +174,7 @@ namespace UnityEngine
         public void PlayDelayed(float delay) => Play();
     }
 
-    public enum TextAnchor { MiddleCenter = 4 }
+    public enum TextAnchor { MiddleCenter }
 
     public class GUIStyleState
     {

@@ -145,8 +145,8 @@ namespace UnityEngine
         public static void LogException(Exception e) => LogError(e.ToString());
     }
 
-    public enum RuntimePlatform { OSXPlayer = 1, WindowsPlayer = 2, Android = 11, LinuxPlayer = 13 }
-    public enum SystemLanguage { English = 10 }
+    public enum RuntimePlatform { OSXPlayer, WindowsPlayer, Android, LinuxPlayer }
+    public enum SystemLanguage { English }
     public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
 
     public static class Application
@@ -269,7 +269,7 @@ namespace UnityEngine
 
     public struct LayerMask
     {
-        static readonly List<string> layers = new List<string> { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI" };
+        static readonly List<string> layers = new List<string> { "Default" };
         public static int NameToLayer(string name)
         {
             int i = layers.IndexOf(name);
