@@ -71,7 +71,7 @@ namespace Photon.Pun
         {
             if (PhotonServer.state != PhotonServer.State.Disconnected)
             {
-                Debug.LogWarning("ConnectUsingSettings() failed. Can only connect while in state 'Disconnected'. Current state: " + PhotonServer.state);
+                Debug.LogWarning($"ConnectUsingSettings: already {PhotonServer.state}");
                 return false;
             }
             PhotonServer.state = PhotonServer.State.Connecting;
@@ -158,12 +158,12 @@ namespace Photon.Pun
         {
             if (CurrentRoom == null || PhotonServer.state != PhotonServer.State.Joined)
             {
-                Debug.LogError($"Failed to Instantiate prefab: {prefabName}. Client should be in a room. Current connectionStateDetailed: {PhotonServer.state}");
+                Debug.LogError($"Instantiate {prefabName}: not in a room");
                 return null;
             }
             if (!(Resources.Load(prefabName) is GameObject))
             {
-                Debug.LogError($"Failed to Instantiate prefab: {prefabName}. Verify the Prefab is in a Resources folder (and not in a subfolder)");
+                Debug.LogError($"Instantiate {prefabName}: no such prefab in Resources");
                 return null;
             }
             var spawn = new PhotonServer.Spawn { owner = LocalPlayer.ActorNumber, prefab = prefabName, position = position, rotation = rotation, group = group };
@@ -176,7 +176,7 @@ namespace Photon.Pun
             var spawn = CurrentRoom?.spawns.FirstOrDefault(s => s.go == targetGo && targetGo != null);
             if (spawn == null || spawn.owner != LocalPlayer.ActorNumber && !IsMasterClient)
             {
-                Debug.LogError("Failed to 'network-remove' GameObject. Client is neither owner nor MasterClient taking over for owner who left: " + targetGo);
+                Debug.LogError($"PhotonNetwork.Destroy {targetGo}: neither its owner nor the master client");
                 return;
             }
             CurrentRoom.spawns.Remove(spawn);
@@ -220,7 +220,7 @@ namespace Photon.Pun
         {
             if (OwnershipTransfer == OwnershipOption.Fixed)
             {
-                Debug.LogWarning($"Attempting to RequestOwnership of GameObject '{name}' viewId: {ViewID}, but PhotonView.OwnershipTransfer is set to Fixed.");
+                Debug.LogWarning($"RequestOwnership of {name}: its ownership is fixed");
                 return;
             }
             var r = PhotonNetwork.CurrentRoom;

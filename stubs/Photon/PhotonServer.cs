@@ -262,7 +262,7 @@ namespace Photon.Pun
         internal static bool CanSend(string method)
         {
             if (state == State.Joined) return true;
-            Debug.LogWarning($"RPCs can only be sent in rooms. Call of \"{method}\" gets executed locally only, if at all.");
+            Debug.LogWarning($"RPC {method}: not in a room, not sent");
             return false;
         }
 
@@ -293,7 +293,7 @@ namespace Photon.Pun
                     break;
                 }
             }
-            if (!found) Debug.LogError($"PhotonView with ID {view.ViewID} has no (non-static) method \"{method}\" marked with the [PunRPC](C#) property! Args: {string.Join(", ", args.Select(a => a?.GetType().Name ?? "null"))}");
+            if (!found) Debug.LogError($"RPC {method}: no [PunRPC] method on {view.name} takes ({string.Join(", ", args.Select(a => a?.GetType().Name ?? "null"))})");
         }
 
         // ---- the message pump ----
