@@ -51,7 +51,7 @@ namespace Photon.Chat
 
         public int MessageLimit { get; set; }
         public bool UseBackgroundWorkerForSending { get; set; }
-        public string ChatRegion { get; set; } = "EU";
+        public string ChatRegion { get; set; }
         public readonly Dictionary<string, ChatChannel> PublicChannels = new Dictionary<string, ChatChannel>();
 
         public ChatClient(IChatClientListener listener) { this.listener = listener; }

@@ -36,7 +36,7 @@ namespace Photon.Pun
     {
         public static ServerSettings PhotonServerSettings = new ServerSettings();
         public static bool AutomaticallySyncScene, UseAlternativeUdpPorts;
-        public static int SendRate = 30, SerializationRate = 10;
+        public static int SendRate, SerializationRate;
 
         static PhotonNetwork()
         {
@@ -44,8 +44,7 @@ namespace Photon.Pun
             {
                 PhotonServerSettings = new ServerSettings();
                 AutomaticallySyncScene = UseAlternativeUdpPorts = false;
-                SendRate = 30;
-                SerializationRate = 10;
+                SendRate = SerializationRate = 0;
             };
         }
 
@@ -125,7 +124,7 @@ namespace Photon.Pun
         /// messages wait until the scene is loaded.</summary>
         public static void LoadLevel(string levelName)
         {
-            if (AutomaticallySyncScene && IsMasterClient) CurrentRoom.CustomProperties["curScn"] = levelName;
+            if (AutomaticallySyncScene && IsMasterClient) CurrentRoom.CustomProperties["loadedScene"] = levelName;
             PhotonServer.pauseFrame = Time.frameCount;
             SceneManager.LoadScene(levelName);
         }
@@ -201,8 +200,6 @@ namespace Photon.Pun
         public ObservableSearch observableSearch = ObservableSearch.AutoFindAll;
         public List<Component> ObservedComponents = new List<Component>();
         internal int ownerActorNr;
-
-        public int ViewID { get; internal set; }
 
         /// <summary>The owning player; a scene view (no owner, or one who left) belongs to the master client.</summary>
         public Player Owner

@@ -36,7 +36,6 @@ namespace Photon.Pun
         internal static Player local;
         internal static Room room;
         internal static int pauseFrame = -1;
-        static int viewSeq;
         static Pump pump;
 
         /// <summary>Every RPC the local client sent, in order.</summary>
@@ -55,7 +54,6 @@ namespace Photon.Pun
             local = new Player { isLocal = true };
             room = null;
             pauseFrame = -1;
-            viewSeq = 0;
             pump = null;
         }
 
@@ -66,7 +64,7 @@ namespace Photon.Pun
         {
             var r = new Room(name, new RoomOptions { IsOpen = isOpen, IsVisible = isVisible, MaxPlayers = maxPlayers });
             rooms.Add(r);
-            if (scene != null) r.CustomProperties["curScn"] = scene;
+            if (scene != null) r.CustomProperties["loadedScene"] = scene;
             for (int i = 0; i < playerCount; i++) Enter(r, new Player { NickName = "Player " + (i + 1), UserId = Guid.NewGuid().ToString() });
             ListChanged(r, false);
             return r;
@@ -185,9 +183,9 @@ namespace Photon.Pun
                 var r = rooms.FirstOrDefault(x => x.Name == name);
                 short code = 0;
                 string message = null;
-                if (r == null && !create) (code, message) = (32758, "Game does not exist");
-                else if (r != null && !r.IsOpen) (code, message) = (32764, "Game closed");
-                else if (r != null && r.maxPlayers > 0 && r.PlayerCount >= r.maxPlayers) (code, message) = (32765, "Game full");
+                if (r == null && !create) (code, message) = (1, "no such room");
+                else if (r != null && !r.IsOpen) (code, message) = (2, "room closed");
+                else if (r != null && r.maxPlayers > 0 && r.PlayerCount >= r.maxPlayers) (code, message) = (3, "room full");
                 if (code != 0)
                 {
                     state = before;
@@ -199,7 +197,7 @@ namespace Photon.Pun
                 room = r;
                 state = State.Joined;
                 groups.Clear();
-                if (PhotonNetwork.AutomaticallySyncScene && r.masterActor != local.ActorNumber && r.CustomProperties["curScn"] is string scene)
+                if (PhotonNetwork.AutomaticallySyncScene && r.masterActor != local.ActorNumber && r.CustomProperties["loadedScene"] is string scene)
                     PhotonNetwork.LoadLevel(scene);
                 Callbacks(t => t.OnJoinedRoom());
                 foreach (var s in r.spawns.ToList()) Post(() => { if (room == r && r.spawns.Contains(s)) Create(s); });
@@ -239,7 +237,6 @@ namespace Photon.Pun
                 go = (GameObject)Object.Instantiate(Resources.Load(s.prefab) as GameObject, s.position, s.rotation);
                 foreach (var view in go.GetComponentsInChildren<PhotonView>(true))
                 {
-                    view.ViewID = s.owner * 1000 + viewSeq++ % 999 + 1;
                     view.ownerActorNr = s.owner;
                     view.Group = s.group;
                 }
@@ -303,7 +300,7 @@ namespace Photon.Pun
         {
             if (!pump)
             {
-                var go = new GameObject("PhotonMono");
+                var go = new GameObject("PhotonPump");
                 Object.DontDestroyOnLoad(go);
                 pump = go.AddComponent<Pump>();
             }

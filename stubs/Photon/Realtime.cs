@@ -26,7 +26,7 @@ namespace ExitGames.Client.Photon
         }
     }
 
-    public enum DebugLevel : byte { OFF = 0, ERROR = 1, ALL = 5 }
+    public enum DebugLevel : byte { OFF, ERROR, ALL }
 }
 
 namespace Photon.Realtime
