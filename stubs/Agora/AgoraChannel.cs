@@ -35,7 +35,7 @@ namespace agora_gaming_rtc
         bool Dead => released || engine.destroyed;
         int Set(Action action)
         {
-            if (Dead) return -7;
+            if (Dead) return -1;
             action();
             return 0;
         }
@@ -44,8 +44,8 @@ namespace agora_gaming_rtc
 
         public int JoinChannel(string token, string info, uint uid, ChannelMediaOptions channelMediaOptions)
         {
-            if (Dead) return -7;
-            if (entered) return -17;
+            if (Dead) return -1;
+            if (entered) return -1;
             entered = true;
             this.token = token;
             this.uid = uid == 0 ? AgoraHost.NewUid() : uid;
@@ -64,7 +64,7 @@ namespace agora_gaming_rtc
 
         public int LeaveChannel()
         {
-            if (Dead) return -7;
+            if (Dead) return -1;
             if (!entered) return 0;
             var stats = IRtcEngine.Stats(channelId, joined, joinedAt);
             entered = joined = published = false;
@@ -73,19 +73,19 @@ namespace agora_gaming_rtc
             return 0;
         }
 
-        /// <summary>Sends the local voice to this channel; refused (-5) while another channel of the engine has it.</summary>
+        /// <summary>Sends the local voice to this channel; refused (-1) while another channel of the engine has it.</summary>
         public int Publish()
         {
-            if (Dead) return -7;
-            if (engine.channels.Values.Any(c => c != this && c.published)) return -5;
+            if (Dead) return -1;
+            if (engine.channels.Values.Any(c => c != this && c.published)) return -1;
             published = true;
             return 0;
         }
 
         public int Unpublish()
         {
-            if (Dead) return -7;
-            if (!published) return -5;
+            if (Dead) return -1;
+            if (!published) return -1;
             published = false;
             return 0;
         }

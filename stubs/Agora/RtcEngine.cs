@@ -62,7 +62,7 @@ namespace agora_gaming_rtc
 
         internal int Set(Action action)
         {
-            if (destroyed) return -7;
+            if (destroyed) return -1;
             action();
             return 0;
         }
@@ -99,9 +99,9 @@ namespace agora_gaming_rtc
 
         int Join(string key, string name, uint id)
         {
-            if (destroyed) return -7;
-            if (string.IsNullOrEmpty(name)) return -2;
-            if (channel != null) return -17;
+            if (destroyed) return -1;
+            if (string.IsNullOrEmpty(name)) return -1;
+            if (channel != null) return -1;
             channel = name;
             token = key;
             uid = id == 0 ? AgoraHost.NewUid() : id;
@@ -127,7 +127,7 @@ namespace agora_gaming_rtc
 
         public int LeaveChannel()
         {
-            if (destroyed) return -7;
+            if (destroyed) return -1;
             if (channel == null) return 0;
             var stats = Stats(channel, joined, joinedAt);
             channel = null;
