@@ -15,7 +15,7 @@ namespace Photon.Pun
     public enum PunLogLevel { ErrorsOnly, Full }
     public enum RpcTarget { All, Others }
     public enum OwnershipOption { Fixed, Takeover }
-    public enum ViewSynchronization { Off, Unreliable }
+    public enum ViewSynchronization { Unreliable }
 
     [AttributeUsage(AttributeTargets.Method)]
     public class PunRPC : Attribute { }

@@ -25,8 +25,7 @@ namespace UnityEngine
     public class Material : Object
     {
         public Color color = Color.white;
-        public Texture mainTexture;
-        public Material(Material source) { color = source.color; mainTexture = source.mainTexture; }
+        public Material(Material source) { color = source.color; }
         public Material() { }
     }
 
@@ -138,7 +137,7 @@ namespace UnityEngine
         public void SetLODs(LOD[] value) => lods = value;
     }
 
-    public enum AnimatorCullingMode { AlwaysAnimate, CullUpdateTransforms, CullCompletely }
+    public enum AnimatorCullingMode { AlwaysAnimate }
 
     public struct AnimatorClipInfo
     {

@@ -147,7 +147,7 @@ namespace UnityEngine
 
     public enum RuntimePlatform { OSXPlayer, WindowsPlayer, Android, LinuxPlayer }
     public enum SystemLanguage { English }
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+    public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork }
 
     public static class Application
     {
@@ -178,8 +178,7 @@ namespace UnityEngine
 
     public struct Resolution
     {
-        public int width, height, refreshRate;
-        public override string ToString() => $"{width} x {height} @ {refreshRate}Hz";
+        public int width, height;
     }
 
     public static class Screen
@@ -189,8 +188,8 @@ namespace UnityEngine
         public static FullScreenMode fullScreenMode = FullScreenMode.FullScreenWindow;
         public static Resolution[] resolutions =
         {
-            new Resolution { width = 1280, height = 720, refreshRate = 60 },
-            new Resolution { width = 1920, height = 1080, refreshRate = 60 },
+            new Resolution { width = 1280, height = 720 },
+            new Resolution { width = 1920, height = 1080 },
         };
         public static void SetResolution(int w, int h, FullScreenMode mode)
         {
@@ -198,7 +197,7 @@ namespace UnityEngine
         }
     }
 
-    public enum CursorMode { Auto, ForceSoftware }
+    public enum CursorMode { Auto }
 
     public static class Cursor
     {
@@ -206,7 +205,7 @@ namespace UnityEngine
         public static void SetCursor(Texture2D texture, Vector2 hotspot, CursorMode mode) => current = texture;
     }
 
-    public enum ShadowQuality { Disable, HardOnly, All }
+    public enum ShadowQuality { Disable, All }
 
     public static class QualitySettings
     {

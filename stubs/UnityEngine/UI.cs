@@ -169,7 +169,6 @@ namespace TMPro
 
         public OnChangeEvent onValueChanged = new OnChangeEvent();
         public SubmitEvent onEndEdit = new SubmitEvent();
-        public SubmitEvent onSubmit = new SubmitEvent();
         public SelectionEvent onSelect = new SelectionEvent();
         public SelectionEvent onDeselect = new SelectionEvent();
         string current = "";
@@ -191,10 +190,7 @@ namespace TMPro
         void Update()
         {
             if (isFocused && (Input.GetKeyDown(KeyCode.Return) || Input.GetKeyDown(KeyCode.KeypadEnter)))
-            {
-                onSubmit.Invoke(current);
                 EndEdit();
-            }
         }
         void EndEdit()
         {
