@@ -15,7 +15,7 @@ namespace Photon.Pun
     public enum PunLogLevel { ErrorsOnly, Full }
     public enum RpcTarget { All, Others }
     public enum OwnershipOption { Fixed, Takeover }
-    public enum ViewSynchronization { Off, Unreliable }
+    public enum ViewSynchronization { Unreliable }
 
     [AttributeUsage(AttributeTargets.Method)]
     public class PunRPC : Attribute { }
@@ -36,7 +36,7 @@ namespace Photon.Pun
     {
         public static ServerSettings PhotonServerSettings = new ServerSettings();
         public static bool AutomaticallySyncScene, UseAlternativeUdpPorts;
-        public static int SendRate = 30, SerializationRate = 10;
+        public static int SendRate, SerializationRate;
 
         static PhotonNetwork()
         {
@@ -44,8 +44,7 @@ namespace Photon.Pun
             {
                 PhotonServerSettings = new ServerSettings();
                 AutomaticallySyncScene = UseAlternativeUdpPorts = false;
-                SendRate = 30;
-                SerializationRate = 10;
+                SendRate = SerializationRate = 0;
             };
         }
 
@@ -71,7 +70,7 @@ namespace Photon.Pun
         {
             if (PhotonServer.state != PhotonServer.State.Disconnected)
             {
-                Debug.LogWarning("ConnectUsingSettings() failed. Can only connect while in state 'Disconnected'. Current state: " + PhotonServer.state);
+                Debug.LogWarning($"ConnectUsingSettings: already {PhotonServer.state}");
                 return false;
             }
             PhotonServer.state = PhotonServer.State.Connecting;
@@ -125,7 +124,7 @@ namespace Photon.Pun
         /// messages wait until the scene is loaded.</summary>
         public static void LoadLevel(string levelName)
         {
-            if (AutomaticallySyncScene && IsMasterClient) CurrentRoom.CustomProperties["curScn"] = levelName;
+            if (AutomaticallySyncScene && IsMasterClient) CurrentRoom.CustomProperties["loadedScene"] = levelName;
             PhotonServer.pauseFrame = Time.frameCount;
             SceneManager.LoadScene(levelName);
         }
@@ -158,12 +157,12 @@ namespace Photon.Pun
         {
             if (CurrentRoom == null || PhotonServer.state != PhotonServer.State.Joined)
             {
-                Debug.LogError($"Failed to Instantiate prefab: {prefabName}. Client should be in a room. Current connectionStateDetailed: {PhotonServer.state}");
+                Debug.LogError($"Instantiate {prefabName}: not in a room");
                 return null;
             }
             if (!(Resources.Load(prefabName) is GameObject))
             {
-                Debug.LogError($"Failed to Instantiate prefab: {prefabName}. Verify the Prefab is in a Resources folder (and not in a subfolder)");
+                Debug.LogError($"Instantiate {prefabName}: no such prefab in Resources");
                 return null;
             }
             var spawn = new PhotonServer.Spawn { owner = LocalPlayer.ActorNumber, prefab = prefabName, position = position, rotation = rotation, group = group };
@@ -176,7 +175,7 @@ namespace Photon.Pun
             var spawn = CurrentRoom?.spawns.FirstOrDefault(s => s.go == targetGo && targetGo != null);
             if (spawn == null || spawn.owner != LocalPlayer.ActorNumber && !IsMasterClient)
             {
-                Debug.LogError("Failed to 'network-remove' GameObject. Client is neither owner nor MasterClient taking over for owner who left: " + targetGo);
+                Debug.LogError($"PhotonNetwork.Destroy {targetGo}: neither its owner nor the master client");
                 return;
             }
             CurrentRoom.spawns.Remove(spawn);
@@ -202,8 +201,6 @@ namespace Photon.Pun
         public List<Component> ObservedComponents = new List<Component>();
         internal int ownerActorNr;
 
-        public int ViewID { get; internal set; }
-
         /// <summary>The owning player; a scene view (no owner, or one who left) belongs to the master client.</summary>
         public Player Owner
         {
@@ -220,7 +217,7 @@ namespace Photon.Pun
         {
             if (OwnershipTransfer == OwnershipOption.Fixed)
             {
-                Debug.LogWarning($"Attempting to RequestOwnership of GameObject '{name}' viewId: {ViewID}, but PhotonView.OwnershipTransfer is set to Fixed.");
+                Debug.LogWarning($"RequestOwnership of {name}: its ownership is fixed");
                 return;
             }
             var r = PhotonNetwork.CurrentRoom;

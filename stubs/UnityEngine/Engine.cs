@@ -14,7 +14,7 @@ namespace UnityEngine
     /// <summary>The host side of the engine stand-in: what the start program and the tests drive.</summary>
     public static class Engine
     {
-        class SceneInfo { public string name; public int buildIndex; }
+        class SceneInfo { public string name; }
         class Timer { public MonoBehaviour mb; public string method; public float at, repeat; }
         class Pending { public Object obj; public float at; }
 
@@ -36,8 +36,6 @@ namespace UnityEngine
         public static float frameTime = 0.02f;
         /// <summary>Every line logged, printed or opened, in order.</summary>
         public static readonly List<string> output = new List<string>();
-        /// <summary>Errors and exceptions logged.</summary>
-        public static readonly List<string> errors = new List<string>();
         /// <summary>Whether log lines are also written to the console.</summary>
         public static bool echo;
         public static bool quitRequested;
@@ -47,7 +45,6 @@ namespace UnityEngine
         internal static int NewObjectScene => buildingAsset ? Scene.AssetHandle : activeScene;
         internal static Scene ActiveScene => new Scene(activeScene);
         internal static string SceneName(int handle) => scenes.TryGetValue(handle, out var s) ? s.name : handle == Scene.DontDestroyHandle ? "DontDestroyOnLoad" : "";
-        internal static int SceneIndex(int handle) => scenes.TryGetValue(handle, out var s) ? s.buildIndex : -1;
 
         public static void Print(string line)
         {
@@ -93,7 +90,6 @@ namespace UnityEngine
             objects.Clear(); behaviours.Clear(); coroutines.Clear(); timers.Clear(); destroyQueue.Clear();
             sceneBuilders.Clear(); scenes.Clear(); resources.Clear();
             lock (output) output.Clear();
-            errors.Clear();
             pendingLoad = null; deferDepth = 0; activeScene = 0; quitRequested = false;
             while (context.queue.TryDequeue(out _)) { }
             Time.Reset();
@@ -385,7 +381,7 @@ namespace UnityEngine
             if (routine == null) return null;
             if (mb.destroyed || !mb.go.activeInHierarchy)
             {
-                Debug.LogError($"Coroutine couldn't be started because the the game object '{mb.name}' is inactive!");
+                Debug.LogError($"StartCoroutine on {mb.name}: the object is inactive");
                 return null;
             }
             var c = new Coroutine { owner = mb, routine = routine, methodName = name };
@@ -476,7 +472,7 @@ namespace UnityEngine
             int index = sceneBuilders.FindIndex(s => string.Equals(s.name, name, StringComparison.OrdinalIgnoreCase));
             if (index < 0)
             {
-                Debug.LogError($"Scene '{name}' couldn't be loaded because it has not been added to the build settings");
+                Debug.LogError($"LoadScene: no scene registered as '{name}'");
                 return;
             }
             pendingLoad = (index, mode);
@@ -484,7 +480,7 @@ namespace UnityEngine
 
         internal static void RequestLoad(int index, LoadSceneMode mode)
         {
-            if (index < 0 || index >= sceneBuilders.Count) Debug.LogError($"Scene with build index {index} couldn't be loaded");
+            if (index < 0 || index >= sceneBuilders.Count) Debug.LogError($"LoadScene: no scene registered at {index}");
             else pendingLoad = (index, mode);
         }
 
@@ -498,7 +494,7 @@ namespace UnityEngine
                 scenes.Clear();
             }
             int handle = nextSceneHandle++;
-            scenes[handle] = new SceneInfo { name = sceneBuilders[index].name, buildIndex = index };
+            scenes[handle] = new SceneInfo { name = sceneBuilders[index].name };
             if (mode == LoadSceneMode.Single || activeScene == 0) activeScene = handle;
             Print($"[scene] {sceneBuilders[index].name}");
             int keep = activeScene;
@@ -514,7 +510,7 @@ namespace UnityEngine
 
         internal static Object Clone(Object original, Transform parent, bool worldPositionStays, Vector3? position, Quaternion? rotation)
         {
-            if (original is null) throw new ArgumentException("The Object you want to instantiate is null.");
+            if (original is null) throw new ArgumentException("Instantiate: the original is null");
             GameObject srcRoot = original as GameObject ?? (original as Component)?.gameObject;
             if (srcRoot == null) return original;
             var map = new Dictionary<Object, Object>();
