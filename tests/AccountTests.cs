@@ -94,6 +94,7 @@ public class AccountTests : VenueTest
         SignIn("MEMBER-KEY-1");
         Assert.Equal("Welcome back!", Toast);
         Assert.Equal("Alex", Users.GetFirstName());
+        Assert.False(Users.isUserAdmin());
         Assert.NotEqual("", ObscuredPrefs.GetString("RefreshToken"));
     }
 
@@ -157,6 +158,7 @@ public class AccountTests : VenueTest
         Click("NextButton");
         Until(() => ActiveScene == "StagingScene");
         Assert.Equal("Kim Ng", Users.GetNickName());
+        Assert.False(Users.isUserAdmin());
 
         Restart();
         LaunchPassword("PasswordScene");
