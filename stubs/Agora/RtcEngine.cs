@@ -57,7 +57,7 @@ namespace agora_gaming_rtc
             AgoraHost.engine = null;
         }
 
-        public static string GetSdkVersion() => "3.0.1";
+        public static string GetSdkVersion() => "stand-in";
         public static string GetErrorDescription(int code) => "error " + code;
 
         internal int Set(Action action)
