@@ -150,10 +150,8 @@ public static partial class Scenes
         sc.nextSlideButton = Button("NextSlideButton", c, pdf.ShowNextSlide).gameObject;
         sc.prevSlideButton = Button("PrevSlideButton", c, pdf.ShowPreviousSlide).gameObject;
         sc.editContentButton = Button("EditContentButton", c, web.Show).gameObject;
-        sc.playVideoButton = Button("PlayVideoButton", c, yt.PlayVideoClicked).gameObject;
-        sc.playVideoButton.GetComponent<Button>().onClick.AddListener(() => sc.ShowVideoControls(false));
-        sc.pauseVideoButton = Button("PauseVideoButton", c, yt.PauseVideoClicked).gameObject;
-        sc.pauseVideoButton.GetComponent<Button>().onClick.AddListener(() => sc.ShowVideoControls());
+        sc.playVideoButton = Button("PlayVideoButton", c, () => { yt.PlayVideoClicked(); sc.ShowVideoControls(false); }).gameObject;
+        sc.pauseVideoButton = Button("PauseVideoButton", c, () => { yt.PauseVideoClicked(); sc.ShowVideoControls(); }).gameObject;
         yt.videoSlider = Child<Slider>("VideoSlider", c);
         yt.videoSlider.gameObject.AddComponent<VideoSliderHelper>();
         yt.videoSlider.onValueChanged.AddListener(_ => yt.OnVideoSliderScrubbed());

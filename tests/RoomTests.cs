@@ -67,24 +67,21 @@ public class RoomTests : VenueTest
         Click("NextAvatarButton");
         Engine.Run(0.5f);
         Click("NextAvatarButton");
-        string picked = Avatar();
-        Go();
-        Arrive(Scenes.Venue);
-        Assert.Equal(picked, Me.name);
-
-        Click("BackButton");
-        Until(() => ActiveScene == "StagingScene");
-        Engine.Step();
-        Assert.Equal(picked, Avatar());
+        GoAndBackWith(Avatar());
         Click("SuggestAvatarButton");
-        string suggested = Avatar();
-        Go();
-        Arrive(Scenes.Venue);
-        Assert.Equal(suggested, Me.name);
-        Click("BackButton");
-        Until(() => ActiveScene == "StagingScene");
-        Engine.Step();
-        Assert.Equal(suggested, Avatar());
+        GoAndBackWith(Avatar());
+
+        // the avatar shown is the one spawned, and staging shows it again on coming back
+        void GoAndBackWith(string avatar)
+        {
+            Go();
+            Arrive(Scenes.Venue);
+            Assert.Equal(avatar, Me.name);
+            Click("BackButton");
+            Until(() => ActiveScene == "StagingScene");
+            Engine.Step();
+            Assert.Equal(avatar, Avatar());
+        }
     }
 
     [Fact]
