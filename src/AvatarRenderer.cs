@@ -112,7 +112,6 @@ public class AvatarRenderer : MonoBehaviour
 
     public void ShowHelp(bool state)
     {
-        state = !helpShown;
         helpShown = state;
         helpContent.SetActive(state);
     }

@@ -64,6 +64,15 @@ public class RoomTests : VenueTest
     {
         SignIn("MEMBER-KEY-1");
         Assert.DoesNotContain("", AppManager.avatarNames);
+        // Escape hides the help that the first visit shows, and keeps it hidden
+        Engine.Step();
+        Assert.NotNull(GameObject.Find("AvatarHelp"));
+        for (int i = 0; i < 2; i++)
+        {
+            Input.Tap(KeyCode.Escape);
+            Engine.Step();
+            Assert.Null(GameObject.Find("AvatarHelp"));
+        }
         Click("NextAvatarButton");
         Engine.Run(0.5f);
         Click("NextAvatarButton");
