@@ -30,7 +30,7 @@ public class InputFieldValidator : MonoBehaviour
         // properly formatted input
         // enforce single line
         if (enforceSingleLine) {
-            inputString = inputString.Trim();
+            inputString = inputString.Replace("\r", "").Replace("\n", "");
         }
 
         myInputField.text = inputString;

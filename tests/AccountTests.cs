@@ -128,6 +128,8 @@ public class AccountTests : VenueTest
         Enter("LastNameInput", "Lim Wei");
         Assert.Equal("Jo-Ann", Find("FirstNameInput").GetComponent<TMP_InputField>().text);
         Assert.Equal("Lim", Find("LastNameInput").GetComponent<TMP_InputField>().text);
+        Type("OrgInput", "Example ");
+        Assert.Equal("Example ", Find("OrgInput").GetComponent<TMP_InputField>().text);
         Enter("OrgInput", "Example School");
         Find("CategoryDropdown").GetComponent<TMP_Dropdown>().value = 2;
         Click("CreateAccountButton");
