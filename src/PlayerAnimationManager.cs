@@ -362,6 +362,7 @@ public class PlayerAnimationManager : MonoBehaviour {
             SwitchToThirdPerson();
         }
         else {
+            if (isSeatedCam) { SwitchToThirdPerson(); }
             animator.SetInteger("State", 0);
         }
         animator.applyRootMotion = false;
@@ -382,6 +383,7 @@ public class PlayerAnimationManager : MonoBehaviour {
                 SwitchToThirdPerson();
             }
             else {
+                if (isSeatedCam) { SwitchToThirdPerson(); }
                 animator.SetInteger("State", 0);
             }
             animator.applyRootMotion = false;
@@ -409,7 +411,7 @@ public class PlayerAnimationManager : MonoBehaviour {
         }
 
         if (v > 0.5f && animator.GetInteger("State") != 0) {
-            if (animator.GetInteger("State") == 13) {
+            if (animator.GetInteger("State") == 13 || isSeatedCam) {
                 SwitchToThirdPerson();
             }
             animator.SetInteger("State", 0);
@@ -446,7 +448,7 @@ public class PlayerAnimationManager : MonoBehaviour {
 
         //STANDUP
         if (Input.GetKeyDown(KeyCode.Alpha0) || Input.GetKeyUp(KeyCode.Keypad0)) {
-            if (animator.GetInteger("State") == 13) {
+            if (animator.GetInteger("State") == 13 || isSeatedCam) {
                 SwitchToThirdPerson();
             }
             animator.SetInteger("State", 0);
@@ -454,7 +456,7 @@ public class PlayerAnimationManager : MonoBehaviour {
         }
 
         //Can't dance while sitting down
-        if (animator.GetInteger("State") == 13) { return; }
+        if (animator.GetInteger("State") == 13 || isSeatedCam) { return; }
 
         //ACTIONS
         if (Input.GetKeyDown(KeyCode.Alpha2) || Input.GetKeyDown(KeyCode.Keypad2)) {

@@ -246,6 +246,28 @@ public class AroundTests : VenueTest
         Engine.Run(1.5f);
         Near(Find("BenchSeat").transform.position, Player.transform.position);
         Assert.Equal(13, PlayerAnimator.GetInteger("State"));
+
+        // a seat with a pose of its own: no dancing on it, and Zero, walking off or a teleport stands up to the third-person camera
+        Find("Bench").GetComponent<GenericSeatHelper>().targetAnimState = 14;
+        var standUps = new System.Action[]
+        {
+            () => UnityEngine.Input.Tap(KeyCode.Alpha0),
+            () => UnityEngine.Input.SetAxis("Vertical", 1),
+            () => Click("GardenLocationButton"),
+        };
+        foreach (var standUp in standUps)
+        {
+            DoubleClick("Bench");
+            Engine.Run(1.5f);
+            UnityEngine.Input.Tap(KeyCode.Alpha3);
+            Engine.Run(0.6f);
+            Assert.Equal(14, PlayerAnimator.GetInteger("State"));
+            standUp();
+            Engine.Steps(3);
+            Assert.Equal(0, PlayerAnimator.GetInteger("State"));
+            Assert.Equal(3, CameraController.instance.desiredDistance);
+            UnityEngine.Input.SetAxis("Vertical", 0);
+        }
     }
 
     [Fact]
