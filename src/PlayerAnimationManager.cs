@@ -58,7 +58,7 @@ public class PlayerAnimationManager : MonoBehaviour {
     void Start() {
         myRenderers = GetComponentsInChildren<Renderer>();
         animator = GetComponent<Animator>();
-        animator.cullingMode = AnimatorCullingMode.AlwaysAnimate;
+        if (animator) { animator.cullingMode = AnimatorCullingMode.AlwaysAnimate; }
         if (!animator) {
             Debug.LogError("Animator is missing from player!", this);
         }

@@ -100,7 +100,7 @@ public class PlayerInitScript : MonoBehaviourPunCallbacks
 				
 				StartCoroutine(AddToPosAudioHelperWithDelay());
 
-				float markerY = EnvSceneReferences.instance.otherMarkerScale;
+				float markerY = EnvSceneReferences.instance != null ? EnvSceneReferences.instance.otherMarkerScale : 1;
 				GameObject otherPlayerNavMarker = Instantiate(AppManager.instance.otherPlayerMarkerPrefab);
 				otherPlayerNavMarker.transform.SetParent(transform, false);
 				otherPlayerNavMarker.transform.localPosition = new Vector3(0f, 49f, 0f);
