@@ -93,8 +93,10 @@ public class PDFScreenHelper : MonoBehaviourPunCallbacks
             {
                 ToastManager.instance.ShowToast("Downloading new PDF");
                 PDFDownloading = true;
-                StartCoroutine(DownloadFileFromWWW(url.Trim()));
-                StartCoroutine(KillDownloadWithDelay());
+                StopCoroutine("DownloadFileFromWWW");
+                StopCoroutine("KillDownloadWithDelay");
+                StartCoroutine("DownloadFileFromWWW", url.Trim());
+                StartCoroutine("KillDownloadWithDelay");
             }
             pdfURLCached = url;
         }
@@ -215,8 +217,10 @@ public class PDFScreenHelper : MonoBehaviourPunCallbacks
             {
                 ToastManager.instance.ShowToast("Downloading new PDF");
                 PDFDownloading = true;
-                StartCoroutine(DownloadFileFromWWW(url.Trim()));
-                StartCoroutine(KillDownloadWithDelay());
+                StopCoroutine("DownloadFileFromWWW");
+                StopCoroutine("KillDownloadWithDelay");
+                StartCoroutine("DownloadFileFromWWW", url.Trim());
+                StartCoroutine("KillDownloadWithDelay");
             }
             pdfURLCached = url;
         }
@@ -281,6 +285,8 @@ public class PDFScreenHelper : MonoBehaviourPunCallbacks
         cancelDownload = false;
         PDFDownloadError = false;
 
+        if (www != null)
+            www.Dispose();
         www = new PDFWebRequest(thisURL);
         www.SendWebRequest();
 

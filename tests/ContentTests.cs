@@ -199,6 +199,27 @@ public class ContentTests : VenueTest
         Assert.Equal(1, RoomProps["pdf"]);
     }
 
+    [Fact]
+    public void EachNewPdfLinkIsDownloadedInFull()
+    {
+        EnterVenue();
+        var room = PhotonNetwork.CurrentRoom;
+        room.SetCustomProperties(new Hashtable { { "pdfURL", WelcomePdf } });
+        float linked = Time.realtimeSinceStartup;
+        Engine.Step();
+
+        // the link changes while the first download runs: the second one loads, and nothing fails
+        int logged = Engine.output.Count;
+        room.SetCustomProperties(new Hashtable { { "pdfURL", WelcomePdf + "?v=2" }, { "pdf", 1 } });
+        Until(() => MainScreen.currentPage == 1);
+        Assert.DoesNotContain(Engine.output.Skip(logged), line => line.Contains("Exception"));
+
+        // another link as the first link's minute ends: its download isn't cut off as timed out
+        Until(() => Time.realtimeSinceStartup >= linked + 59.99f, 61);
+        room.SetCustomProperties(new Hashtable { { "pdfURL", WelcomePdf + "?v=3" }, { "pdf", 2 } });
+        Until(() => MainScreen.currentPage == 2);
+    }
+
     [Theory]
     [InlineData("https://drive.google.com/file/d/DRIVEID/view?usp=sharing", "pdfURL", "https://drive.google.com/uc?export=download&id=DRIVEID")]
     [InlineData("https://docs.google.com/presentation/d/SLIDESID/edit#slide=id.p", "pdfURL", "https://docs.google.com/presentation/d/SLIDESID/export/pdf")]
