@@ -107,7 +107,7 @@ public class GARRANEXSoundManager : MonoBehaviour
 				//hack to take care of the h>v condition
 				//this is to fix the instructor joins in while audio is low 
 				//he may not be able to hear it if we fix it at this very low point
-				highVolumeTarget = Mathf.Min(v, highVolumeTarget);
+				highVolumeTarget = v;
 
 				isMuted = false;
 				if (v < float.Epsilon)

@@ -340,9 +340,18 @@ public class ContentTests : VenueTest
         Assert.False(radio.isPlayback);
         Assert.True(sound.backgroundAudioSource.volume < 0.0001f);
 
-        Find("MusicVolumeSlider").GetComponent<UnityEngine.UI.Slider>().value = 0.1f;
+        var slider = Find("MusicVolumeSlider").GetComponent<UnityEngine.UI.Slider>();
+        slider.value = 0.1f;
         Assert.Equal(0.06f, sound.backgroundAudioSource.volume);
         Assert.False(sound.isMuted);
+
+        // lowered to almost nothing and raised again: after push to talk the music comes back to the raised volume
+        slider.value = 0.001f;
+        slider.value = 0.05f;
+        Input.Press(KeyCode.Space);
+        Engine.Run(1);
+        Input.Release(KeyCode.Space);
+        Until(() => sound.backgroundAudioSource.volume > 0.049f);
     }
 
     [Fact]
