@@ -500,6 +500,8 @@ public class AgoraVoiceHelper : MonoBehaviourPunCallbacks
                     EnvUIHelper.instance.AgoraOut();
                 }
                 IRtcEngine.Destroy();
+                mRtcEngine = null;
+                return;
             }
             if(mRtcEngine == null) //If mRtcEngine is missing for some reason
             {
