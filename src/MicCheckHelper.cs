@@ -28,6 +28,7 @@ public class MicCheckHelper : MonoBehaviour
 
             if (mRtcEngine != null) {
                 IRtcEngine.Destroy();
+                mRtcEngine = null;
             }
 
             return true;
@@ -39,6 +40,9 @@ public class MicCheckHelper : MonoBehaviour
     }
 
     bool IsMicConnected() {
+        if (mRtcEngine == null) {
+            Start();
+        }
         audioRecDeviceManager = mRtcEngine.GetAudioRecordingDeviceManager();
         audioRecDeviceManager.CreateAAudioRecordingDeviceManager();
         if(audioRecDeviceManager.GetAudioRecordingDeviceCount() > 0)
