@@ -675,7 +675,6 @@ public class AgoraVoiceHelper : MonoBehaviourPunCallbacks
             if(ret == 0)
             {
                 publishingToThisChannel = "";
-                return;
             }
         }
         //Publish to current channel
