@@ -310,7 +310,7 @@ public class ScreenControlsHelper : MonoBehaviourPunCallbacks
             var presenter = (string)PhotonNetwork.CurrentRoom.CustomProperties["pres"];
             var strArray = presenter.Split(',');
             int pNum = -1;
-            int.TryParse(strArray[1], out pNum);
+            int.TryParse(strArray[strArray.Length - 1], out pNum);
             if (pNum>=0 && PhotonNetwork.CurrentRoom.GetPlayer(pNum) == null)
             {
                 // the previous presenter left the room. make it vacant
