@@ -500,6 +500,8 @@ public class AgoraVoiceHelper : MonoBehaviourPunCallbacks
                     EnvUIHelper.instance.AgoraOut();
                 }
                 IRtcEngine.Destroy();
+                mRtcEngine = null;
+                return;
             }
             if(mRtcEngine == null) //If mRtcEngine is missing for some reason
             {
@@ -673,7 +675,6 @@ public class AgoraVoiceHelper : MonoBehaviourPunCallbacks
             if(ret == 0)
             {
                 publishingToThisChannel = "";
-                return;
             }
         }
         //Publish to current channel

@@ -199,6 +199,27 @@ public class ContentTests : VenueTest
         Assert.Equal(1, RoomProps["pdf"]);
     }
 
+    [Fact]
+    public void EachNewPdfLinkIsDownloadedInFull()
+    {
+        EnterVenue();
+        var room = PhotonNetwork.CurrentRoom;
+        room.SetCustomProperties(new Hashtable { { "pdfURL", WelcomePdf } });
+        float linked = Time.realtimeSinceStartup;
+        Engine.Step();
+
+        // the link changes while the first download runs: the second one loads, and nothing fails
+        int logged = Engine.output.Count;
+        room.SetCustomProperties(new Hashtable { { "pdfURL", WelcomePdf + "?v=2" }, { "pdf", 1 } });
+        Until(() => MainScreen.currentPage == 1);
+        Assert.DoesNotContain(Engine.output.Skip(logged), line => line.Contains("Exception"));
+
+        // another link as the first link's minute ends: its download isn't cut off as timed out
+        Until(() => Time.realtimeSinceStartup >= linked + 59.99f, 61);
+        room.SetCustomProperties(new Hashtable { { "pdfURL", WelcomePdf + "?v=3" }, { "pdf", 2 } });
+        Until(() => MainScreen.currentPage == 2);
+    }
+
     [Theory]
     [InlineData("https://drive.google.com/file/d/DRIVEID/view?usp=sharing", "pdfURL", "https://drive.google.com/uc?export=download&id=DRIVEID")]
     [InlineData("https://docs.google.com/presentation/d/SLIDESID/edit#slide=id.p", "pdfURL", "https://docs.google.com/presentation/d/SLIDESID/export/pdf")]
@@ -319,9 +340,18 @@ public class ContentTests : VenueTest
         Assert.False(radio.isPlayback);
         Assert.True(sound.backgroundAudioSource.volume < 0.0001f);
 
-        Find("MusicVolumeSlider").GetComponent<UnityEngine.UI.Slider>().value = 0.1f;
+        var slider = Find("MusicVolumeSlider").GetComponent<UnityEngine.UI.Slider>();
+        slider.value = 0.1f;
         Assert.Equal(0.06f, sound.backgroundAudioSource.volume);
         Assert.False(sound.isMuted);
+
+        // lowered to almost nothing and raised again: after push to talk the music comes back to the raised volume
+        slider.value = 0.001f;
+        slider.value = 0.05f;
+        Input.Press(KeyCode.Space);
+        Engine.Run(1);
+        Input.Release(KeyCode.Space);
+        Until(() => sound.backgroundAudioSource.volume > 0.049f);
     }
 
     [Fact]
