@@ -134,6 +134,8 @@ public class RoomSwitcher : MonoBehaviourPunCallbacks
 
 		if (PhotonNetwork.CurrentRoom != null)
 			PhotonNetwork.LeaveRoom(false);
+		else
+			SceneManager.LoadScene(sceneName);
 	}
 
 
@@ -449,7 +451,7 @@ public class RoomSwitcher : MonoBehaviourPunCallbacks
 	void CachePrevSceneRoom()
 	{
 		prevSceneName = SceneManager.GetActiveScene().name;
-		prevRoomName = PhotonNetwork.CurrentRoom.Name;
+		prevRoomName = PhotonNetwork.CurrentRoom?.Name;
 	}
 
 	void SetCurrentPosRot()

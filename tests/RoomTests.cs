@@ -136,6 +136,10 @@ public class RoomTests : VenueTest
         Assert.Equal(Scenes.Venue, ActiveScene);
         Assert.Null(Me.GetComponent<PhotonView>());
         Assert.True(Find("ObserverModeLabel").activeSelf);
+
+        Enter("HallPortal");
+        ClickCallToAction();
+        Until(() => ActiveScene == Scenes.Hall && PlayerAnimationManager.instance != null);
     }
 
     [Fact]
