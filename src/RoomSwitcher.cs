@@ -231,7 +231,7 @@ public class RoomSwitcher : MonoBehaviourPunCallbacks
 				LoadingIndicator.instance.ShowLoadingIndicator(false, true);
 				ToastManager.instance.showToast($"Too many concurrent users. Try later. {roomOccupancy}:{maxPerRoom}");
 				LoadingIndicator.instance.ShowLoadingIndicator(false, true);
-				isBusy = false;
+				ResetToPrevRoomScene();
 				return;
 			}
 
@@ -271,7 +271,7 @@ public class RoomSwitcher : MonoBehaviourPunCallbacks
 		else {
 			ToastManager.instance.showToast($"Something went wrong joining {roomName}");
 			LoadingIndicator.instance.ShowLoadingIndicator(false, true);
-			isBusy = false;
+			ResetToPrevRoomScene();
 		}
 	}
 

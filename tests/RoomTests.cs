@@ -308,6 +308,8 @@ public class RoomTests : VenueTest
         Until(() => Toast == "Too many concurrent users. Try later. 2:2");
         Assert.Equal(Scenes.Venue, ActiveScene);
         Assert.NotEqual("Hall", Room);
+        Arrive(Scenes.Venue);
+        Assert.Equal("MainCourtDemo", Room);
     }
 
     [Fact]
