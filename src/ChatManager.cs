@@ -658,7 +658,7 @@ public class ChatManager : MonoBehaviour, IChatClientListener
     }
 
     /// <summary>
-    /// The callback runs from OnDisconnected when a client exists, otherwise at once.
+    /// The callback runs at once: Deactivate stops the service loop, so OnDisconnected would not come.
     /// </summary>
     public void DisconnectChat(Action callback=null,bool alsoDestroy = false)
     {
@@ -669,11 +669,8 @@ public class ChatManager : MonoBehaviour, IChatClientListener
         {
             Deactivate(alsoDestroy);
         }
-        else
-        {
-            OnManualChatDisconnected?.Invoke();
-            OnManualChatDisconnected=null;
-        }
+        OnManualChatDisconnected?.Invoke();
+        OnManualChatDisconnected=null;
     }
 
     private bool chatIsShown;

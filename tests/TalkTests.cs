@@ -102,6 +102,15 @@ public class TalkTests : VenueTest
     }
 
     [Fact]
+    public void DisconnectingTheChatCallsBack()
+    {
+        OpenChat();
+        bool disconnected = false;
+        Chat.DisconnectChat(() => disconnected = true);
+        Until(() => disconnected, 5);
+    }
+
+    [Fact]
     public void LeavingTheChatPanelEndsTyping()
     {
         OpenChat();
