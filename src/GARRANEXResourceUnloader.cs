@@ -44,6 +44,8 @@ public class GARRANEXResourceUnloader : MonoBehaviour
 		{
 				okForSceneChange = true;
 				StopAllCoroutines();
+				onUnloadComplete?.Invoke();
+				onUnloadComplete = null;
 		}
 
 		IEnumerator UnloadUnusedRepeat()
@@ -77,7 +79,7 @@ public class GARRANEXResourceUnloader : MonoBehaviour
 				}
 				else
 				{
-						onUnloadComplete = callback;
+						onUnloadComplete += callback;
 				} 
 
 		}

@@ -411,6 +411,22 @@ public class AroundTests : VenueTest
         Assert.True(ObscuredPrefs.GetBool("HDOn", false));
     }
 
+    [Fact]
+    public void SceneChangesWaitingForAnUnloadRunWhenItEndsOrStops()
+    {
+        Arrive();
+        var unloader = GARRANEXResourceUnloader.instance;
+        int asked = 0, done = 0;
+        void Ask() { asked++; unloader.InvokeWhenOK(() => done++); }
+        Until(() => { Ask(); return done < asked; }, 60);
+        Ask();
+        Engine.Step();
+        Assert.Equal(asked, done);
+        Until(() => { Ask(); return done < asked; }, 60);
+        unloader.StopRepeatUnload();
+        Assert.Equal(asked, done);
+    }
+
     // ---- E8 interface helpers ----
 
     [Fact]
