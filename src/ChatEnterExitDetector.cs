@@ -12,6 +12,10 @@ public class ChatEnterExitDetector : MonoBehaviour, IPointerEnterHandler, IPoint
         SceneManager.activeSceneChanged += OnSceneChange;
     }
 
+    void OnDestroy() {
+        SceneManager.activeSceneChanged -= OnSceneChange;
+    }
+
     void OnSceneChange(Scene a, Scene b) {
         eventSystem = EventSystem.current;
     }

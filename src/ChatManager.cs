@@ -325,6 +325,7 @@ public class ChatManager : MonoBehaviour, IChatClientListener
 
     public void OnDestroy()
     {
+        SceneManager.sceneLoaded -= OnSceneLoaded;
         // Only non-singleton copies drop their scene references here.
         if (instance != this)
         {
@@ -363,7 +364,7 @@ public class ChatManager : MonoBehaviour, IChatClientListener
             SendChatMessage(line);
             InputFieldChat.text = "";
             // Moves the selection off the input field after sending.
-            eventSystem.SetSelectedGameObject(gameObject);
+            EventSystem.current.SetSelectedGameObject(gameObject);
         }
     }
 
