@@ -231,7 +231,7 @@ public class EmojiManager : MonoBehaviourPunCallbacks
         bool canIDoThis = true;
 
         //quit quick to not overload.
-        if (capEmojis && emojiContainer.childCount >= capValue) canIDoThis = false;
+        if (capEmojis && emojiContainer != null && emojiContainer.childCount >= capValue) canIDoThis = false;
 
         if (canIDoThis)
         {

@@ -71,7 +71,7 @@ public class ParticipantListHelper : MonoBehaviourPunCallbacks
         RemoveAllEntries();
         if (PhotonNetwork.CurrentRoom == null) return;
 
-        justYouText.SetActive(false);
+        justYouText.SetActive(PhotonNetwork.CurrentRoom.PlayerCount == 1);
 
         playerNames.Clear();
         foreach (var item in PhotonNetwork.CurrentRoom.Players)
