@@ -243,6 +243,10 @@ public class PhotonStagingHelper : MonoBehaviourPunCallbacks
 				}
 				
 			}
+			else
+            {
+				roomDictionary.Remove(ri.Name);
+			}
 			
         }
 		Debug.Log("Will call ready to go from Onroomlist");
@@ -432,6 +436,7 @@ public class PhotonStagingHelper : MonoBehaviourPunCallbacks
 				}
 				else
 				{
+					LoadingIndicator.instance.ShowLoadingIndicator(false, true);
 					ToastManager.instance.showToast("Something went wrong joining a room.");
 					GoButton.interactable = true;
 				}
@@ -464,6 +469,7 @@ public class PhotonStagingHelper : MonoBehaviourPunCallbacks
 		}
 		else
 		{
+			LoadingIndicator.instance.ShowLoadingIndicator(false, true);
 			ToastManager.instance.showToast("Something went wrong joining a room.");
 			GoButton.interactable = true;
 		}

@@ -361,6 +361,8 @@ public class RoomSwitcher : MonoBehaviourPunCallbacks
 				else					
 					roomDictionary.Add(thisItem.Name, thisItem.PlayerCount);
 			}
+			else
+				roomDictionary.Remove(thisItem.Name);
 
 			if (completeRoomList.Contains(thisItem.Name))
 			{
@@ -371,7 +373,7 @@ public class RoomSwitcher : MonoBehaviourPunCallbacks
 				completeRoomList.Add(thisItem.Name);
 		}
 
-		if (joiningUserCreatedRoom)
+		if (!isBusy || joiningUserCreatedRoom)
 			return;
 
 		if (creatingUserRoom)
