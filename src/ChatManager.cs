@@ -325,6 +325,7 @@ public class ChatManager : MonoBehaviour, IChatClientListener
 
     public void OnDestroy()
     {
+        SceneManager.sceneLoaded -= OnSceneLoaded;
         // Only non-singleton copies drop their scene references here.
         if (instance != this)
         {
@@ -363,7 +364,7 @@ public class ChatManager : MonoBehaviour, IChatClientListener
             SendChatMessage(line);
             InputFieldChat.text = "";
             // Moves the selection off the input field after sending.
-            eventSystem.SetSelectedGameObject(gameObject);
+            EventSystem.current.SetSelectedGameObject(gameObject);
         }
     }
 
@@ -658,7 +659,7 @@ public class ChatManager : MonoBehaviour, IChatClientListener
     }
 
     /// <summary>
-    /// The callback runs from OnDisconnected when a client exists, otherwise at once.
+    /// The callback runs at once: Deactivate stops the service loop, so OnDisconnected would not come.
     /// </summary>
     public void DisconnectChat(Action callback=null,bool alsoDestroy = false)
     {
@@ -669,11 +670,8 @@ public class ChatManager : MonoBehaviour, IChatClientListener
         {
             Deactivate(alsoDestroy);
         }
-        else
-        {
-            OnManualChatDisconnected?.Invoke();
-            OnManualChatDisconnected=null;
-        }
+        OnManualChatDisconnected?.Invoke();
+        OnManualChatDisconnected=null;
     }
 
     private bool chatIsShown;

@@ -134,6 +134,8 @@ public class RoomSwitcher : MonoBehaviourPunCallbacks
 
 		if (PhotonNetwork.CurrentRoom != null)
 			PhotonNetwork.LeaveRoom(false);
+		else
+			SceneManager.LoadScene(sceneName);
 	}
 
 
@@ -229,7 +231,7 @@ public class RoomSwitcher : MonoBehaviourPunCallbacks
 				LoadingIndicator.instance.ShowLoadingIndicator(false, true);
 				ToastManager.instance.showToast($"Too many concurrent users. Try later. {roomOccupancy}:{maxPerRoom}");
 				LoadingIndicator.instance.ShowLoadingIndicator(false, true);
-				isBusy = false;
+				ResetToPrevRoomScene();
 				return;
 			}
 
@@ -269,7 +271,7 @@ public class RoomSwitcher : MonoBehaviourPunCallbacks
 		else {
 			ToastManager.instance.showToast($"Something went wrong joining {roomName}");
 			LoadingIndicator.instance.ShowLoadingIndicator(false, true);
-			isBusy = false;
+			ResetToPrevRoomScene();
 		}
 	}
 
@@ -359,6 +361,8 @@ public class RoomSwitcher : MonoBehaviourPunCallbacks
 				else					
 					roomDictionary.Add(thisItem.Name, thisItem.PlayerCount);
 			}
+			else
+				roomDictionary.Remove(thisItem.Name);
 
 			if (completeRoomList.Contains(thisItem.Name))
 			{
@@ -369,7 +373,7 @@ public class RoomSwitcher : MonoBehaviourPunCallbacks
 				completeRoomList.Add(thisItem.Name);
 		}
 
-		if (joiningUserCreatedRoom)
+		if (!isBusy || joiningUserCreatedRoom)
 			return;
 
 		if (creatingUserRoom)
@@ -449,7 +453,7 @@ public class RoomSwitcher : MonoBehaviourPunCallbacks
 	void CachePrevSceneRoom()
 	{
 		prevSceneName = SceneManager.GetActiveScene().name;
-		prevRoomName = PhotonNetwork.CurrentRoom.Name;
+		prevRoomName = PhotonNetwork.CurrentRoom?.Name;
 	}
 
 	void SetCurrentPosRot()

@@ -145,6 +145,10 @@ public class RoomTests : VenueTest
         Assert.Equal(Scenes.Venue, ActiveScene);
         Assert.Null(Me.GetComponent<PhotonView>());
         Assert.True(Find("ObserverModeLabel").activeSelf);
+
+        Enter("HallPortal");
+        ClickCallToAction();
+        Until(() => ActiveScene == Scenes.Hall && PlayerAnimationManager.instance != null);
     }
 
     [Fact]
@@ -313,6 +317,8 @@ public class RoomTests : VenueTest
         Until(() => Toast == "Too many concurrent users. Try later. 2:2");
         Assert.Equal(Scenes.Venue, ActiveScene);
         Assert.NotEqual("Hall", Room);
+        Arrive(Scenes.Venue);
+        Assert.Equal("MainCourtDemo", Room);
     }
 
     [Fact]
