@@ -9,8 +9,6 @@ public class PasswordSceneHandler : MonoBehaviour
 {
     public TMP_InputField passwordIF;
 
-    string staffPassword;
-    string studentPassword;
     int invalidCount = 0;
 
     void Start()
@@ -35,37 +33,36 @@ public class PasswordSceneHandler : MonoBehaviour
 
         var PW = passwordIF.text.Trim();
 
-        staffPassword = Unity.RemoteConfig.ConfigManager.appConfig.GetString("staffPW");
-        studentPassword = Unity.RemoteConfig.ConfigManager.appConfig.GetString("studentPW");
+        // The server checks the password and answers its role: "staff", "visitor", or nothing
+        APIs.FunctionsAPI.CallFunction("checkPassword", new Dictionary<string, string> { { "Password", PW } }, (string role) =>
+        {
+            if (role == "staff")
+            {
+                Managers.FirebaseManager.instance.userInfoManager.staffPasswordAccepted = true;
+                ObscuredPrefs.SetString("lastPW", PW);
+                SceneManager.LoadScene("UserDetailsScene");
+                return;
+            }
 
-        if (string.IsNullOrEmpty(staffPassword) && string.IsNullOrEmpty(studentPassword))
+            if (role == "visitor")
+            {
+                ObscuredPrefs.SetString("lastPW", PW);
+                SceneManager.LoadScene("UserDetailsScene");
+                return;
+            }
+
+            // invalid pw
+            invalidCount++;
+            ToastManager.instance.showToast("Please enter a valid password. " + (3-invalidCount).ToString() + " tries left.");
+            if (invalidCount >= 3)
+            {
+                ToastManager.instance.showToast("Too many incorrect attempts. Shutting down.");
+                StartCoroutine(QuitWithDelay());
+            }
+        }, (System.Exception error) =>
         {
             ToastManager.instance.showToast("Something went wrong. Please contact us");
-            return;
-        }
-
-        if (!string.IsNullOrEmpty(staffPassword) && PW.Equals(staffPassword))
-        {
-            ObscuredPrefs.SetString("lastPW", PW);
-            SceneManager.LoadScene("UserDetailsScene");
-            return;
-        }
-
-        if (!string.IsNullOrEmpty(studentPassword) && PW.Equals(studentPassword))
-        {
-            ObscuredPrefs.SetString("lastPW", PW);
-            SceneManager.LoadScene("UserDetailsScene");
-            return;
-        }
-
-        // invalid pw
-        invalidCount++;
-        ToastManager.instance.showToast("Please enter a valid password. " + (3-invalidCount).ToString() + " tries left.");
-        if (invalidCount >= 3)
-        {
-            ToastManager.instance.showToast("Too many incorrect attempts. Shutting down.");
-            StartCoroutine(QuitWithDelay());
-        }
+        });
     }
 
     IEnumerator QuitWithDelay()

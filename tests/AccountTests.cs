@@ -148,10 +148,11 @@ public class AccountTests : VenueTest
         Until(() => ActiveScene == "PasswordScene");
         Type("PasswordInput", "guess");
         Click("EnterButton");
-        Assert.Equal("Please enter a valid password. 2 tries left.", Toast);
+        Until(() => Toast == "Please enter a valid password. 2 tries left.");
         Type("PasswordInput", "visitor-pass");
         Click("EnterButton");
         Until(() => ActiveScene == "UserDetailsScene");
+        Assert.Equal("", Unity.RemoteConfig.ConfigManager.appConfig.GetString("staffPW")); // the server keeps the passwords
 
         Type("FirstNameInput", "Kim");
         Type("LastNameInput", "Ng");

@@ -9,6 +9,8 @@ namespace Managers {
         private UserInfo currentUserInfo;
         private bool userAdminFlag = false;
         private bool userAdminCached = false;
+        // Set when the server accepted the staff password at the password gate
+        public bool staffPasswordAccepted = false;
         public void UpdatePrivateUserInfo(ChangeablePrivateUserInfo userInfo, Action callback, Action<Exception> fallback)
         {
             FirebaseManager.Instance.tokenManager.GetIdToken((string idToken) =>
@@ -243,11 +245,7 @@ namespace Managers {
             }
             else if (AppManager.instance.passwordAuth)
             {
-                var staffPW = Unity.RemoteConfig.ConfigManager.appConfig.GetString("staffPW");
-                if (ObscuredPrefs.GetString("lastPW","").Equals(staffPW) && !String.IsNullOrEmpty(staffPW))
-                {
-                    return true;
-                }
+                return staffPasswordAccepted;
             }
             return false;
         }

@@ -1,5 +1,5 @@
 // Stand-in for the online services the code calls: the realtime database, the cloud functions
-// (sign in and out with a key, the voice token), the secure-token service, the IP lookup, the
+// (sign in and out with a key, the password check, the voice token), the secure-token service, the IP lookup, the
 // remote-config settings and the file host. A small HTTP server on 127.0.0.1; the stand-ins where
 // requests leave the program rewrite https://HOST/PATH?QUERY to {BaseUrl}/HOST/PATH?QUERY, so the
 // first path segment names the service. Data is loaded from seed.json and kept in memory, or in the
@@ -26,6 +26,7 @@ namespace StandIn.Backend
         private static HttpListener listener;
         private static JsonObject data;
         private static JsonObject remoteConfig;
+        private static JsonObject passwords;
         private static string baseDir, dataDir, databaseFile;
 
         public static string BaseUrl { get; private set; }
@@ -43,6 +44,7 @@ namespace StandIn.Backend
                 databaseFile = keepDatabase ? Path.Combine(dataFolder, "backend.json") : null;
                 data = (databaseFile != null && File.Exists(databaseFile) ? JsonNode.Parse(File.ReadAllText(databaseFile)) : seed["database"].DeepClone()) as JsonObject;
                 remoteConfig = seed["remoteConfig"].DeepClone() as JsonObject;
+                passwords = seed["passwords"].DeepClone() as JsonObject;
                 if (listener != null)
                 {
                     return BaseUrl;
@@ -225,6 +227,13 @@ namespace StandIn.Backend
                 if (name == "signOutWithKey")
                 {
                     Reply(ctx, 200, "text/plain", keyNode != null ? "1" : "10");
+                    return;
+                }
+                if (name == "checkPassword")
+                {
+                    // The password gate: answers the role whose password was given (staff, visitor), or nothing.
+                    string password = query.GetValueOrDefault("Password", "");
+                    Reply(ctx, 200, "text/plain", passwords.FirstOrDefault(pair => password != "" && pair.Value?.GetValue<string>() == password).Key ?? "");
                     return;
                 }
                 if (name != "signInWithKey")
