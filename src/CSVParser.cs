@@ -138,7 +138,7 @@ public class CSVParser
                             cleanText += "<br>";
                         } else if (text[i] == ',' ) {
                             cleanText += "<c>";
-                        } else {
+                        } else if (text[i] != '\r') {
                             cleanText += text[i];
                         }
                     }

@@ -87,6 +87,15 @@ public class AccountTests : VenueTest
         Assert.Equal("Please sign in", Toast);
     }
 
+    [Fact]
+    public void QuotedLineBreaksStayInOneRowWithWindowsLineEndings()
+    {
+        var rows = CSVParser.ParseCSV("name,note\r\nAva,\"first line\r\nsecond line\"\r\nBen,plain");
+        Assert.Equal(2, rows.Count);
+        Assert.Equal(new[] { "Ava", "first line\nsecond line" }, rows[0]);
+        Assert.Equal(new[] { "Ben", "plain" }, rows[1]);
+    }
+
     // A2
     [Fact]
     public void KnownKeyReachesStaging()
