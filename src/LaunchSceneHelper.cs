@@ -108,6 +108,11 @@ public class LaunchSceneHelper : MonoBehaviour
             }
 
             LoadAvatarData();
+        } else if (!retriedConfig) {
+            retriedConfig = true;
+            FetchRemoteConfig(true);
+        } else {
+            progressText.text = "Connection failed. Please try again.";
         }
     }
 

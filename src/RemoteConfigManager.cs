@@ -49,6 +49,13 @@ public class RemoteConfigManager : MonoBehaviour
                 StartCoroutine(DeactivateIndicator());
             }
         }
+        else
+        {
+            // cleared first: the callback may fetch again with a new one
+            var callback = callBackOnRemoteFetch;
+            callBackOnRemoteFetch = null;
+            callback?.Invoke(false);
+        }
     }
 
     IEnumerator DeactivateIndicator() {

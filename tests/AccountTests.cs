@@ -2,6 +2,7 @@
 using System;
 using APIs;
 using CodeStage.AntiCheat.Storage;
+using Crosstales.OnlineCheck;
 using Managers;
 using StandIn.Backend;
 using TMPro;
@@ -61,6 +62,20 @@ public class AccountTests : VenueTest
         Assert.Null(error);
     }
 
+    /// <summary>Runs the steps, with the services down (every request failing) from when they call goDown, and up again after.</summary>
+    static void WithServicesDown(Action<Action> steps)
+    {
+        string backend = Environment.GetEnvironmentVariable(BackendServer.UrlVariable);
+        try
+        {
+            steps(() => Environment.SetEnvironmentVariable(BackendServer.UrlVariable, backend + "/down"));
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable(BackendServer.UrlVariable, backend);
+        }
+    }
+
     static string ReadJson(string path)
     {
         string idToken = null, json = null;
@@ -85,6 +100,18 @@ public class AccountTests : VenueTest
         Restart();
         Launch("SignInScene");
         Assert.Equal("Please sign in", Toast);
+    }
+
+    [Fact]
+    public void LaunchTriesRemoteConfigAgainThenSaysTheConnectionFailed()
+    {
+        WithServicesDown(goDown =>
+        {
+            OnlineCheck.Instance.OnOnlineCheckComplete += (online, reachability) => goDown();
+            SceneManager.LoadScene(Scenes.Launch);
+            Engine.Step();
+            Until(() => Find("LaunchCanvas").GetComponent<LaunchSceneHelper>().progressText.text == "Connection failed. Please try again.");
+        });
     }
 
     [Fact]
