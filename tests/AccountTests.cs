@@ -151,6 +151,21 @@ public class AccountTests : VenueTest
         Assert.Equal("", Tokens.refreshToken);
     }
 
+    [Fact]
+    public void FailedIpLookupEndsTheSignInWithItsError()
+    {
+        ToSignIn();
+        WithServicesDown(goDown =>
+        {
+            goDown();
+            Type("KeyInput", "MEMBER-KEY-1");
+            Click("SignInButton");
+            Until(() => GameObject.Find("LoadingCanvas") == null);
+        });
+        Assert.Contains("404", Toast);
+        Assert.Equal("SignInScene", ActiveScene);
+    }
+
     // A3
     [Fact]
     public void NewKeyCreatesTheAccountFromProfileSetup()

@@ -66,7 +66,16 @@ namespace Managers {
             GARRANEXDebug.LogError("calling sign in with key ");
             var dictionary = new Dictionary<string, string> { { "Key", key }, { "DeviceId", SystemInfo.deviceUniqueIdentifier } };
             WebClient client = new WebClient();
-            string externalIp = await client.DownloadStringTaskAsync("https://api64.ipify.org");
+            string externalIp;
+            try
+            {
+                externalIp = await client.DownloadStringTaskAsync("https://api64.ipify.org");
+            }
+            catch (Exception exception)
+            {
+                fallback(exception, false);
+                return;
+            }
             dictionary.Add("DeviceIP", externalIp);
             dictionary.Add("FirstName", firstName);
             dictionary.Add("LastName", lastName);
