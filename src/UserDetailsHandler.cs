@@ -72,6 +72,7 @@ public class UserDetailsHandler : MonoBehaviour
 				{
 					ToastManager.instance.ShowToast("SI2: " + error2.Message);
 					GARRANEXDebug.Log(error2);
+					LoadingIndicator.instance.ShowLoadingIndicator(false);
 				}, "", "", "", "");
 			}
 			else
