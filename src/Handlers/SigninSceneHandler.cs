@@ -78,6 +78,7 @@ namespace Handlers
                 else if (error.Message.Contains("7:"))
                 {
                     ToastManager.instance.ShowToast("Signed in but I shouldn't be here");
+                    LoadingIndicator.instance.ShowLoadingIndicator(false, true);
                     return;
                 }
                 else
