@@ -62,7 +62,7 @@ namespace Managers {
             {
                 APIs.DatabaseAPI.PutObject($"users/" + FirebaseManager.Instance.tokenManager.userId + "/privateInfo/changeableInfo/nickname", idToken, nickname, () =>
                 {
-                    currentUserInfo.privateInfo.changeableInfo.nickname = nickname;
+                    currentUserInfo?.privateInfo.changeableInfo.nickname = nickname;
                     callback();
                 }, fallback);
             }, fallback);
@@ -74,7 +74,7 @@ namespace Managers {
             {
                 APIs.DatabaseAPI.PutObject($"users/" + FirebaseManager.Instance.tokenManager.userId + "/publicInfo/changeableInfo/country", idToken, country, () =>
                 {
-                    currentUserInfo.publicInfo.changeableInfo.country = country;
+                    currentUserInfo?.publicInfo.changeableInfo.country = country;
                     callback();
                 }, fallback);
             }, fallback);
@@ -86,7 +86,7 @@ namespace Managers {
             {
                 APIs.DatabaseAPI.PutObject($"users/" + FirebaseManager.Instance.tokenManager.userId + "/publicInfo/changeableInfo/groupName", idToken, groupName, () =>
                 {
-                    currentUserInfo.publicInfo.changeableInfo.groupName = groupName;
+                    currentUserInfo?.publicInfo.changeableInfo.groupName = groupName;
                     callback();
                 }, fallback);
             }, fallback);
@@ -100,7 +100,7 @@ namespace Managers {
             {
                 APIs.DatabaseAPI.PutObject($"users/" + FirebaseManager.Instance.tokenManager.userId + "/privateInfo/changeableInfo/collectedItems/" + item, idToken, true, () =>
                 {
-                    currentUserInfo.privateInfo.changeableInfo.collectedItems.Add(item, true);
+                    currentUserInfo?.privateInfo.changeableInfo.collectedItems[item] = true;
                     callback();
                 }, fallback);
             }, fallback);
@@ -112,7 +112,7 @@ namespace Managers {
             {
                 APIs.DatabaseAPI.PutJSON($"users/" + FirebaseManager.Instance.tokenManager.userId + "/privateInfo/changeableInfo/collectedItems/" + item, idToken, "null", () =>
                 {
-                    currentUserInfo.privateInfo.changeableInfo.collectedItems.Remove(item);
+                    currentUserInfo?.privateInfo.changeableInfo.collectedItems.Remove(item);
                     callback();
                 }, fallback);
             }, fallback);
@@ -124,7 +124,7 @@ namespace Managers {
             {
                 APIs.DatabaseAPI.PutJSON($"users/" + FirebaseManager.Instance.tokenManager.userId + "/privateInfo/changeableInfo/collectedItems", idToken, "null", () =>
                 {
-                    currentUserInfo.privateInfo.changeableInfo.collectedItems.Clear();
+                    currentUserInfo?.privateInfo.changeableInfo.collectedItems.Clear();
                     callback();
                 }, fallback);
             }, fallback);
@@ -138,7 +138,7 @@ namespace Managers {
             {
                 APIs.DatabaseAPI.PutObject($"users/" + FirebaseManager.Instance.tokenManager.userId + "/privateInfo/changeableInfo/blockedUserIds/" + blockedID, idToken, true, () =>
                 {
-                    currentUserInfo.privateInfo.changeableInfo.blockedUserIds.Add(blockedID, true);
+                    currentUserInfo?.privateInfo.changeableInfo.blockedUserIds[blockedID] = true;
                     callback();
                 }, fallback);
             }, fallback);
@@ -150,7 +150,7 @@ namespace Managers {
             {
                 APIs.DatabaseAPI.PutJSON($"users/" + FirebaseManager.Instance.tokenManager.userId + "/privateInfo/changeableInfo/blockedUserIds/" + blockedID, idToken, "null", () =>
                 {
-                    currentUserInfo.privateInfo.changeableInfo.blockedUserIds.Remove(blockedID);
+                    currentUserInfo?.privateInfo.changeableInfo.blockedUserIds.Remove(blockedID);
                     callback();
                 }, fallback);
             }, fallback);
@@ -162,7 +162,7 @@ namespace Managers {
             {
                 APIs.DatabaseAPI.PutJSON($"users/" + FirebaseManager.Instance.tokenManager.userId + "/privateInfo/changeableInfo/blockedUserIds", idToken, "null", () =>
                 {
-                    currentUserInfo.privateInfo.changeableInfo.blockedUserIds.Clear();
+                    currentUserInfo?.privateInfo.changeableInfo.blockedUserIds.Clear();
                     callback();
                 }, fallback);
             }, fallback);
@@ -175,7 +175,7 @@ namespace Managers {
             {
                 APIs.DatabaseAPI.PutObject($"users/" + FirebaseManager.Instance.tokenManager.userId + "/privateInfo/changeableInfo/mutedUserIds/" + mutedID, idToken, true, () =>
                 {
-                    currentUserInfo.privateInfo.changeableInfo.mutedUserIds.Add(mutedID, true);
+                    currentUserInfo?.privateInfo.changeableInfo.mutedUserIds[mutedID] = true;
                     callback();
                 }, fallback);
             }, fallback);
@@ -187,7 +187,7 @@ namespace Managers {
             {
                 APIs.DatabaseAPI.PutJSON($"users/" + FirebaseManager.Instance.tokenManager.userId + "/privateInfo/changeableInfo/mutedUserIds/" + mutedID, idToken, "null", () =>
                 {
-                    currentUserInfo.privateInfo.changeableInfo.mutedUserIds.Remove(mutedID);
+                    currentUserInfo?.privateInfo.changeableInfo.mutedUserIds.Remove(mutedID);
                     callback();
                 }, fallback);
             }, fallback);
@@ -199,7 +199,7 @@ namespace Managers {
             {
                 APIs.DatabaseAPI.PutJSON($"users/" + FirebaseManager.Instance.tokenManager.userId + "/privateInfo/changeableInfo/mutedUserIds", idToken, "null", () =>
                 {
-                    currentUserInfo.privateInfo.changeableInfo.mutedUserIds.Clear();
+                    currentUserInfo?.privateInfo.changeableInfo.mutedUserIds.Clear();
                     callback();
                 }, fallback);
             }, fallback);
@@ -269,7 +269,7 @@ namespace Managers {
         }
         public void SetUserCategory(string category, Action callback, Action<Exception> fallback)
         {
-            currentUserInfo.privateInfo.changeableInfo.cat = category;
+            currentUserInfo?.privateInfo.changeableInfo.cat = category;
             FirebaseManager.Instance.tokenManager.GetIdToken((string idToken) =>
             {
                 APIs.DatabaseAPI.PutObject($"users/" + FirebaseManager.Instance.tokenManager.userId + "/privateInfo/changeableInfo/cat", idToken, category, () =>
