@@ -9,7 +9,7 @@ public class FileHelper
         if (File.Exists(Application.persistentDataPath + "/" + filePath))
         {
             var serializer = new XmlSerializer(typeof(T));
-            var stream = new FileStream(Application.persistentDataPath +  "/" + filePath, FileMode.Open);
+            using var stream = new FileStream(Application.persistentDataPath +  "/" + filePath, FileMode.Open);
             var result = serializer.Deserialize(stream) as T;
             stream.Close();
 
@@ -51,10 +51,14 @@ public class FileHelper
                 return serializer.Deserialize(stream) as T;
             }
         }
+        else if (!File.Exists(filePath))
+        {
+            return null;
+        }
         else
         {
             var serializer = new XmlSerializer(typeof(T));
-            var stream = new FileStream(filePath, FileMode.Open);
+            using var stream = new FileStream(filePath, FileMode.Open);
             var result = serializer.Deserialize(stream) as T;
             stream.Close();
             return result;
