@@ -28,6 +28,7 @@ public class RemoteConfigManager : MonoBehaviour
         else if (instance != this)
         {
             Destroy(gameObject);
+            return;
         }
         DontDestroyOnLoad(gameObject);
 		// Add a listener to apply settings when successfully retrieved 
@@ -68,7 +69,6 @@ public class RemoteConfigManager : MonoBehaviour
     public void FetchRemoteConfig()
     {
        
-        callBackOnRemoteFetch = null;
         // fetch config after user, app attributes have been set
         ConfigManager.FetchConfigs<userAttributes, appAttributes>(nullUserAttr, nullAppAttr);
         
