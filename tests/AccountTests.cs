@@ -2,6 +2,7 @@
 using System;
 using APIs;
 using CodeStage.AntiCheat.Storage;
+using Crosstales.OnlineCheck;
 using Managers;
 using StandIn.Backend;
 using TMPro;
@@ -61,6 +62,20 @@ public class AccountTests : VenueTest
         Assert.Null(error);
     }
 
+    /// <summary>Runs the steps, with the services down (every request failing) from when they call goDown, and up again after.</summary>
+    static void WithServicesDown(Action<Action> steps)
+    {
+        string backend = Environment.GetEnvironmentVariable(BackendServer.UrlVariable);
+        try
+        {
+            steps(() => Environment.SetEnvironmentVariable(BackendServer.UrlVariable, backend + "/down"));
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable(BackendServer.UrlVariable, backend);
+        }
+    }
+
     static string ReadJson(string path)
     {
         string idToken = null, json = null;
@@ -85,6 +100,27 @@ public class AccountTests : VenueTest
         Restart();
         Launch("SignInScene");
         Assert.Equal("Please sign in", Toast);
+    }
+
+    [Fact]
+    public void LaunchTriesRemoteConfigAgainThenSaysTheConnectionFailed()
+    {
+        WithServicesDown(goDown =>
+        {
+            OnlineCheck.Instance.OnOnlineCheckComplete += (online, reachability) => goDown();
+            SceneManager.LoadScene(Scenes.Launch);
+            Engine.Step();
+            Until(() => Find("LaunchCanvas").GetComponent<LaunchSceneHelper>().progressText.text == "Connection failed. Please try again.");
+        });
+    }
+
+    [Fact]
+    public void QuotedLineBreaksStayInOneRowWithWindowsLineEndings()
+    {
+        var rows = CSVParser.ParseCSV("name,note\r\nAva,\"first line\r\nsecond line\"\r\nBen,plain");
+        Assert.Equal(2, rows.Count);
+        Assert.Equal(new[] { "Ava", "first line\nsecond line" }, rows[0]);
+        Assert.Equal(new[] { "Ben", "plain" }, rows[1]);
     }
 
     // A2
@@ -113,6 +149,21 @@ public class AccountTests : VenueTest
         Assert.Equal(scene, ActiveScene);
         Assert.Null(GameObject.Find("LoadingCanvas"));
         Assert.Equal("", Tokens.refreshToken);
+    }
+
+    [Fact]
+    public void FailedIpLookupEndsTheSignInWithItsError()
+    {
+        ToSignIn();
+        WithServicesDown(goDown =>
+        {
+            goDown();
+            Type("KeyInput", "MEMBER-KEY-1");
+            Click("SignInButton");
+            Until(() => GameObject.Find("LoadingCanvas") == null);
+        });
+        Assert.Contains("404", Toast);
+        Assert.Equal("SignInScene", ActiveScene);
     }
 
     // A3
@@ -150,10 +201,11 @@ public class AccountTests : VenueTest
         Until(() => ActiveScene == "PasswordScene");
         Type("PasswordInput", "guess");
         Click("EnterButton");
-        Assert.Equal("Please enter a valid password. 2 tries left.", Toast);
+        Until(() => Toast == "Please enter a valid password. 2 tries left.");
         Type("PasswordInput", "visitor-pass");
         Click("EnterButton");
         Until(() => ActiveScene == "UserDetailsScene");
+        Assert.Equal("", Unity.RemoteConfig.ConfigManager.appConfig.GetString("staffPW")); // the server keeps the passwords
 
         Type("FirstNameInput", "Kim");
         Type("LastNameInput", "Ng");

@@ -9,6 +9,8 @@ namespace Managers {
         private UserInfo currentUserInfo;
         private bool userAdminFlag = false;
         private bool userAdminCached = false;
+        // Set when the server accepted the staff password at the password gate
+        public bool staffPasswordAccepted = false;
         public void UpdatePrivateUserInfo(ChangeablePrivateUserInfo userInfo, Action callback, Action<Exception> fallback)
         {
             FirebaseManager.Instance.tokenManager.GetIdToken((string idToken) =>
@@ -60,7 +62,7 @@ namespace Managers {
             {
                 APIs.DatabaseAPI.PutObject($"users/" + FirebaseManager.Instance.tokenManager.userId + "/privateInfo/changeableInfo/nickname", idToken, nickname, () =>
                 {
-                    currentUserInfo.privateInfo.changeableInfo.nickname = nickname;
+                    currentUserInfo?.privateInfo.changeableInfo.nickname = nickname;
                     callback();
                 }, fallback);
             }, fallback);
@@ -72,7 +74,7 @@ namespace Managers {
             {
                 APIs.DatabaseAPI.PutObject($"users/" + FirebaseManager.Instance.tokenManager.userId + "/publicInfo/changeableInfo/country", idToken, country, () =>
                 {
-                    currentUserInfo.publicInfo.changeableInfo.country = country;
+                    currentUserInfo?.publicInfo.changeableInfo.country = country;
                     callback();
                 }, fallback);
             }, fallback);
@@ -84,7 +86,7 @@ namespace Managers {
             {
                 APIs.DatabaseAPI.PutObject($"users/" + FirebaseManager.Instance.tokenManager.userId + "/publicInfo/changeableInfo/groupName", idToken, groupName, () =>
                 {
-                    currentUserInfo.publicInfo.changeableInfo.groupName = groupName;
+                    currentUserInfo?.publicInfo.changeableInfo.groupName = groupName;
                     callback();
                 }, fallback);
             }, fallback);
@@ -98,7 +100,7 @@ namespace Managers {
             {
                 APIs.DatabaseAPI.PutObject($"users/" + FirebaseManager.Instance.tokenManager.userId + "/privateInfo/changeableInfo/collectedItems/" + item, idToken, true, () =>
                 {
-                    currentUserInfo.privateInfo.changeableInfo.collectedItems.Add(item, true);
+                    currentUserInfo?.privateInfo.changeableInfo.collectedItems[item] = true;
                     callback();
                 }, fallback);
             }, fallback);
@@ -110,7 +112,7 @@ namespace Managers {
             {
                 APIs.DatabaseAPI.PutJSON($"users/" + FirebaseManager.Instance.tokenManager.userId + "/privateInfo/changeableInfo/collectedItems/" + item, idToken, "null", () =>
                 {
-                    currentUserInfo.privateInfo.changeableInfo.collectedItems.Remove(item);
+                    currentUserInfo?.privateInfo.changeableInfo.collectedItems.Remove(item);
                     callback();
                 }, fallback);
             }, fallback);
@@ -122,7 +124,7 @@ namespace Managers {
             {
                 APIs.DatabaseAPI.PutJSON($"users/" + FirebaseManager.Instance.tokenManager.userId + "/privateInfo/changeableInfo/collectedItems", idToken, "null", () =>
                 {
-                    currentUserInfo.privateInfo.changeableInfo.collectedItems.Clear();
+                    currentUserInfo?.privateInfo.changeableInfo.collectedItems.Clear();
                     callback();
                 }, fallback);
             }, fallback);
@@ -136,7 +138,7 @@ namespace Managers {
             {
                 APIs.DatabaseAPI.PutObject($"users/" + FirebaseManager.Instance.tokenManager.userId + "/privateInfo/changeableInfo/blockedUserIds/" + blockedID, idToken, true, () =>
                 {
-                    currentUserInfo.privateInfo.changeableInfo.blockedUserIds.Add(blockedID, true);
+                    currentUserInfo?.privateInfo.changeableInfo.blockedUserIds[blockedID] = true;
                     callback();
                 }, fallback);
             }, fallback);
@@ -148,7 +150,7 @@ namespace Managers {
             {
                 APIs.DatabaseAPI.PutJSON($"users/" + FirebaseManager.Instance.tokenManager.userId + "/privateInfo/changeableInfo/blockedUserIds/" + blockedID, idToken, "null", () =>
                 {
-                    currentUserInfo.privateInfo.changeableInfo.blockedUserIds.Remove(blockedID);
+                    currentUserInfo?.privateInfo.changeableInfo.blockedUserIds.Remove(blockedID);
                     callback();
                 }, fallback);
             }, fallback);
@@ -160,7 +162,7 @@ namespace Managers {
             {
                 APIs.DatabaseAPI.PutJSON($"users/" + FirebaseManager.Instance.tokenManager.userId + "/privateInfo/changeableInfo/blockedUserIds", idToken, "null", () =>
                 {
-                    currentUserInfo.privateInfo.changeableInfo.blockedUserIds.Clear();
+                    currentUserInfo?.privateInfo.changeableInfo.blockedUserIds.Clear();
                     callback();
                 }, fallback);
             }, fallback);
@@ -173,7 +175,7 @@ namespace Managers {
             {
                 APIs.DatabaseAPI.PutObject($"users/" + FirebaseManager.Instance.tokenManager.userId + "/privateInfo/changeableInfo/mutedUserIds/" + mutedID, idToken, true, () =>
                 {
-                    currentUserInfo.privateInfo.changeableInfo.mutedUserIds.Add(mutedID, true);
+                    currentUserInfo?.privateInfo.changeableInfo.mutedUserIds[mutedID] = true;
                     callback();
                 }, fallback);
             }, fallback);
@@ -185,7 +187,7 @@ namespace Managers {
             {
                 APIs.DatabaseAPI.PutJSON($"users/" + FirebaseManager.Instance.tokenManager.userId + "/privateInfo/changeableInfo/mutedUserIds/" + mutedID, idToken, "null", () =>
                 {
-                    currentUserInfo.privateInfo.changeableInfo.mutedUserIds.Remove(mutedID);
+                    currentUserInfo?.privateInfo.changeableInfo.mutedUserIds.Remove(mutedID);
                     callback();
                 }, fallback);
             }, fallback);
@@ -197,7 +199,7 @@ namespace Managers {
             {
                 APIs.DatabaseAPI.PutJSON($"users/" + FirebaseManager.Instance.tokenManager.userId + "/privateInfo/changeableInfo/mutedUserIds", idToken, "null", () =>
                 {
-                    currentUserInfo.privateInfo.changeableInfo.mutedUserIds.Clear();
+                    currentUserInfo?.privateInfo.changeableInfo.mutedUserIds.Clear();
                     callback();
                 }, fallback);
             }, fallback);
@@ -243,11 +245,7 @@ namespace Managers {
             }
             else if (AppManager.instance.passwordAuth)
             {
-                var staffPW = Unity.RemoteConfig.ConfigManager.appConfig.GetString("staffPW");
-                if (ObscuredPrefs.GetString("lastPW","").Equals(staffPW) && !String.IsNullOrEmpty(staffPW))
-                {
-                    return true;
-                }
+                return staffPasswordAccepted;
             }
             return false;
         }
@@ -271,7 +269,7 @@ namespace Managers {
         }
         public void SetUserCategory(string category, Action callback, Action<Exception> fallback)
         {
-            currentUserInfo.privateInfo.changeableInfo.cat = category;
+            currentUserInfo?.privateInfo.changeableInfo.cat = category;
             FirebaseManager.Instance.tokenManager.GetIdToken((string idToken) =>
             {
                 APIs.DatabaseAPI.PutObject($"users/" + FirebaseManager.Instance.tokenManager.userId + "/privateInfo/changeableInfo/cat", idToken, category, () =>
