@@ -93,7 +93,7 @@ public class PlayerAnimationManager : MonoBehaviour {
                 if (currentRootMotionCoroutine != null) {
                     StopCoroutine(currentRootMotionCoroutine);
                 }
-                currentRootMotionCoroutine = StartCoroutine(SetRoomMotionDelay(true));
+                currentRootMotionCoroutine = StartCoroutine(SetRootMotionDelay(true));
                 
             }
             return;
@@ -105,9 +105,9 @@ public class PlayerAnimationManager : MonoBehaviour {
     }
 
     public void BackClicked() {
-        AudioListener back = GetComponent<AudioListener>();
-        if (back != null)
-            back.enabled = false;
+        AudioListener audioListener = GetComponent<AudioListener>();
+        if (audioListener != null)
+            audioListener.enabled = false;
         else
             GARRANEXDebug.LogError("No audio listener found");
     }
@@ -232,7 +232,7 @@ public class PlayerAnimationManager : MonoBehaviour {
     }
 
     Coroutine currentRootMotionCoroutine;
-    IEnumerator SetRoomMotionDelay(bool state) {
+    IEnumerator SetRootMotionDelay(bool state) {
         yield return new WaitForEndOfFrame();
         animator.applyRootMotion = state;
         currentRootMotionCoroutine = null;
