@@ -100,11 +100,11 @@ public class PlayerInitScript : MonoBehaviourPunCallbacks
 				
 				StartCoroutine(AddToPosAudioHelperWithDelay());
 
-				float markerY = EnvSceneReferences.instance != null ? EnvSceneReferences.instance.otherMarkerScale : 1;
+				float otherMarkerScale = EnvSceneReferences.instance != null ? EnvSceneReferences.instance.otherMarkerScale : 1;
 				GameObject otherPlayerNavMarker = Instantiate(AppManager.instance.otherPlayerMarkerPrefab);
 				otherPlayerNavMarker.transform.SetParent(transform, false);
 				otherPlayerNavMarker.transform.localPosition = new Vector3(0f, 49f, 0f);
-				otherPlayerNavMarker.transform.localScale = new Vector3(markerY, markerY, markerY);
+				otherPlayerNavMarker.transform.localScale = new Vector3(otherMarkerScale, otherMarkerScale, otherMarkerScale);
 
 
 
