@@ -179,14 +179,14 @@ public class GARRANEXPlayerSyncScript : MonoBehaviourPunCallbacks
 				}
 
 				animator.SetFloat("Direction", data[5] / 100f);
-				int newState = (int)data[6];
+				int newState = data[6];
 				if (newState != animator.GetInteger("State"))
 				{
 						animator.SetInteger("State", 0);
 						StartCoroutine(SetStateWithDelay(newState));
 				}
 
-				int newIsSpeaking = (int)data[7];
+				int newIsSpeaking = data[7];
 				if (newIsSpeaking == 1)
 				{
 						//speech indicator
@@ -363,12 +363,12 @@ public class GARRANEXPlayerSyncScript : MonoBehaviourPunCallbacks
 				short[] currentData = new short[8];
 
 				Vector3 playerPosition = PercentPositionHelper.instance.GetPercentPosition(transform.position);
-				float constRecalcedRot = Clamp0360(transform.eulerAngles.y);
+				float yRotation = Clamp0360(transform.eulerAngles.y);
 
 				currentData[0] = (short)Mathf.Round(playerPosition.x * 100);
 				currentData[1] = (short)Mathf.Round(playerPosition.y * 100);
 				currentData[2] = (short)Mathf.Round(playerPosition.z * 100);
-				currentData[3] = (short)Mathf.Round(constRecalcedRot * 10);
+				currentData[3] = (short)Mathf.Round(yRotation * 10);
 				currentData[4] = (short)Mathf.Round(animator.GetFloat("Speed") * 100);
 				currentData[5] = (short)Mathf.Round(animator.GetFloat("Direction") * 100);
 				currentData[6] = (short)animator.GetInteger("State");
