@@ -101,11 +101,11 @@ public class DraggableObject : MonoBehaviour
             CameraRotateScript.isDragging = false;
         }
 
-        Ray camUordRay = myCamera.ScreenPointToRay(Input.mousePosition);
+        Ray camRay = myCamera.ScreenPointToRay(Input.mousePosition);
         float newDistance;
-        if (newPlane.Raycast(camUordRay, out newDistance))
+        if (newPlane.Raycast(camRay, out newDistance))
         {
-            transform.position = camUordRay.GetPoint(newDistance) + offset;
+            transform.position = camRay.GetPoint(newDistance) + offset;
         }
     }
 }
