@@ -11,13 +11,11 @@ public class MiniMapZoomScript : MonoBehaviour
 
     public void ZoomInClicked()
     {
-        float temp = MiniMapCamRef.orthographicSize - delta;
-        MiniMapCamRef.orthographicSize = Mathf.Max(minCamOrthoSize, temp);
+        MiniMapCamRef.orthographicSize = Mathf.Max(minCamOrthoSize, MiniMapCamRef.orthographicSize - delta);
     }
 
     public void ZoomOutClicked()
     {
-        float temp = MiniMapCamRef.orthographicSize + delta;
-        MiniMapCamRef.orthographicSize = Mathf.Min(maxCamOrthoSize, temp);
+        MiniMapCamRef.orthographicSize = Mathf.Min(maxCamOrthoSize, MiniMapCamRef.orthographicSize + delta);
     }
 }
