@@ -3,7 +3,7 @@ using UnityEngine.Events;
 
 public class WorldButtonScript : MonoBehaviour
 {
-    private float hoverScaleF = 1.2f;
+    private float hoverScale = 1.2f;
     private float clickScale = 1.0f;
     private Vector3 refScale;
 
@@ -18,7 +18,7 @@ public class WorldButtonScript : MonoBehaviour
 
     void OnMouseEnter()
     {
-        transform.localScale = refScale * hoverScaleF;
+        transform.localScale = refScale * hoverScale;
 
         if (CursorManager.instance)
         {
@@ -50,7 +50,7 @@ public class WorldButtonScript : MonoBehaviour
 
     void OnMouseUp()
     {
-        transform.localScale = refScale * hoverScaleF;
+        transform.localScale = refScale * hoverScale;
 
         myEvent.Invoke();
 
