@@ -181,10 +181,10 @@ public class EnvUIHelper : MonoBehaviourPunCallbacks
         {
             PlayerAnimationManager.instance.BackClicked();
         }
-        foreach(var gameObject in disableOnBack)
+        foreach(var objectToDisable in disableOnBack)
         {
-            if (gameObject != null)
-                gameObject.SetActive(false);
+            if (objectToDisable != null)
+                objectToDisable.SetActive(false);
         }
         LoadingIndicator.instance.ShowLoadingIndicator(true, "Leaving...");
 
