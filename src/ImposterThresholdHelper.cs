@@ -85,8 +85,8 @@ public class ImposterThresholdHelper : MonoBehaviour
         }
     }
 
-    void SetImposterTransitionHeight(float f) {
-        currentImposterTransition = f;
+    void SetImposterTransitionHeight(float height) {
+        currentImposterTransition = height;
 
         // update all children with new imp
         foreach (Transform t in EnvSceneReferences.instance.otherPlayerContainer) {
@@ -107,17 +107,17 @@ public class ImposterThresholdHelper : MonoBehaviour
     }
 
     // For just 1 item
-    public void SetImposterForThisCoroutine(Transform T) {
-        StartCoroutine(SetImposterThresholdForThisCR(T));
+    public void SetImposterForThisCoroutine(Transform target) {
+        StartCoroutine(SetImposterThresholdForThisCR(target));
     }
 
-    IEnumerator SetImposterThresholdForThisCR(Transform T) {
+    IEnumerator SetImposterThresholdForThisCR(Transform target) {
         yield return new WaitForSecondsRealtime(Random.Range(0.1f, 1f));
-        SetImposterTransitionHeightForThis(T);
+        SetImposterTransitionHeightForThis(target);
     }
 
-    void SetImposterTransitionHeightForThis(Transform T) {
-        LODGroup[] lg = T.GetComponentsInChildren<LODGroup>();
+    void SetImposterTransitionHeightForThis(Transform target) {
+        LODGroup[] lg = target.GetComponentsInChildren<LODGroup>();
 
         if (lg == null || lg.Length == 0)
             return;
