@@ -66,7 +66,7 @@ public class ToolTipHelper : MonoBehaviour
         }
 
         Vector2 localPos;
-        RectTransformUtility.ScreenPointToLocalPointInRectangle(canvasRectTransform, (Vector2)(Input.mousePosition + currentOffset), null, out localPos);
+        RectTransformUtility.ScreenPointToLocalPointInRectangle(canvasRectTransform, Input.mousePosition + currentOffset, null, out localPos);
         toolTipTransform.localPosition = localPos;
     }
 
