@@ -11,7 +11,7 @@ public class AvatarRenderer : MonoBehaviour
     GameObject currentAvatar;
     public Transform avatarHolder;
     List<string> avatarNamesRef;
-    int count;
+    int currentIndex;
     string currentName;
 
     string resourcePathPrefix = "GARRANEXAvatars/";
@@ -43,14 +43,14 @@ public class AvatarRenderer : MonoBehaviour
         avatarNamesRef = AppManager.avatarNames;
 
         helpButton.SetActive(true);
-        count = 87;
+        currentIndex = 87;
         if (ObscuredPrefs.HasKey("avatarIndex"))
         {
-            count = ObscuredPrefs.GetInt("avatarIndex");
+            currentIndex = ObscuredPrefs.GetInt("avatarIndex");
             currentName = ObscuredPrefs.GetString("avatarName");
         }
-        count = Mathf.Clamp(count, 0, avatarNamesRef.Count - 1);
-        ShowThisAvatar(count);
+        currentIndex = Mathf.Clamp(currentIndex, 0, avatarNamesRef.Count - 1);
+        ShowThisAvatar(currentIndex);
 
 
 
@@ -124,22 +124,22 @@ public class AvatarRenderer : MonoBehaviour
 
     public void ShowPrev()
     {
-        count--;
-        if (count < 0)
+        currentIndex--;
+        if (currentIndex < 0)
         {
-            count = avatarNamesRef.Count - 1;
+            currentIndex = avatarNamesRef.Count - 1;
         }
-        ShowThisAvatar(count);
+        ShowThisAvatar(currentIndex);
     }
 
     public void ShowNext()
     {
-        count++;
-        if (count > avatarNamesRef.Count - 1)
+        currentIndex++;
+        if (currentIndex > avatarNamesRef.Count - 1)
         {
-            count = 0;
+            currentIndex = 0;
         }
-        ShowThisAvatar(count);
+        ShowThisAvatar(currentIndex);
     }
 
     public void OnGoClicked()
@@ -157,8 +157,8 @@ public class AvatarRenderer : MonoBehaviour
 
     public void SuggestAnAvatar()
     {
-        count = Random.Range(0, avatarNamesRef.Count - 1);
-        ShowThisAvatar(count, false);
+        currentIndex = Random.Range(0, avatarNamesRef.Count - 1);
+        ShowThisAvatar(currentIndex, false);
     }
     void ShowThisAvatar(int index, bool unloadUnused = true)
     {
@@ -177,7 +177,7 @@ public class AvatarRenderer : MonoBehaviour
         Destroy(currentAvatar.GetComponent<Photon.Pun.PhotonView>());
         currentAvatar.transform.SetParent(avatarHolder, false);
         ObscuredPrefs.SetString("avatarName", currentName);
-        ObscuredPrefs.SetInt("avatarIndex", count);
+        ObscuredPrefs.SetInt("avatarIndex", currentIndex);
 
         if(unloadUnused)
             Resources.UnloadUnusedAssets();
