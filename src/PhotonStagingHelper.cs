@@ -386,11 +386,11 @@ public class PhotonStagingHelper : MonoBehaviourPunCallbacks
 			return;
 		}
         
-		string heedRoom = targetRoomName;
+		string roomToJoin = targetRoomName;
 
 		if (AppManager.instance.garranexOnly == true)
         {
-			heedRoom = targetRoomName + "GARRANEX";
+			roomToJoin = targetRoomName + "GARRANEX";
 		}
 
 		if (ConfigManager.appConfig.GetBool("useDimensions", true) == false)
@@ -400,9 +400,9 @@ public class PhotonStagingHelper : MonoBehaviourPunCallbacks
 				playerCap = 200; 
 
 			int currentPlayerCount = 0;
-			if (roomDictionary.ContainsKey(heedRoom) == true)
+			if (roomDictionary.ContainsKey(roomToJoin) == true)
 			{
-				currentPlayerCount = roomDictionary[heedRoom];
+				currentPlayerCount = roomDictionary[roomToJoin];
 			}
 			if (currentPlayerCount >= playerCap)
 			{
@@ -429,10 +429,10 @@ public class PhotonStagingHelper : MonoBehaviourPunCallbacks
 
 
 
-				if (!string.IsNullOrEmpty(heedRoom))
+				if (!string.IsNullOrEmpty(roomToJoin))
 				{
 
-					PhotonNetwork.JoinOrCreateRoom(heedRoom, roomOptions, PhotonNetwork.CurrentLobby);
+					PhotonNetwork.JoinOrCreateRoom(roomToJoin, roomOptions, PhotonNetwork.CurrentLobby);
 				}
 				else
 				{
@@ -448,11 +448,11 @@ public class PhotonStagingHelper : MonoBehaviourPunCallbacks
 
 		//Else go modular
 
-		heedRoom = SuggestADimension(heedRoom);
+		roomToJoin = SuggestADimension(roomToJoin);
 
-		Debug.Log("Room name " + heedRoom);
+		Debug.Log("Room name " + roomToJoin);
 
-		RoomOptions roomOptionsNoDim = new RoomOptions()
+		RoomOptions roomOptionsDim = new RoomOptions()
 		{
 			IsVisible = true,
 			IsOpen = true,
@@ -462,10 +462,10 @@ public class PhotonStagingHelper : MonoBehaviourPunCallbacks
 
 		};
 
-		if (!string.IsNullOrEmpty(heedRoom) && !heedRoom.Equals("dimError"))
+		if (!string.IsNullOrEmpty(roomToJoin) && !roomToJoin.Equals("dimError"))
 		{
 
-			PhotonNetwork.JoinOrCreateRoom(heedRoom, roomOptionsNoDim, PhotonNetwork.CurrentLobby);
+			PhotonNetwork.JoinOrCreateRoom(roomToJoin, roomOptionsDim, PhotonNetwork.CurrentLobby);
 		}
 		else
 		{

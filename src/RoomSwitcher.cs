@@ -257,7 +257,7 @@ public class RoomSwitcher : MonoBehaviourPunCallbacks
 		
 		roomKey = SuggestADimension(roomKey);
 
-		var roomOptions1 = new Photon.Realtime.RoomOptions() {
+		var roomOptionsDim = new Photon.Realtime.RoomOptions() {
 			IsVisible = true, 
 			IsOpen = true, 
 			MaxPlayers = 0, 
@@ -267,7 +267,7 @@ public class RoomSwitcher : MonoBehaviourPunCallbacks
 		};
 
 		if (!string.IsNullOrEmpty(roomKey) && !roomKey.Equals("dimError"))
-			PhotonNetwork.JoinOrCreateRoom(roomKey, roomOptions1, PhotonNetwork.CurrentLobby);
+			PhotonNetwork.JoinOrCreateRoom(roomKey, roomOptionsDim, PhotonNetwork.CurrentLobby);
 		else {
 			ToastManager.instance.showToast($"Something went wrong joining {roomName}");
 			LoadingIndicator.instance.ShowLoadingIndicator(false, true);
