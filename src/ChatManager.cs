@@ -238,7 +238,7 @@ public class ChatManager : MonoBehaviour, IChatClientListener
         if (alsoDestroy)
         {
             instance = null;
-            NullMYReferences();
+            NullMyReferences();
             Destroy(gameObject);  //This is so hackish
         }
 
@@ -296,7 +296,7 @@ public class ChatManager : MonoBehaviour, IChatClientListener
         }
     }
 
-    private void NullMYReferences()
+    private void NullMyReferences()
     {
         chatButton = null;
         newMsgAlert = null;
@@ -329,7 +329,7 @@ public class ChatManager : MonoBehaviour, IChatClientListener
         // Only non-singleton copies drop their scene references here.
         if (instance != this)
         {
-            NullMYReferences();
+            NullMyReferences();
         }
 
     }
