@@ -210,7 +210,7 @@ public class EmojiManager : MonoBehaviourPunCallbacks
 
         if (atMyLocation)
         {
-            sendingPos = playerTransformRef.position + (Vector3.up * 1.5f); ;
+            sendingPos = playerTransformRef.position + (Vector3.up * 1.5f);
 
 
         }
