@@ -16,10 +16,10 @@ namespace APIs
 
         public static object Deserialize(Type type, string serializedState)
         {
-            // step 1: parse the JSON data
+            // parse the JSON data
             fsData data = fsJsonParser.Parse(serializedState);
 
-            // step 3: deserialize the data
+            // deserialize the data
             object deserialized = null;
             Serializer.TryDeserialize(data, type, ref deserialized).AssertSuccessWithoutWarnings();
             return deserialized;
