@@ -134,8 +134,7 @@ namespace Managers {
                         callback();
                         break;
                     default:
-                        var valueExists = int.TryParse(response, out int valueInt);
-                        if (valueExists)
+                        if (int.TryParse(response, out int valueInt))
                         {
                             fallback(new Exception("Sign out error! Please try again. " + response));
                         }
