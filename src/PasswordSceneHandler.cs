@@ -31,22 +31,22 @@ public class PasswordSceneHandler : MonoBehaviour
             return;
         }
 
-        var PW = passwordIF.text.Trim();
+        var password = passwordIF.text.Trim();
 
         // The server checks the password and answers its role: "staff", "visitor", or nothing
-        APIs.FunctionsAPI.CallFunction("checkPassword", new Dictionary<string, string> { { "Password", PW } }, (string role) =>
+        APIs.FunctionsAPI.CallFunction("checkPassword", new Dictionary<string, string> { { "Password", password } }, (string role) =>
         {
             if (role == "staff")
             {
                 Managers.FirebaseManager.instance.userInfoManager.staffPasswordAccepted = true;
-                ObscuredPrefs.SetString("lastPW", PW);
+                ObscuredPrefs.SetString("lastPW", password);
                 SceneManager.LoadScene("UserDetailsScene");
                 return;
             }
 
             if (role == "visitor")
             {
-                ObscuredPrefs.SetString("lastPW", PW);
+                ObscuredPrefs.SetString("lastPW", password);
                 SceneManager.LoadScene("UserDetailsScene");
                 return;
             }
