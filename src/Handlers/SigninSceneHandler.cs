@@ -113,10 +113,10 @@ namespace Handlers
 
             // TextEditor copies its selected text to the system clipboard; this is done before the
             // mail client opens.
-            TextEditor t = new TextEditor();
-            t.text = contactUsInfo;
-            t.SelectAll();
-            t.Copy();
+            TextEditor editor = new TextEditor();
+            editor.text = contactUsInfo;
+            editor.SelectAll();
+            editor.Copy();
             ToastManager.instance.showToast("Email address copied to clipboard");
             Application.OpenURL("mailto:" + contactUsInfo + "?subject=Hello");
         }
