@@ -48,8 +48,7 @@ public class GARRANEXUserReportHelper : MonoBehaviour
 
 		private UserReportingClientConfiguration GetConfiguration()
 		{
-				var config = new UserReportingClientConfiguration();
-				return config;
+				return new UserReportingClientConfiguration();
 		}
 
 		// Update is called once per frame
@@ -82,8 +81,7 @@ public class GARRANEXUserReportHelper : MonoBehaviour
 				});
 
 
-				var currentClient = UnityUserReporting.CurrentClient;
-				currentClient.CreateUserReport((br) =>
+				UnityUserReporting.CurrentClient.CreateUserReport((br) =>
 				{
 						Debug.Log("created a user report");
 						if (string.IsNullOrEmpty(br.ProjectIdentifier))
