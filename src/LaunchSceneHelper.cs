@@ -135,8 +135,8 @@ public class LaunchSceneHelper : MonoBehaviour
 
     void OnAvatarCSVParsed(List<List<string>> avatarList) {
         // Populate our avatar names array
-        foreach (List<string> l in avatarList) {
-            AppManager.avatarNames.Add(l[0]);
+        foreach (List<string> row in avatarList) {
+            AppManager.avatarNames.Add(row[0]);
         }
         
         if (AppManager.instance.skipAuth) {
