@@ -82,7 +82,7 @@ public class FullscreenPDFHelperScript : MonoBehaviour
             adjPath = adjPath.Substring(2);
         }
 
-        pdfAsset = (TextAsset)Resources.Load(adjPath, typeof(TextAsset)) as TextAsset;
+        pdfAsset = Resources.Load(adjPath, typeof(TextAsset)) as TextAsset;
 
         if(pdfAsset != null && pdfAsset.bytes != null && pdfAsset.bytes.Length > 0)
         {
@@ -108,8 +108,7 @@ public class FullscreenPDFHelperScript : MonoBehaviour
             return;
         }
 
-        var pdfBites = m_Viewer.DataBuffer;
-        File.WriteAllBytes(thisPath, pdfBites);
+        File.WriteAllBytes(thisPath, m_Viewer.DataBuffer);
         ToastManager.instance.showToast("Saved PDF!");
     }
 
