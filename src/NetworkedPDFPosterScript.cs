@@ -169,15 +169,15 @@ public class NetworkedPDFPosterScript : MonoBehaviour
     private string FormatImageURL(string thisURL) {
         if (thisURL.StartsWith("https://drive.google.com/")) {
             if (thisURL.StartsWith("https://drive.google.com/file/d/") ) {
-                int r_index = thisURL.IndexOf($"d/");
-                string myString = thisURL.Substring(r_index+2, thisURL.Length-2 - r_index);
+                int dIndex = thisURL.IndexOf("d/");
+                string fileID = thisURL.Substring(dIndex+2, thisURL.Length-2 - dIndex);
                 // remove any more trailing /...
-                if (myString.Contains("/")) {
-                    int lastSlash = myString.IndexOf("/");
-                    myString = myString.Substring(0,lastSlash);
+                if (fileID.Contains("/")) {
+                    int lastSlash = fileID.IndexOf("/");
+                    fileID = fileID.Substring(0,lastSlash);
                 }
 
-                return $"https://drive.google.com/uc?export=download&id={myString}";
+                return $"https://drive.google.com/uc?export=download&id={fileID}";
             }
             else if (thisURL.StartsWith("https://drive.google.com/uc?export=download&"))
             {
@@ -200,15 +200,15 @@ public class NetworkedPDFPosterScript : MonoBehaviour
         }
         else if (thisURL.StartsWith("https://drive.google.com/")) {
             if (thisURL.StartsWith("https://drive.google.com/file/d/") ) {
-                int r_index = thisURL.IndexOf($"d/");
-                string myString = thisURL.Substring(r_index+2, thisURL.Length-2 - r_index);
+                int dIndex = thisURL.IndexOf("d/");
+                string fileID = thisURL.Substring(dIndex+2, thisURL.Length-2 - dIndex);
                 // remove any more trailing /...
-                if (myString.Contains("/")) {
-                    int lastSlash = myString.IndexOf("/");
-                    myString = myString.Substring(0,lastSlash);
+                if (fileID.Contains("/")) {
+                    int lastSlash = fileID.IndexOf("/");
+                    fileID = fileID.Substring(0,lastSlash);
                 }
 
-                return $"https://drive.google.com/uc?export=download&id={myString}";
+                return $"https://drive.google.com/uc?export=download&id={fileID}";
             }
             else if (thisURL.StartsWith("https://drive.google.com/uc?export=download&"))
             {
@@ -221,16 +221,16 @@ public class NetworkedPDFPosterScript : MonoBehaviour
         else if (thisURL.StartsWith("https://docs.google.com/presentation/d/"))
         {
             // fixing format
-            int r_index = thisURL.IndexOf($"d/");
-            string myString = thisURL.Substring(r_index + 2, thisURL.Length - 2 - r_index);
+            int dIndex = thisURL.IndexOf("d/");
+            string presentationID = thisURL.Substring(dIndex + 2, thisURL.Length - 2 - dIndex);
             // remove any more trailing /...
-            if (myString.Contains("/"))
+            if (presentationID.Contains("/"))
             {
-                int lastSlash = myString.IndexOf("/");
-                myString = myString.Substring(0, lastSlash);
+                int lastSlash = presentationID.IndexOf("/");
+                presentationID = presentationID.Substring(0, lastSlash);
             }
 
-            return $"https://docs.google.com/presentation/d/{myString}/export/pdf";
+            return $"https://docs.google.com/presentation/d/{presentationID}/export/pdf";
         }
         else {
             return null;
