@@ -124,20 +124,20 @@ public class YouTubeScreenHelper : MonoBehaviourPunCallbacks
 
         if (PhotonNetwork.CurrentRoom.CustomProperties.ContainsKey("vTime"))
         {
-            float storedVeodTime = (float)PhotonNetwork.CurrentRoom.CustomProperties["vTime"];
-            storedVeodTime += (.1f);
+            float storedVideoTime = (float)PhotonNetwork.CurrentRoom.CustomProperties["vTime"];
+            storedVideoTime += (.1f);
 
-            if (Mathf.Abs(storedVeodTime - myYouTubePlayerScript.GARRANEXGetCurrentVideoTime()) > 1)
+            if (Mathf.Abs(storedVideoTime - myYouTubePlayerScript.GARRANEXGetCurrentVideoTime()) > 1)
             {
                 if (myYouTubePlayerScript.videoPlayer.isPlaying)
                 {
-                    myYouTubePlayerScript.Seek(storedVeodTime);
+                    myYouTubePlayerScript.Seek(storedVideoTime);
 
                     myYouTubePlayerScript.PlayPause();
                 }
                 else
                 {
-                    myYouTubePlayerScript.Seek(storedVeodTime);
+                    myYouTubePlayerScript.Seek(storedVideoTime);
                 }
             }
         }
@@ -174,20 +174,20 @@ public class YouTubeScreenHelper : MonoBehaviourPunCallbacks
 
         if (PhotonNetwork.CurrentRoom.CustomProperties.ContainsKey("vTime"))
         {
-            float storedVeodTime = (float)PhotonNetwork.CurrentRoom.CustomProperties["vTime"];
-            storedVeodTime += (.1f);
+            float storedVideoTime = (float)PhotonNetwork.CurrentRoom.CustomProperties["vTime"];
+            storedVideoTime += (.1f);
 
-            if (Mathf.Abs(storedVeodTime - myYouTubePlayerScript.GARRANEXGetCurrentVideoTime()) > 1)
+            if (Mathf.Abs(storedVideoTime - myYouTubePlayerScript.GARRANEXGetCurrentVideoTime()) > 1)
             {
                 if (myYouTubePlayerScript.videoPlayer.isPlaying)
                 {
-                    myYouTubePlayerScript.Seek(storedVeodTime);
+                    myYouTubePlayerScript.Seek(storedVideoTime);
 
                     myYouTubePlayerScript.PlayPause();
                 }
                 else
                 {
-                    myYouTubePlayerScript.Seek(storedVeodTime);
+                    myYouTubePlayerScript.Seek(storedVideoTime);
                 }
             }
         }
@@ -216,20 +216,20 @@ public class YouTubeScreenHelper : MonoBehaviourPunCallbacks
             {
                 if (!PhotonNetwork.IsMasterClient)
                 {
-                    float storedVeodTime = (float)propertiesThatChanged["vTime"];
-                    storedVeodTime += (.1f);
+                    float storedVideoTime = (float)propertiesThatChanged["vTime"];
+                    storedVideoTime += (.1f);
 
-                    if (Mathf.Abs(storedVeodTime - myYouTubePlayerScript.GARRANEXGetCurrentVideoTime()) > 1)
+                    if (Mathf.Abs(storedVideoTime - myYouTubePlayerScript.GARRANEXGetCurrentVideoTime()) > 1)
                     {
                         if (myYouTubePlayerScript.videoPlayer.isPlaying)
                         {
-                            myYouTubePlayerScript.Seek(storedVeodTime);
+                            myYouTubePlayerScript.Seek(storedVideoTime);
 
                             myYouTubePlayerScript.PlayPause();
                         }
                         else
                         {
-                            myYouTubePlayerScript.Seek(storedVeodTime);
+                            myYouTubePlayerScript.Seek(storedVideoTime);
                         }
                     }
                 }
