@@ -304,7 +304,7 @@ public class AgoraVoiceHelper : MonoBehaviourPunCallbacks
             //Should refresh audio lookup just in case
             if(LocalPosAudioHelper.instance)
             {
-                LocalPosAudioHelper.instance.UpdatePainGainAdhoc();
+                LocalPosAudioHelper.instance.UpdatePanGainAdhoc();
             }
 
             if(ALLMUTED)

@@ -21,7 +21,7 @@ public class LocalPosAudioHelper : Photon.Pun.MonoBehaviourPunCallbacks {
     private List<string> populatedChannels = new List<string>();
 
     private bool okToGo = true;
-    private float myFalloffMultipler = 1f;
+    private float myFalloffMultiplier = 1f;
     private bool initDone = false;
 
     private float timeRef;
@@ -51,7 +51,7 @@ public class LocalPosAudioHelper : Photon.Pun.MonoBehaviourPunCallbacks {
 
     // Start is called before the first frame update
     void Start() {
-        myFalloffMultipler = EnvSceneReferences.instance.fallOffMultiplier;
+        myFalloffMultiplier = EnvSceneReferences.instance.fallOffMultiplier;
         RefreshFallOffRad();
         RefreshLookupFromPlayerList();
         StartCoroutine(InitWithDelay());
@@ -117,15 +117,15 @@ public class LocalPosAudioHelper : Photon.Pun.MonoBehaviourPunCallbacks {
         foreach (Photon.Realtime.Player eachPlayer in PhotonNetwork.PlayerList) {
             if (eachPlayer.UserId != PhotonNetwork.LocalPlayer.UserId) {
                 if (eachPlayer.CustomProperties.ContainsKey("a")) {
-                    long pItem = (long)eachPlayer.CustomProperties["a"];
+                    long agoraID = (long)eachPlayer.CustomProperties["a"];
                     if (photonAgoraLookup.ContainsKey(eachPlayer.UserId)) {
                         // check to see if Value has changed for this Photon
-                        if (photonAgoraLookup[eachPlayer.UserId] != pItem) {
-                            photonAgoraLookup[eachPlayer.UserId] = pItem;
+                        if (photonAgoraLookup[eachPlayer.UserId] != agoraID) {
+                            photonAgoraLookup[eachPlayer.UserId] = agoraID;
                             MuteThisRemoteUser(eachPlayer, true);
                         }
                     } else {
-                        photonAgoraLookup[eachPlayer.UserId] = pItem;
+                        photonAgoraLookup[eachPlayer.UserId] = agoraID;
                         MuteThisRemoteUser(eachPlayer, true);
                     }
                 }
@@ -139,15 +139,15 @@ public class LocalPosAudioHelper : Photon.Pun.MonoBehaviourPunCallbacks {
             return;
         }
         if (changedProps.ContainsKey("a")) {
-            long pItem = (long)changedProps["a"];
+            long agoraID = (long)changedProps["a"];
             if (photonAgoraLookup.ContainsKey(targetPlayer.UserId)) {
                 // check to see if Value has changed for this Photon
-                if (photonAgoraLookup[targetPlayer.UserId] != pItem) {
-                    photonAgoraLookup[targetPlayer.UserId] = pItem;
+                if (photonAgoraLookup[targetPlayer.UserId] != agoraID) {
+                    photonAgoraLookup[targetPlayer.UserId] = agoraID;
                     MuteThisRemoteUser(targetPlayer, true);
                 }
             } else {
-                photonAgoraLookup[targetPlayer.UserId] = pItem;
+                photonAgoraLookup[targetPlayer.UserId] = agoraID;
                 MuteThisRemoteUser(targetPlayer, true);
             }
         }
@@ -178,12 +178,12 @@ public class LocalPosAudioHelper : Photon.Pun.MonoBehaviourPunCallbacks {
     }
 
     void RefreshFallOffRad() {
-        float r_float = ConfigManager.appConfig.GetFloat("voiceFallOffRad");
-        r_float *= myFalloffMultipler;
-        if (r_float > 0.1f) {   // only if valid value found
-            rad2 = r_float * r_float;  // actual squared radius, for performance
+        float radius = ConfigManager.appConfig.GetFloat("voiceFallOffRad");
+        radius *= myFalloffMultiplier;
+        if (radius > 0.1f) {   // only if valid value found
+            rad2 = radius * radius;  // actual squared radius, for performance
             if (myProjector != null) {
-                myProjector.orthographicSize = r_float;
+                myProjector.orthographicSize = radius;
             }
         }
     }
@@ -200,7 +200,7 @@ public class LocalPosAudioHelper : Photon.Pun.MonoBehaviourPunCallbacks {
         }
     }
 
-    public void UpdatePainGainAdhoc() {
+    public void UpdatePanGainAdhoc() {
         RefreshFallOffRad();
         foreach (PhotonView eachPV in currentMembers) {
             if (AgoraVoiceHelper.instance && !AgoraVoiceHelper.instance.ALLMUTED) {
