@@ -69,9 +69,9 @@ public class AgoraMultiChannelHelper : MonoBehaviour
 		while(true)
 		{
 			yield return new WaitForSecondsRealtime(2);
-			string prefix = string.Format("{0:000}", GetZChannelIndexForPlayer());
-			string suffix = string.Format("{0:000}", GetXChannelIndexForPlayer());
-			ToastManager.instance.showToast(suffix + prefix);
+			string zPart = string.Format("{0:000}", GetZChannelIndexForPlayer());
+			string xPart = string.Format("{0:000}", GetXChannelIndexForPlayer());
+			ToastManager.instance.showToast(xPart + zPart);
 		}
 	}
 }

@@ -534,20 +534,20 @@ public class AgoraVoiceHelper : MonoBehaviourPunCallbacks
                 
                 myPrevChannel = myMainChannel;
                 
-                int xCommunate = AgoraMultiChannelHelper.instance.GetXChannelIndexForPlayer();
-                int zCommunate = AgoraMultiChannelHelper.instance.GetZChannelIndexForPlayer(); 
+                int xChannelIndex = AgoraMultiChannelHelper.instance.GetXChannelIndexForPlayer();
+                int zChannelIndex = AgoraMultiChannelHelper.instance.GetZChannelIndexForPlayer(); 
                 
                 suggestedChannels.Clear();
 
                 if(AppManager.instance.is2dMultiChannel)
                 {
-                    string myZ = string.Format("{0:000}", zCommunate);
-                    string myX = string.Format("{0:000}", xCommunate);
+                    string myZ = string.Format("{0:000}", zChannelIndex);
+                    string myX = string.Format("{0:000}", xChannelIndex);
 
-                    string zMin = string.Format("{0:000}", zCommunate - 1);
-                    string zPlus = string.Format("{0:000}", zCommunate + 1);
-                    string xMin = string.Format("{0:000}", xCommunate - 1);
-                    string xPlus = string.Format("{0:000}", xCommunate + 1);
+                    string zMin = string.Format("{0:000}", zChannelIndex - 1);
+                    string zPlus = string.Format("{0:000}", zChannelIndex + 1);
+                    string xMin = string.Format("{0:000}", xChannelIndex - 1);
+                    string xPlus = string.Format("{0:000}", xChannelIndex + 1);
 
                     suggestedChannels.Add(channelPrefix + xMin + myZ);
                     suggestedChannels.Add(channelPrefix + myX + myZ);
@@ -565,11 +565,11 @@ public class AgoraVoiceHelper : MonoBehaviourPunCallbacks
                 }
                 else
                 {
-                    suggestedChannels.Add(channelPrefix + (xCommunate - 1).ToString());
-                    suggestedChannels.Add(channelPrefix + xCommunate.ToString());
-                    suggestedChannels.Add(channelPrefix + (xCommunate + 1).ToString());
+                    suggestedChannels.Add(channelPrefix + (xChannelIndex - 1).ToString());
+                    suggestedChannels.Add(channelPrefix + xChannelIndex.ToString());
+                    suggestedChannels.Add(channelPrefix + (xChannelIndex + 1).ToString());
 
-                    myMainChannel = channelPrefix + xCommunate.ToString();
+                    myMainChannel = channelPrefix + xChannelIndex.ToString();
                 }
 
                 previouslyJoinedChannels = new List<string>(currentlyJoinedChannels);
