@@ -24,7 +24,7 @@ public class GARRANEXDanceFloorScript : MonoBehaviour
         radioPlayer.Play();
         spectrumManager.SetActive(true);
         visualization.SetActive(true);
-        GARRANEXSoundManager.instance.SupressBackgroundMusic(true);
+        GARRANEXSoundManager.instance.SuppressBackgroundMusic(true);
     }
 
     public void StopRadio()
@@ -32,7 +32,7 @@ public class GARRANEXDanceFloorScript : MonoBehaviour
         radioPlayer.Stop();
         spectrumManager.SetActive(false);
         visualization.SetActive(false);
-        GARRANEXSoundManager.instance.SupressBackgroundMusic(false);
+        GARRANEXSoundManager.instance.SuppressBackgroundMusic(false);
     }
 
     void Update()

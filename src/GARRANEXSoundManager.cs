@@ -52,10 +52,10 @@ public class GARRANEXSoundManager : MonoBehaviour
 				StartCoroutine(StartBkgMusicWithDelay());
 
 				//override in remote config
-				float r = ConfigManager.appConfig.GetFloat("musicVolume", -1);
-				if (r > 0)
+				float configVolume = ConfigManager.appConfig.GetFloat("musicVolume", -1);
+				if (configVolume > 0)
 				{
-						highVolumeTarget = r;
+						highVolumeTarget = configVolume;
 				}
 		}
 
@@ -81,11 +81,11 @@ public class GARRANEXSoundManager : MonoBehaviour
 
 				if (Input.GetKeyDown(KeyCode.Space))
 				{
-						SupressBackgroundMusic(true);
+						SuppressBackgroundMusic(true);
 				}
 				if (Input.GetKeyUp(KeyCode.Space))
 				{
-						SupressBackgroundMusic(false);
+						SuppressBackgroundMusic(false);
 				}
 
 		}
@@ -94,9 +94,9 @@ public class GARRANEXSoundManager : MonoBehaviour
 		IEnumerator StartBkgMusicWithDelay()
 		{
 				yield return new WaitForSecondsRealtime(1f);
-				bool val = ObscuredPrefs.GetBool("musicOn", true);
-				myMusicSwitch.SetStateSilent(val);
-				SetMusicOn(val, true);
+				bool musicOn = ObscuredPrefs.GetBool("musicOn", true);
+				myMusicSwitch.SetStateSilent(musicOn);
+				SetMusicOn(musicOn, true);
 		}
 
 		public void SetBkgVolume(float v)
@@ -117,7 +117,7 @@ public class GARRANEXSoundManager : MonoBehaviour
 				ObscuredPrefs.SetFloat("backgroundVolume", v);
 		}
 
-		public void SupressBackgroundMusic(bool state)
+		public void SuppressBackgroundMusic(bool state)
 		{
 				//dont proceed if muted
 				if (isMuted)

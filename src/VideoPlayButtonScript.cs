@@ -15,20 +15,20 @@ public class VideoPlayButtonScript : MonoBehaviour
         playButton.SetActive(false);
         myYouTubePlayer.Stop();
         myYouTubePlayer.Play(myYouTubePlayer.youtubeUrl);
-        GARRANEXSoundManager.instance.SupressBackgroundMusic(true);
+        GARRANEXSoundManager.instance.SuppressBackgroundMusic(true);
     }
 
 	public void OnVideoFinished()
 	{
         playButton.SetActive(true);
         myYouTubePlayer.Stop();
-        GARRANEXSoundManager.instance.SupressBackgroundMusic(false);
+        GARRANEXSoundManager.instance.SuppressBackgroundMusic(false);
     }
 
 	public void OnPlayerExitTrigger()
 	{
 		playButton.SetActive(true);
 		myYouTubePlayer.Stop();
-		GARRANEXSoundManager.instance.SupressBackgroundMusic(false);
+		GARRANEXSoundManager.instance.SuppressBackgroundMusic(false);
 	}
 }
