@@ -8,9 +8,9 @@ public class ResizeRawImages : MonoBehaviour
 
     private void OnRectTransformDimensionsChange() {
 
-        foreach (RawImage go in theseRawImages) {
-                if (go != null) {
-                    go.SizeToParent(0);
+        foreach (RawImage rawImage in theseRawImages) {
+                if (rawImage != null) {
+                    rawImage.SizeToParent(0);
                 }
             }
     }
