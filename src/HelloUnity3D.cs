@@ -171,8 +171,7 @@ public class HelloUnity3D: MonoBehaviour
     #region -- Get Data ---
 
     public string getSdkVersion(){
-        string ver = IRtcEngine.GetSdkVersion();
-        return ver;
+        return IRtcEngine.GetSdkVersion();
     }
     #endregion
 

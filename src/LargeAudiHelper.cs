@@ -67,8 +67,7 @@ public class LargeAudiHelper : MonoBehaviour
         Vector3 pos = exactSpawnPosition.position;
         Quaternion rot = exactSpawnPosition.rotation;
 
-        Scene activeScene = SceneManager.GetActiveScene();
-        string sceneName = activeScene.name;
+        string sceneName = SceneManager.GetActiveScene().name;
 
         if (EnvSceneReferences.instance.playerCam != null) {
             EnvSceneReferences.instance.playerCam.transform.position = pos;
