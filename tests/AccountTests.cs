@@ -136,6 +136,7 @@ public class AccountTests : VenueTest
 
     [Theory]
     [InlineData("NEW-KEY-1", "UserDetailsScene", "Welcome!")]
+    [InlineData("  NEW-KEY-1  ", "UserDetailsScene", "Welcome!")]
     [InlineData("BLOCKED-KEY-1", "SignInScene", "1: This account was blocked. Contact us if you believe this is a mistake.")]
     [InlineData("NO-SUCH-KEY", "SignInScene", "The invitation key is not valid.")]
     [InlineData("   ", "SignInScene", "Enter a valid invitation key")]

@@ -28,6 +28,7 @@ namespace Handlers
 
         public void SignIn()
         {
+            keyIF.text = keyIF.text.Trim();
             // A key of only spaces is rejected here before any network call.
             if (String.IsNullOrEmpty(keyIF.text.Trim()))
             {
